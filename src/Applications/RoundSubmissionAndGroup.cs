@@ -1,0 +1,8 @@
+using ZalmeTra.App.Models;
+
+namespace ZalmeTra.App.Applications {
+    public class RoundSubmissionAndGroup {
+        public RoundSubmission Submission;
+        public Group Group;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalmeTra.App.Controls
+{
+	public partial class UnassignedSubmissions
+	{
+		protected global::System.Web.UI.WebControls.Repeater rptSubmissions;
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZalmeTra.App.Departments 
+{
+    public enum DepartmentStatus
+    {
+        All = 0,
+        Active = 1,
+        Inactive = 2
+    };
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using NHibernate.Proxy;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+using ZalmeTra.App.Model;
+using ZalmeTra.App.DomainModels;
+using ZalmeTra.App.Domain;
+
+namespace ZalmeTra.App.Helpers
+{
+    /// <summary>
+    /// Shared JSON settings for objects that may come from NHibernate.
+    /// </summary>
+    public class JsonHelper
+    {
+        public static string Serialize(object value)
+        {
+            var converters = new List<JsonConverter>();
+
+            var jsonSettings = new JsonSerializerSettings
+                                   {
+                                       ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                                       ContractResolver = new NHibernateContractResolver(),
+                                       Converters = converters
+                                   };
+
+            // Output is indented; dates use the default converter, unlike Deserialize.
+            return JsonConvert.SerializeObject(value, Formatting.Indented, jsonSettings);
+        }
+
+        public static T Deserialize<T>(string value)
+        {
+            // Reads dates written as JavaScript "new Date(...)" constructors, which Serialize
+            // never writes.
+            var converters = new List<JsonConverter> { new JavaScriptDateTimeConverter() };
+
+            var jsonSettings = new JsonSerializerSettings
+                                   {
+                                       ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                                       ContractResolver = new NHibernateContractResolver(),
+                                       Converters = converters
+                                   };
+
+            return JsonConvert.DeserializeObject<T>(value, jsonSettings);
+        }
+    }
+}

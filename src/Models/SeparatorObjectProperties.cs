@@ -1,0 +1,9 @@
+namespace ZalmeTra.App.Models
+{
+    public class SeparatorObjectProperties : IFormObjectProperties
+    {
+        public SeparatorObjectProperties()
+        {
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System.Web.UI.WebControls;
+using ZalmeTra.App.Controls;
+
+namespace ZalmeTra.App.Users
+{
+	public partial class ForgotPassword
+	{
+		protected ValidationSummary vsErrorMessage;
+		protected HiddenField hfUserId;
+		protected TextBox tbFirst;
+		protected RequiredFieldValidator rfvFirstName;
+		protected TextBox tbLast;
+		protected RequiredFieldValidator rfvLastName;
+		protected TextBox tbEmail;
+		protected RequiredFieldValidator rfvEmail;
+		protected TextBox tbPhone;
+		protected RequiredFieldValidator rfvPhone;
+		protected TextBox tbDegrees;
+		protected RequiredFieldValidator RequiredFieldValidator4;
+		protected DropDownList ddlAcademicRank;
+		protected RequiredFieldValidator RequiredFieldValidator1;
+		protected TextBox tbAcademicRank;
+		protected DropDownList ddlDepartmentChief;
+		protected RequiredFieldValidator RequiredFieldValidator2;
+		protected TextBox tbDepartment;
+		protected TextBox tbDepartmentCode;
+		protected TextBox tbGrantAdmin;
+		protected CustomValidator cvGrantAdmin;
+		protected TextBox tbGrantAdminEmail;
+		protected CustomValidator cvGrantAdminEmail;
+		protected TextBox tbGrantAdminPhone;
+		protected CustomValidator cvGrantAdminPhone;
+		protected CheckBox cbSelfAdmin;
+		protected TextBox tbMentor;
+		protected CustomValidator cvMentor;
+		protected TextBox tbMentorEmail;
+		protected CustomValidator cvMentorEmail;
+		protected TextBox tbAdminAssistant;
+		protected TextBox tbAdminAssistantEmail;
+		protected Panel pnlPrincipalsColumn;
+		protected DelegationPanel dpDelegateFor;
+		protected Panel pnlDelegatesColumn;
+		protected DelegationPanel dpMyDelegates;
+		protected TextBox tbLogin;
+		protected RequiredFieldValidator rfvLogin;
+		protected DropDownList ddlExternal;
+		protected TextBox tbPassword;
+		protected CustomValidator cvPassword;
+		protected CheckBox cbAdministrator;
+		protected CheckBox cbReviewer;
+		protected CheckBox cbReviewerRequested;
+		protected CheckBox cbApplicant;
+		protected Panel pnlReviewerApplication;
+		protected HiddenField hfInterestInReviewing;
+		protected DropDownList ddlClinicalResearcher;
+		protected DropDownList ddlBasicResearcher;
+		protected HyperLink hlBiosketch;
+		protected FileUpload fuBiosketch;
+		protected TextBox tbReviewerReasons;
+		protected TextBox tbSundryFundNumber;
+		protected Panel pnlReviewerProfileAdmin;
+		protected TextBox tbDateApprovedAsReviewer;
+		protected DropDownList ddlReviewerRating;
+		protected CheckBox cbReviewerCoChair;
+		protected TextBox tbCommentsAboutReviewer;
+		protected CheckBox cbReviewClaflin;
+		protected CheckBox cbReviewGoodman;
+		protected CheckBox cbReviewMartin;
+		protected CheckBox cbReviewMaoPsda;
+		protected CheckBox cbReviewMghMit;
+		protected CheckBox cbReviewScholars;
+		protected CheckBox cbReviewFmd;
+		protected CheckBox cbReviewTosteson;
+		protected CheckBox cbReviewCarreras;
+		protected CheckBox cbReviewEllison;
+		protected CheckBox cbReviewPew;
+		protected CheckBox cbReviewSmith;
+		protected CheckBox cbReviewDeliberative;
+		protected CheckBox cbReviewSacAbstracts;
+		protected Button btnSave;
+		protected CheckBox cbDoNotNotify;
+		protected Panel pnlApplicationHistory;
+		protected Repeater rptSubmissions;
+	}
+}

@@ -1,0 +1,7 @@
+namespace ZalmeTra.App.Users {
+    public enum UserStatus {
+        All = 0,
+        Active = 1,
+        Inactive = 2
+    };
+}
