@@ -362,7 +362,7 @@ namespace ZalmeTra.App.Applications
                 //Close main pdf doc
                 if (pdfPageCount == 0)
                 {
-                    pdfWriter.AddPage(PageSize.LETTER, 0);
+                    pdfWriter.AddPage(PageSize.Letter, 0);
                 }
                 completePdf.Close();
 

@@ -399,7 +399,7 @@ namespace ZalmeTra.App.Controls
             return (item.DataItem as RoundSubmission).Submission.GrantPercent;
         }
 
-        private IEnumerable<RoundSubmission> SortSubmissions(Iesi.Collections.Generic.ISet<RoundSubmission> submissions)
+        private IEnumerable<RoundSubmission> SortSubmissions(System.Collections.Generic.ISet<RoundSubmission> submissions)
         {
             int memberId = 0;
             Func<RoundSubmission, object> sortField = null;

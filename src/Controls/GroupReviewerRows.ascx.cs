@@ -371,7 +371,7 @@ namespace ZalmeTra.App.Controls
             return weight;
         }
 
-        private IEnumerable<RoundSubmission> SortSubmissions(Iesi.Collections.Generic.ISet<RoundSubmission> submissions)
+        private IEnumerable<RoundSubmission> SortSubmissions(System.Collections.Generic.ISet<RoundSubmission> submissions)
         {
             Func<RoundSubmission, object> colorder = null;
 
@@ -432,7 +432,7 @@ namespace ZalmeTra.App.Controls
             }
         }
 
-        private IEnumerable<User> SortReviewers(Iesi.Collections.Generic.ISet<User> members, RoundSubmission submission)
+        private IEnumerable<User> SortReviewers(System.Collections.Generic.ISet<User> members, RoundSubmission submission)
         {
             if (SortColumn == "reviewer")
             {

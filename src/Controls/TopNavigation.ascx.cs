@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using ZalmeTra.App.Helpers;
-using ZalmeTra.Data.Content;
 using ZalmeTra.App;
 namespace ZalmeTra.App.Controls
 {

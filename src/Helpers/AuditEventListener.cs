@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using NHibernate.Event;
 using NHibernate.Persister.Entity;
 using System.Web;
@@ -54,6 +56,16 @@ namespace ZalmeTra.App.Helpers
             entity.UpdatedBy = user;
 
             return false;
+        }
+
+        public Task<bool> OnPreUpdateAsync(NHibernate.Event.PreUpdateEvent @event, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(OnPreUpdate(@event));
+        }
+
+        public Task<bool> OnPreInsertAsync(NHibernate.Event.PreInsertEvent @event, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(OnPreInsert(@event));
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace ZalmeTra.App.Helpers
             }
         }
 
-        protected internal JsonResponseResult JsonResponse(string status, string message, string html, object data)
+        protected internal JsonResponseResult JsonResponse(string status, string message = null, string html = null, object data = null)
         {
             return new JsonResponseResult {Status = status, Message = message, Html = html, Data = data};
         }

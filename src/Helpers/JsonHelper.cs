@@ -3,9 +3,6 @@ using NHibernate.Proxy;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
-using ZalmeTra.App.Model;
-using ZalmeTra.App.DomainModels;
-using ZalmeTra.App.Domain;
 
 namespace ZalmeTra.App.Helpers
 {

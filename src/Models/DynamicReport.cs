@@ -1,4 +1,5 @@
 using ZalmeTra.App.Helpers;
+using System.Collections.Generic;
 using Iesi.Collections.Generic;
 using Newtonsoft.Json;
 using System;
@@ -38,8 +39,8 @@ namespace ZalmeTra.App.Models
         /// </summary>
         public DynamicReport()
         {
-            Expressions = new OrderedSet<DynamicReportExpression>();
-            Columns = new OrderedSet<DynamicReportColumn>();
+            Expressions = new LinkedHashSet<DynamicReportExpression>();
+            Columns = new LinkedHashSet<DynamicReportColumn>();
         }
     }
 }

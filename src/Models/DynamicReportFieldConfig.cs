@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Iesi.Collections.Generic;
 
 namespace ZalmeTra.App.Models
@@ -14,7 +15,7 @@ namespace ZalmeTra.App.Models
 
         public DynamicReportFieldConfig() {
 
-            Choices = new OrderedSet<Helpers.SelectListOption>();
+            Choices = new LinkedHashSet<Helpers.SelectListOption>();
         }
     }
 }

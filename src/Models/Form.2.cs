@@ -22,6 +22,21 @@ namespace ZalmeTra.App.Models {
         PropertiesType Properties { get; set; }
     }
 
+    public interface IFormFieldProperties {
+    }
+
+    public interface IFormObjectProperties {
+    }
+
+    public interface IStaticFormObject<PropertiesType> : IFormObject<PropertiesType> {
+    }
+
+    public interface ISingleFieldFormObject : IFormObject {
+    }
+
+    public interface IMultipleFieldFormObject : IFormObject {
+    }
+
     interface IMultipleFieldFormObject<FieldType, PropertiesType> : IMultipleFieldFormObject, IFormObject<PropertiesType> {
         System.Collections.Generic.IList<FieldType> Fields { get; set; }
     }

@@ -1,5 +1,6 @@
 using System;
 using ZalmeTra.App.Helpers;
+using System.Collections.Generic;
 using Iesi.Collections.Generic;
 using Newtonsoft.Json;
 
@@ -87,7 +88,7 @@ namespace ZalmeTra.App.Models
         {
             // An ordered set keeps the objects in the order they were added. A form that is built
             // up or cloned keeps its layout order.
-            Objects = new OrderedSet<FormObjectBase>();
+            Objects = new LinkedHashSet<FormObjectBase>();
         }
 
         /// <summary>

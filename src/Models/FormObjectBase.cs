@@ -9,7 +9,7 @@ namespace ZalmeTra.App.Models
     /// Shared base for every form object kind; each subclass sets ObjectType in its constructor so
     /// the display name and type checks work.
     /// </summary>
-    public abstract class FormObjectBase : IHaveAuditInformation
+    public abstract class FormObjectBase : IHaveAuditInformation, IFormObject
     {
         /// <summary>
         /// Unique identifier for the form object
@@ -59,5 +59,13 @@ namespace ZalmeTra.App.Models
         /// </summary>
         [JsonIgnore]
         public virtual User UpdatedBy { get; set; }
+
+        /// <summary>
+        /// Each object type clones itself through its own IFormObject implementation.
+        /// </summary>
+        IFormObject IFormObject.Clone()
+        {
+            throw new NotSupportedException(GetType().Name + " does not implement Clone.");
+        }
     }
 }

@@ -254,7 +254,7 @@ public class Grant : IHaveAuditInformation
     /// <summary>
     /// Uses the Iesi set type that NHibernate maps, so a round is held at most once.
     /// </summary>
-    public virtual Iesi.Collections.Generic.ISet<Round> Rounds { get; set; }
+    public virtual System.Collections.Generic.ISet<Round> Rounds { get; set; }
     #endregion 
 
     #region public virtual System.DateTime CreatedAt {get;set;} 

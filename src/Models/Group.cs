@@ -1,4 +1,5 @@
 using ZalmeTra.App.Helpers;
+using System.Collections.Generic;
 using Iesi.Collections.Generic;
 
 namespace ZalmeTra.App.Models {
@@ -29,9 +30,9 @@ namespace ZalmeTra.App.Models {
         /// </summary>
         public Group() : base()
         {
-            Members = new OrderedSet<User>();
-            Submissions = new OrderedSet<RoundSubmission>();
-            Ranks = new OrderedSet<RankWeight>();
+            Members = new LinkedHashSet<User>();
+            Submissions = new LinkedHashSet<RoundSubmission>();
+            Ranks = new LinkedHashSet<RankWeight>();
         }
 
     }

@@ -1,4 +1,3 @@
-using ZalmeTra.App.Models.FormProperties;
 
 namespace ZalmeTra.App.Models
 {

@@ -220,8 +220,8 @@ namespace ZalmeTra.App.Models
 
             // The collections are created here so AddSubmissionValue and the helper properties can
             // be used on a new submission without null checks.
-            Values = new OrderedSet<SubmissionValue>();
-            Rounds = new OrderedSet<RoundSubmission>();
+            Values = new LinkedHashSet<SubmissionValue>();
+            Rounds = new LinkedHashSet<RoundSubmission>();
             Rankings = new List<SubmissionRanking>();
             Comments = new List<Comment>();
         }

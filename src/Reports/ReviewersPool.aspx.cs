@@ -272,11 +272,11 @@ namespace ZalmeTra.App.Reports {
 
 			var cs = (HSSF.HSSFCellStyle)workbook.CreateCellStyle();
             var f = workbook.CreateFont();
-            f.Boldweight = (short)FontBoldWeight.BOLD;
-            f.Color = HSSFColor.WHITE.index;
+            f.Boldweight = (short)FontBoldWeight.Bold;
+            f.Color = HSSFColor.White.Index;
             cs.SetFont(f);
-			cs.FillForegroundColor = HSSFColor.ROYAL_BLUE.index;
-            cs.FillPattern = FillPattern.SOLID_FOREGROUND;
+			cs.FillForegroundColor = HSSFColor.RoyalBlue.Index;
+            cs.FillPattern = FillPattern.SolidForeground;
 			// RowStyle styles the header row itself; the loop below styles the individual cells.
 			headerRow.RowStyle = cs;
 

@@ -369,7 +369,7 @@ namespace ZalmeTra.App.Users
                     cbReviewGoodman.Checked = user.ReviewGoodman;
                     cbReviewMartin.Checked = user.ReviewMartin;
                     cbReviewMaoPsda.Checked = user.ReviewMaoPsda;
-                    cbReviewPrirariaMit.Checked = user.ReviewPrirariaMit;
+                    cbReviewPrirariaMit.Checked = user.ReviewMghMit;
                     cbReviewScholars.Checked = user.ReviewScholars;
                     cbReviewFmd.Checked = user.ReviewFmd;
                     cbReviewTosteson.Checked = user.ReviewTosteson;
@@ -549,7 +549,7 @@ namespace ZalmeTra.App.Users
                 user.ReviewGoodman = cbReviewGoodman.Checked;
                 user.ReviewMartin = cbReviewMartin.Checked;
                 user.ReviewMaoPsda = cbReviewMaoPsda.Checked;
-                user.ReviewPrirariaMit = cbReviewPrirariaMit.Checked;
+                user.ReviewMghMit = cbReviewPrirariaMit.Checked;
                 user.ReviewScholars = cbReviewScholars.Checked;
                 user.ReviewFmd = cbReviewFmd.Checked;
                 user.ReviewTosteson = cbReviewTosteson.Checked;

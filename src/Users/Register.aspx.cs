@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 
 using ZalmeTra.App.Helpers;
 using ZalmeTra.App.Models;
-using ZalmeTra.App.Users.Settings;
 
 using Iesi.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using ZalmeTra.App.Models.Types;
+using NHibernate.Type;
 using FluentNHibernate.Mapping;
 
 namespace ZalmeTra.App.Models.Mappings

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using ZalmeTra.App.Helpers;
+using ZalmeTra.App.Models;
+
+namespace ZalmeTra.App.Tests
+{
+    /// <summary>
+    /// Rules the jobs rest on that need no running site.
+    /// </summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void PasswordIsHashedWithSaltAndValidated()
+        {
+            var user = new User { Password = "Secret#1" };
+
+            Assert.NotEqual("Secret#1", user.EncryptedPassword);
+            Assert.NotEqual(user.EncryptedPassword, user.EncryptPassword("Secret#1"));
+            Assert.True(user.ValidatePassword("Secret#1"));
+            Assert.False(user.ValidatePassword("secret#1"));
+        }
+
+        [Fact]
+        public void ReviewersSortBeforeRequestersBeforeOthers()
+        {
+            var other = new User { LastName = "Other" };
+            var requested = new User { LastName = "Requested", ReviewerRequested = true };
+            var reviewer = new User { LastName = "Reviewer", Reviewer = true };
+
+            var sorted = new List<User> { other, requested, reviewer }.OrderBy(u => u, new CompareReviewerStatus()).ToList();
+
+            Assert.Equal(new[] { "Reviewer", "Requested", "Other" }, sorted.Select(u => u.LastName));
+            Assert.Equal(0, new CompareReviewerStatus().Compare(other, new User()));
+        }
+
+        [Fact]
+        public void EmailTemplateFillsKnownTagsAndBlanksUnknownOnes()
+        {
+            var user = new User { FirstName = "Ada", LastName = "Lovelace", Department = new OrganizationalUnit { Name = "Medicine" } };
+            var template = new EmailTemplate("{GRANT_NAME} for {USER_FIRST_NAME}", "Dear {USER_FIRST_NAME} {USER_LAST_NAME} of {DEPARTMENT_NAME}, {NO_SUCH_TAG}from {GRANT_SPONSOR_NAME}.");
+
+            Assert.Equal("Pilot Grant for Ada", template.RenderSubject("Pilot Grant", "The Fund", user, new Submission()));
+            Assert.Equal("Dear Ada Lovelace of Medicine, from The Fund.", template.RenderBody("Pilot Grant", "The Fund", user, new Submission()));
+        }
+    }
+}
