@@ -74,7 +74,6 @@ namespace ZalmeTra.App
                 User user = DbSession.CreateCriteria<User>()
                         .Add(Restrictions.Eq("Id", EnvironmentHelper.AutoLoginUserId()))
                         .SetFetchMode("Principals", NHibernate.FetchMode.Join)
-                        .SetFetchMode("Delegates", NHibernate.FetchMode.Join)
                         .UniqueResult<User>();
                 
                 SecurityHelpers.LoginUser(Session, user);
@@ -90,7 +89,6 @@ namespace ZalmeTra.App
                 User u = DbSession.CreateCriteria<User>()
                            .Add(Restrictions.Eq("Login", tbLogin.Text))
                            .SetFetchMode("Principals", NHibernate.FetchMode.Join)
-                           .SetFetchMode("Delegates", NHibernate.FetchMode.Join)
                            .UniqueResult<User>();
 
                 if (u == null) // has not logged in yet.

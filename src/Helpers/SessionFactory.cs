@@ -61,7 +61,7 @@ namespace ZalmeTra.App.Helpers
             // this block will only happen once
             if (config == null)
             {
-                var db = MsSqlConfiguration.MsSql2005.ConnectionString(c => c.FromConnectionStringWithKey("WelvirioDb"))
+                var db = PostgreSQLConfiguration.PostgreSQL83.ConnectionString(c => c.FromConnectionStringWithKey("WelvirioDb"))
                     .DefaultSchema(schema);
                 // Both audit listeners are attached here only, so a cached file must have been
                 // written by this path for auditing to apply.

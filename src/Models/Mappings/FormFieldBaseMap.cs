@@ -17,7 +17,7 @@ namespace ZalmeTra.App.Models.Mappings
             Id(x => x.Id).Column("FieldId");
 
             // Key is bracketed because KEY is a reserved word in SQL Server.
-            Map(x => x.Key).Column("[Key]");
+            Map(x => x.Key).Column("`Key`");
             Map(x => x.Name);
             Map(x => x.Position);
             References(x => x.FormObject).Column("ObjectId");

@@ -18,8 +18,6 @@ namespace ZalmeTra.App.Models.Mappings
 				.KeyProperty(u => u.UserId)
 				.KeyProperty(u => u.GrantId);
 
-			// UserId is also a key part; it is mapped again so it reads as a plain property.
-			Map(x => x.UserId);
 			Map(x => x.FirstName);
 			Map(x => x.LastName);
 			Map(x => x.Degrees);

@@ -17,15 +17,12 @@ namespace ZalmeTra.App.Models.Mappings
 				.KeyProperty(u => u.RoundId)
 				.KeyProperty(u => u.GroupId);
 
-			Map(x => x.UserId);
 			Map(x => x.FirstName);
 			Map(x => x.LastName);
 			Map(x => x.Degrees);
 			Map(x => x.DepartmentName);
 			Map(x => x.SundryFundNumber);
-			Map(x => x.RoundId);
 			Map(x => x.RoundNumber);
-			Map(x => x.GroupId);
 			Map(x => x.GroupNumber);
 			Map(x => x.ApplicationsAssigned);
 			Map(x => x.ReviewStipendAmount);

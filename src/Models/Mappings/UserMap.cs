@@ -6,7 +6,7 @@ namespace ZalmeTra.App.Models.Mappings {
             Table("Gm_Users");
             Id(x => x.Id).Column("UserId");
             // External is bracketed because the column name is quoted for the database as written.
-            Map(x => x.External).Column("[External]");
+            Map(x => x.External).Column("`External`");
             Map(x => x.Login);
             Map(x => x.EncryptedPassword);
             Map(x => x.FirstName);
