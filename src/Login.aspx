@@ -4,8 +4,8 @@
     <div class="login-top"><asp:Literal ID="ltrTopContent" runat="server" /></div>
     <h2>Sign in</h2>
     <asp:ValidationSummary ID="vsErrorMessage" runat="server" CssClass="alert alert-error" EnableClientScript="false" />
-    <asp:CustomValidator ID="cvInvalidPassword" runat="server" Display="None" ErrorMessage="Invalid login or password." />
-    <asp:CustomValidator ID="cvActiveAccount" runat="server" Display="None" ErrorMessage="Your account has been deactivated. Please contact the grant administrators at &lt;a href=&quot;mailto:grants-admin@localhost&quot;&gt;grants-admin@localhost&lt;/a&gt;." />
+    <asp:CustomValidator ID="cvInvalidPassword" runat="server" Display="None" />
+    <asp:CustomValidator ID="cvActiveAccount" runat="server" Display="None" />
     <div class="form-row">
         <label for="<%= tbLogin.ClientID %>">Login</label>
         <asp:TextBox ID="tbLogin" runat="server" />

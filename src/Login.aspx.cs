@@ -37,8 +37,9 @@ namespace ZalmeTra.App
             if (url.Any(Char.IsControl))
                 return false;
 
+            // Mono reads a path such as "/Grants/List.aspx" as an absolute file URI; it is local.
             Uri absolute;
-            if (Uri.TryCreate(url, UriKind.Absolute, out absolute))
+            if (!url.StartsWith("/") && Uri.TryCreate(url, UriKind.Absolute, out absolute))
                 return (absolute.Scheme == Uri.UriSchemeHttp || absolute.Scheme == Uri.UriSchemeHttps)
                     && String.Equals(absolute.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
 
