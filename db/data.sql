@@ -67,3 +67,7 @@ select
     setval(pg_get_serial_sequence('cfd.gm_granttypes', 'granttypeid'), (select max(GrantTypeId) from Gm_GrantTypes)),
     setval(pg_get_serial_sequence('cfd.gm_users', 'userid'), (select max(UserId) from Gm_Users)),
     setval(pg_get_serial_sequence('cfd.gm_settings', 'settingid'), (select max(SettingId) from Gm_Settings));
+
+-- Users pages: the profile forms' academic rank list ends with "Other", which takes the rank
+-- typed in the box beside it.
+insert into Gm_AcademicRanks (Name, Position) values ('Other', 99);
