@@ -89,7 +89,7 @@ namespace ZalmeTra.App.Users
         {
             using (DbSession.BeginTransaction())
             {
-                var thematicCenters = DbSession.CreateCriteria<ThematicCenter>().List<ThematicCenter>().ToList();
+                var thematicCenters = DbSession.CreateCriteria<OrganizationalUnit>().Add(Restrictions.Eq("Type", OrganizationalUnitType.ThematicCenter)).List<OrganizationalUnit>().ToList();
 
                 foreach (var thematicCenter in thematicCenters)
                 {
