@@ -27,10 +27,12 @@ namespace ZalmeTra.App.Controllers
 			EditRoundSubmissionVm model)
 		{
 			var rs = DbSession.Get<RoundSubmission>(id);
+			// A round submission belongs to one round, so its groups are all in that round.
+			rs.Groups.Clear();
+			rs.Groups.Add(DbSession.Get<Group>(model.SelectedGroup.Id));
 
 			using (var tran = DbSession.BeginTransaction())
 			{
-				// The posted model is not applied, so this saves rs unchanged.
 				DbSession.SaveOrUpdate(rs);
 				tran.Commit();
 			}
