@@ -137,6 +137,9 @@ namespace ZalmeTra.App.Rounds
 			var group = DbSession.Get<Group>(((LinkButton)sender).CommandArgument.ToInt());
 			var round = rounds.FirstOrDefault(r => r.Groups.Contains(group));
 			round.Groups.Remove(group);
+			// The group's rankings and locks refer to it, so they go with it.
+			foreach (var ranking in round.Rankings.Where(r => r.Group == group).ToList()) round.Rankings.Remove(ranking);
+			foreach (var rankingLock in round.Locks.Where(l => l.Group == group).ToList()) round.Locks.Remove(rankingLock);
 
 			// Renumber the remaining groups
 			int i = 1;
@@ -158,7 +161,7 @@ namespace ZalmeTra.App.Rounds
 
 			var hlCollectApplicants = (HyperLink)e.Item.FindControl("hlManageApplicants");
 			hlCollectApplicants.Text = "Applicants";
-			hlCollectApplicants.NavigateUrl = "~/mvc/rounds/eligiblesubmissions/" + round.Id;
+			hlCollectApplicants.NavigateUrl = "~/mvc/Rounds/EligibleSubmissions/" + round.Id;
 			hlCollectApplicants.Attributes.Add("data-round-number", round.Number.ToString());
 
 			var btnAddGroup = (LinkButton)e.Item.FindControl("btnAddGroup");
@@ -168,7 +171,7 @@ namespace ZalmeTra.App.Rounds
 
 			var hlEditRound = (HyperLink)e.Item.FindControl("hlEditRound");
 			hlEditRound.Text = "Edit";
-			hlEditRound.NavigateUrl = "~/mvc/rounds/edit/" + round.Id;
+			hlEditRound.NavigateUrl = "~/mvc/Rounds/Edit/" + round.Id;
 			hlEditRound.Attributes.Add("data-round-number", round.Number.ToString());
 			var hlExportApplications = (HyperLink)e.Item.FindControl("hlExportApplications");
 			hlExportApplications.Text = "Export Applications";
@@ -194,25 +197,25 @@ namespace ZalmeTra.App.Rounds
 
 			var hlEditGroup = (HyperLink)e.Item.FindControl("hlEditGroup");
 			hlEditGroup.Text = "Edit";
-			hlEditGroup.NavigateUrl = "~/mvc/groups/edit/" + group.Id;
+			hlEditGroup.NavigateUrl = "~/mvc/Groups/Edit/" + group.Id;
 			hlEditGroup.Attributes.Add("data-round-number", group.Round.Number.ToString());
 			hlEditGroup.Attributes.Add("data-group-number", group.Number.ToString());
 
 			var hlApplicants = (HyperLink)e.Item.FindControl("hlApplicants");
 			hlApplicants.Text = "Applicants";
-			hlApplicants.NavigateUrl = "~/mvc/groups/submissions/" + group.Id;
+			hlApplicants.NavigateUrl = "~/mvc/Groups/Submissions/" + group.Id;
 			hlApplicants.Attributes.Add("data-round-number", group.Round.Number.ToString());
 			hlApplicants.Attributes.Add("data-group-number", group.Number.ToString());
 
 			var hlReviewers = (HyperLink)e.Item.FindControl("hlReviewers");
 			hlReviewers.Text = "Reviewers";
-			hlReviewers.NavigateUrl = "~/mvc/groups/reviewers/" + group.Id;
+			hlReviewers.NavigateUrl = "~/mvc/Groups/Reviewers/" + group.Id;
 			hlReviewers.Attributes.Add("data-round-number", group.Round.Number.ToString());
 			hlReviewers.Attributes.Add("data-group-number", group.Number.ToString());
 
 			var hlRankWeights = (HyperLink)e.Item.FindControl("hlRankWeights");
 			hlRankWeights.Text = group.Round.RankBasedReview ? "Rank Weights" : "Score Weights";
-			hlRankWeights.NavigateUrl = "~/mvc/groups/rankweights/" + group.Id;
+			hlRankWeights.NavigateUrl = "~/mvc/Groups/RankWeights/" + group.Id;
 			hlRankWeights.Attributes.Add("data-round-number", group.Round.Number.ToString());
 			hlRankWeights.Attributes.Add("data-group-number", group.Number.ToString());
 
