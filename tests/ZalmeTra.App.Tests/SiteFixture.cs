@@ -170,7 +170,7 @@ namespace ZalmeTra.App.Tests
         }
 
         /// <summary>Sends a request as a page's script does, by XMLHttpRequest.</summary>
-        public Page Ajax(HttpMethod method, string url, IDictionary<string, string> form = null)
+        public Page Ajax(HttpMethod method, string url, IEnumerable<KeyValuePair<string, string>> form = null)
         {
             var request = new HttpRequestMessage(method, url);
             request.Headers.Add("X-Requested-With", "XMLHttpRequest");
