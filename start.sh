@@ -51,6 +51,7 @@ fi
 if ! su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname='welvirio'\"" | grep -q 1; then
   psql_admin "-c 'CREATE DATABASE welvirio OWNER welvirio'"
   PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/schema.sql" >/dev/null
+  PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/reports.sql" >/dev/null
   PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/data.sql" >/dev/null
 fi
 

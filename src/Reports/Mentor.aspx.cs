@@ -213,7 +213,7 @@ namespace ZalmeTra.App.Reports
         {
             // The stored procedure is passed the grant id as a bound parameter, which is null when
             // no grant is selected.
-            string sql = "exec MentorRows_Search :GrantId ";
+            string sql = "select * from MentorRows_Search(:GrantId) ";
            
             var rows = this.DbSession.CreateSQLQuery(sql)
                                .AddEntity(typeof(MentorRow))

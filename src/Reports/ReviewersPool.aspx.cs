@@ -409,10 +409,10 @@ namespace ZalmeTra.App.Reports {
 		/// SetParameter calls below does not matter.
 		/// </summary>
 		private List<ReviewersPoolRow> RunReport() {
-			var sql = "exec [ragon].[ReviewersPoolRows_Search]"
+			var sql = "select * from ragon.ReviewersPoolRows_Search("
 				+ " :ReviewClaflin, :ReviewGoodman, :ReviewMartin, :ReviewMaoPsda, :ReviewMghMit, :ReviewScholars, :ReviewFmd, :ReviewTosteson, :ReviewCarreras, :ReviewEllison,"
 				+ " :ReviewPew, :ReviewSmith, :ReviewDeliberative, :ReviewSacAbstracts, :ReviewPathways, :ReviewHood, :ReviewLandenberger, :ReviewMallinckrodt, :ReviewNih, :AcademicRanks, :Departments, :ReviewerIds,"
-				+ " :DueDate, :GrantIds ";
+				+ " :DueDate, :GrantIds) ";
 
 			var rows = DbSession.CreateSQLQuery(sql).AddEntity(typeof(ReviewersPoolRow))
 								.SetParameter("ReviewClaflin", ParseEligibility("Claflin"))

@@ -357,7 +357,7 @@ namespace ZalmeTra.App.Reports
         {
             // The parameters are bound by name, so their order here must match the procedure's
             // signature.
-            string sql = "exec [calberel].[ReviewersStipendRows_Search] :GrantIds, :PrincipleInvestigatorIds, :StipendRequestMinDate, :StipendRequestMaxDate, :FundNumber ";
+            string sql = "select * from calberel.ReviewersStipendRows_Search(:GrantIds, :PrincipleInvestigatorIds, :StipendRequestMinDate, :StipendRequestMaxDate, :FundNumber) ";
 
             List<ReviewersStipendRow> rows = DbSession
                 .CreateSQLQuery(sql)
