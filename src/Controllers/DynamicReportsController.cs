@@ -13,7 +13,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.HSSF.Model;
-using System.Data.SqlClient;
+using Npgsql;
 using System.Configuration;
 using System.Data;
 using NHibernate.Transform;
@@ -48,8 +48,8 @@ namespace ZalmeTra.App.Controllers
                 expression.StringValue = expressionVm.StringValue;
                 // The decimal and date bounds come in as strings and are converted here, so an
                 // empty bound becomes a missing value.
-                expression.DecimalMinValue = expressionVm.DecimalMinValue.ToDecimal();
-                expression.DecimalMaxValue = expressionVm.DecimalMaxValue.ToDecimal();
+                expression.DecimalMinValue = expressionVm.DecimalMinValue.ToNullableDecimal();
+                expression.DecimalMaxValue = expressionVm.DecimalMaxValue.ToNullableDecimal();
                 expression.DateMinValue = expressionVm.DateMinValue.ToNullableDateTime();
                 expression.DateMaxValue = expressionVm.DateMaxValue.ToNullableDateTime();
                 expression.CloseBracket = expressionVm.CloseBracket;
@@ -104,8 +104,8 @@ namespace ZalmeTra.App.Controllers
                 expression.Scope = expressionVm.Scope;
                 expression.FieldName = expressionVm.FieldName;
                 expression.StringValue = expressionVm.StringValue;
-                expression.DecimalMinValue = expressionVm.DecimalMinValue.ToDecimal();
-                expression.DecimalMaxValue = expressionVm.DecimalMaxValue.ToDecimal();
+                expression.DecimalMinValue = expressionVm.DecimalMinValue.ToNullableDecimal();
+                expression.DecimalMaxValue = expressionVm.DecimalMaxValue.ToNullableDecimal();
                 expression.DateMinValue = expressionVm.DateMinValue.ToNullableDateTime();
                 expression.DateMaxValue = expressionVm.DateMaxValue.ToNullableDateTime();
                 expression.CloseBracket = expressionVm.CloseBracket;
@@ -317,12 +317,12 @@ namespace ZalmeTra.App.Controllers
             DynamicReportQuery query = new DynamicReportQuery(fieldConfigs, report.UniqueRowsOnly, report.Columns.ToList(), report.Expressions.ToList());
 
             DataTable table = new DataTable();
-            using (SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["WelvirioDb"].ConnectionString))
+            using (NpgsqlConnection cn = new NpgsqlConnection(ConfigurationManager.ConnectionStrings["WelvirioDb"].ConnectionString))
             {
                 cn.Open();
-                SqlCommand cmd = query.ToSqlCommand();
+                NpgsqlCommand cmd = query.ToSqlCommand();
                 cmd.Connection = cn;
-                SqlDataReader dr = cmd.ExecuteReader();
+                NpgsqlDataReader dr = cmd.ExecuteReader();
                 table.Load(dr);
                 dr.Close();
                 cn.Close();

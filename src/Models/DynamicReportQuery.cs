@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Npgsql;
+using NpgsqlTypes;
 using System.Text;
 
 namespace ZalmeTra.App.Models
@@ -13,7 +14,7 @@ namespace ZalmeTra.App.Models
 	public class DynamicReportQuery
 	{
 		private Dictionary<DynamicReportFieldConfig, string> map = new Dictionary<DynamicReportFieldConfig, string>();
-        private SqlCommand command = new SqlCommand();
+        private NpgsqlCommand command = new NpgsqlCommand();
         private bool uniqueRowsOnly = false;
         private List<string> selectColumns = new List<string>();
 		private StringBuilder joinText = new StringBuilder();
@@ -26,18 +27,18 @@ namespace ZalmeTra.App.Models
 			// join to submissions.
 			if (this.OnlyUserFields(fieldConfigs, columns, expressions))
             {
-                joinText.Append("[cfd].Gm_Users u ");
+                joinText.Append("cfd.Gm_Users u ");
             }
             else
             {
-                joinText.Append("[cfd].Gm_Submissions s ");
-                joinText.Append("JOIN [cfd].Gm_Users u ON u.UserId = s.CreatedForUserId ");
-                joinText.Append("JOIN [cfd].Gm_Forms f ON f.FormId = s.FormId ");
-                joinText.Append("JOIN [cfd].Gm_Grants g ON g.GrantId = f.GrantId ");
+                joinText.Append("cfd.Gm_Submissions s ");
+                joinText.Append("JOIN cfd.Gm_Users u ON u.UserId = s.CreatedForUserId ");
+                joinText.Append("JOIN cfd.Gm_Forms f ON f.FormId = s.FormId ");
+                joinText.Append("JOIN cfd.Gm_Grants g ON g.GrantId = f.GrantId ");
 
                 // This ends with "AND ", so the text is complete only once at least one expression
                 // follows.
-                whereText.Append("(s.SubmissionStatus = 2 OR s.SubmissionStatus = 4) AND s.Active = 1 AND ");
+                whereText.Append("(s.SubmissionStatus = 2 OR s.SubmissionStatus = 4) AND s.Active = true AND ");
             }
 
 			for (int i = 0; i < columns.Count; i++)
@@ -71,7 +72,7 @@ namespace ZalmeTra.App.Models
 				{
 					var paramName = string.Format("@stringValue{0}", i);
 					whereText.Append(string.Format("{0} LIKE {1}", this.ColumnReference(fieldConfig), paramName));
-					command.Parameters.Add(paramName, System.Data.SqlDbType.VarChar).Value = string.Format("%{0}%", expression.StringValue);
+					command.Parameters.Add(paramName, NpgsqlDbType.Varchar).Value = string.Format("%{0}%", expression.StringValue);
 				}
 				else if (fieldConfig.InputType == "decimal")
 				{
@@ -82,8 +83,8 @@ namespace ZalmeTra.App.Models
 					var minParam = string.Format("@decimalMinValue{0}", i);
 					var maxParam = string.Format("@decimalMaxValue{0}", i);
 					whereText.Append(string.Format("{0} BETWEEN {1} AND {2}", this.ColumnReference(fieldConfig), minParam, maxParam));
-					command.Parameters.Add(minParam, System.Data.SqlDbType.Decimal).Value = minDecimal;
-					command.Parameters.Add(maxParam, System.Data.SqlDbType.Decimal).Value = maxDecimal;
+					command.Parameters.Add(minParam, NpgsqlDbType.Numeric).Value = minDecimal;
+					command.Parameters.Add(maxParam, NpgsqlDbType.Numeric).Value = maxDecimal;
 				}
 				else if (fieldConfig.InputType == "date")
 				{
@@ -94,8 +95,8 @@ namespace ZalmeTra.App.Models
 					var minParam = string.Format("@dateMinValue{0}", i);
 					var maxParam = string.Format("@dateMaxValue{0}", i);
 					whereText.Append(string.Format("{0} BETWEEN {1} AND {2}", this.ColumnReference(fieldConfig), minParam, maxParam));
-					command.Parameters.Add(minParam, System.Data.SqlDbType.DateTime).Value = minDate;
-					command.Parameters.Add(maxParam, System.Data.SqlDbType.DateTime).Value = maxDate;
+					command.Parameters.Add(minParam, NpgsqlDbType.Timestamp).Value = minDate;
+					command.Parameters.Add(maxParam, NpgsqlDbType.Timestamp).Value = maxDate;
 				}
 				else if (fieldConfig.InputType == "choice")
 				{
@@ -105,11 +106,13 @@ namespace ZalmeTra.App.Models
 					// name that is not in the enum makes Enum.Parse throw.
 					if (fieldConfig.FieldName == "status")
 					{
-						command.Parameters.Add(paramName, System.Data.SqlDbType.Int).Value = Enum.Parse(typeof(ReviewStatus), expression.StringValue);
+						command.Parameters.Add(paramName, NpgsqlDbType.Integer).Value = (int)Enum.Parse(typeof(ReviewStatus), expression.StringValue);
 					}
 					else
 					{
-						command.Parameters.Add(paramName, System.Data.SqlDbType.VarChar).Value = expression.StringValue;	
+						// Sent untyped, so PostgreSQL reads it as the column's type: text, or
+						// "True"/"False" for a boolean column.
+						command.Parameters.Add(paramName, NpgsqlDbType.Unknown).Value = expression.StringValue;	
 					}
 				}
 
@@ -132,7 +135,7 @@ namespace ZalmeTra.App.Models
             }
         }
 
-        public SqlCommand ToSqlCommand()
+        public NpgsqlCommand ToSqlCommand()
         {
             // The WHERE text comes from the constructor. Each call overwrites CommandText and
             // returns the same command object.
@@ -172,9 +175,9 @@ namespace ZalmeTra.App.Models
 					var objectNameParam = string.Format("@objectName{0}", index);
 					// These joins refer to s, so they are valid only in the submission-based FROM
 					// clause.
-					this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_Objects {0} ON {0}.Name = {1} AND {0}.FormId = s.FormId ", oAlias, objectNameParam));
-					command.Parameters.Add(objectNameParam, System.Data.SqlDbType.VarChar).Value = fieldConfig.FieldName;
-					this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_SubmissionValues {1} ON {1}.ObjectId = {0}.ObjectId AND {1}.SubmissionId = s.SubmissionId ", oAlias, alias));
+					this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_Objects {0} ON {0}.Name = {1} AND {0}.FormId = s.FormId ", oAlias, objectNameParam));
+					command.Parameters.Add(objectNameParam, NpgsqlDbType.Varchar).Value = fieldConfig.FieldName;
+					this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_SubmissionValues {1} ON {1}.ObjectId = {0}.ObjectId AND {1}.SubmissionId = s.SubmissionId ", oAlias, alias));
 					map.Add(fieldConfig, alias);
 				}
 				alias = map[fieldConfig];
@@ -186,7 +189,7 @@ namespace ZalmeTra.App.Models
 				if (!map.ContainsKey(fieldConfig))
 				{
 					alias = "gt";
-					this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_GrantTypes {0} ON {0}.GrantTypeId = g.GrantTypeId ", alias));
+					this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_GrantTypes {0} ON {0}.GrantTypeId = g.GrantTypeId ", alias));
 					map.Add(fieldConfig, alias);
 				}
 				alias = map[fieldConfig];
@@ -206,7 +209,7 @@ namespace ZalmeTra.App.Models
 					// first of them.
 					if (map.Where(x => x.Key.TableName == "Gm_Departments").Count() == 0)
 					{
-						this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.DepartmentId ", alias));
+						this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.DepartmentId ", alias));
 					}
 					map.Add(fieldConfig, alias);
 				}
@@ -219,7 +222,7 @@ namespace ZalmeTra.App.Models
 				{
 					if (map.Where(x => x.Key.TableName == "Gm_OrganizationalUnits").Count() == 0)
 					{
-						this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.GrantOrganizationalUnitId ", alias));
+						this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.GrantOrganizationalUnitId ", alias));
 					}
 					map.Add(fieldConfig, alias);
 				}
@@ -232,7 +235,7 @@ namespace ZalmeTra.App.Models
 				{
 					if (map.Where(x => x.Key.TableName == "Gm_Divisions").Count() == 0)
 					{
-						this.joinText.Append(string.Format("LEFT JOIN [cfd].Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.DivisionId ", alias));
+						this.joinText.Append(string.Format("LEFT JOIN cfd.Gm_OrganizationalUnits {0} ON {0}.OrganizationalUnitId = u.DivisionId ", alias));
 					}
 					map.Add(fieldConfig, alias);
 				}
@@ -245,9 +248,9 @@ namespace ZalmeTra.App.Models
                 {
                     if (map.Where(x => x.Key.TableName == "Gm_ThematicCenters").Count() == 0)
                     {
-                        // TOP 1 keeps one thematic center per user, so a user with several centers
+                        // LIMIT 1 keeps one thematic center per user, so a user with several centers
                         // still yields one row.
-                        this.joinText.Append(string.Format("OUTER APPLY (SELECT TOP 1 tou.* FROM Gm_UserThematicCenters utc LEFT JOIN [cfd].Gm_OrganizationalUnits tou ON tou.OrganizationalUnitId = utc.ThematicCenterId WHERE utc.UserId = u.UserId) {0} ", alias));
+                        this.joinText.Append(string.Format("LEFT JOIN LATERAL (SELECT tou.* FROM Gm_UserThematicCenters utc LEFT JOIN cfd.Gm_OrganizationalUnits tou ON tou.OrganizationalUnitId = utc.ThematicCenterId WHERE utc.UserId = u.UserId LIMIT 1) {0} ON true ", alias));
                     }
                     map.Add(fieldConfig, alias);
                 }
