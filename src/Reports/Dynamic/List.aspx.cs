@@ -110,6 +110,8 @@ namespace ZalmeTra.App.Reports.Dynamic
                 // copy gets fresh ids and the source report stays unchanged in the session.
                 var clonedReport = new DynamicReport();
                 clonedReport.Title = title;
+                clonedReport.UniqueRowsOnly = report.UniqueRowsOnly;
+                clonedReport.Saved = report.Saved;
 
                 foreach (var expression in report.Expressions)
                 {
