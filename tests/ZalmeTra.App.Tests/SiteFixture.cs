@@ -79,6 +79,7 @@ namespace ZalmeTra.App.Tests
         public string Url;
         public string Location;
         public string Html;
+        public byte[] Bytes;
 
         public bool Contains(string text)
         {
@@ -197,7 +198,8 @@ namespace ZalmeTra.App.Tests
                 Status = response.StatusCode,
                 Url = request.RequestUri.IsAbsoluteUri ? request.RequestUri.PathAndQuery : request.RequestUri.ToString(),
                 Location = response.Headers.Location == null ? null : response.Headers.Location.ToString(),
-                Html = response.Content.ReadAsStringAsync().Result
+                Html = response.Content.ReadAsStringAsync().Result,
+                Bytes = response.Content.ReadAsByteArrayAsync().Result
             };
             if ((int)page.Status >= 300 && (int)page.Status < 400 && page.Location != null)
             {
