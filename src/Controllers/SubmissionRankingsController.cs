@@ -31,8 +31,9 @@ namespace ZalmeTra.App.Controllers
             var round = DbSession.Get<Round>(roundId);
             vm.RankBasedReview = round.RankBasedReview;
             var assignment = DbSession.CreateCriteria<RoundSubmission>()
+                .CreateAlias("Groups", "g")
                 .Add(Restrictions.Eq("Round.Id", roundId))
-                .Add(Restrictions.Eq("Group.Id", groupId))
+                .Add(Restrictions.Eq("g.Id", groupId))
                 .Add(Restrictions.Eq("Submission.Id", submissionId))
                 .UniqueResult<RoundSubmission>();
 
