@@ -309,6 +309,9 @@ namespace ZalmeTra.App.Applications
             btnSubmit.CommandArgument = group.Id.ToString();
             btnUnlock.ID = "btnUnlock_" + e.Item.ItemIndex;
             btnUnlock.CommandArgument = group.Id.ToString();
+            // Mono finds controls by the IDs they had when the item was first searched; adding a
+            // control makes it index them again, so the renamed buttons are found on postback.
+            e.Item.Controls.Add(new LiteralControl());
             
             // Rounds that are not the latest are read-only: no bulk ranking, no footer and no
             // Submit or Unlock.
@@ -698,7 +701,7 @@ namespace ZalmeTra.App.Applications
                 Submissions = DbSession.CreateCriteria<RoundSubmission>()
                     .CreateAlias("Submission", "s")
                     .CreateAlias("Groups", "g")
-                    .CreateAlias("Groups.Members", "m")
+                    .CreateAlias("g.Members", "m")
                     .SetFetchMode("Submission", FetchMode.Eager)
                     .SetFetchMode("Submission.CreatedFor", FetchMode.Eager)
                     .SetFetchMode("Submission.CreatedFor.Department", FetchMode.Eager)
@@ -730,7 +733,7 @@ namespace ZalmeTra.App.Applications
                 Submissions = DbSession.CreateCriteria<RoundSubmission>()
                     .CreateAlias("Submission", "s")
                     .CreateAlias("Groups", "g")
-                    .CreateAlias("Groups.Members", "m")
+                    .CreateAlias("g.Members", "m")
                     .SetFetchMode("Submission", FetchMode.Eager)
                     .SetResultTransformer(Transformers.DistinctRootEntity)
                     .SetFetchMode("Submission.CreatedFor", FetchMode.Eager)

@@ -80,9 +80,9 @@ namespace ZalmeTra.App.Applications
 
             Submissions = DbSession.CreateCriteria<RoundSubmission>()
                 .CreateAlias("Groups", "g")
-                .CreateAlias("Groups.Members", "m")
+                .CreateAlias("g.Members", "m")
                 .CreateAlias("Submission", "s")
-                .CreateAlias("Submission.CreatedFor", "cf")
+                .CreateAlias("s.CreatedFor", "cf")
                 .Add(Restrictions.Eq("m.Id", actsAsUser.Id))
                 .Add(Restrictions.Eq("g.Id", groupId))
                     .AddOrder(Order.Asc("cf.LastName"))
