@@ -1,0 +1,14 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<ZalmeTra.App.ViewModels.EditSubmissionRankingVm>" %>
+<% using (Html.BeginForm()) { %>
+    <%= Html.HiddenFor(m => m.Id) %>
+    <%= Html.HiddenFor(m => m.ActsAsUserId) %>
+    <div class="form-row">
+        <label for="SelectedRank"><%= Model.RankBasedReview ? "Rank" : "Score" %></label>
+        <%= Html.DropDownListFor(m => m.SelectedRank, Model.AvailableRanks, "") %>
+    </div>
+    <div class="form-row">
+        <label for="Comment">Comment</label>
+        <%= Html.TextAreaFor(m => m.Comment, new { rows = 5, cols = 50 }) %>
+    </div>
+    <p><input type="submit" value="Save" /></p>
+<% } %>
