@@ -7,7 +7,7 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 run="$root/.run"
-mkdir -p "$run" "$root/content" "$root/mail"
+mkdir -p "$run" "$root/content" "$root/mail/tmp" "$root/mail/new" "$root/mail/cur"
 
 stop() {
   for name in nginx mono smtp; do
@@ -51,11 +51,12 @@ fi
 if ! su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname='welvirio'\"" | grep -q 1; then
   psql_admin "-c 'CREATE DATABASE welvirio OWNER welvirio'"
   PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/schema.sql" >/dev/null
+  PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/reports.sql" >/dev/null
   PGPASSWORD=welvirio psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U welvirio -d welvirio -f "$root/db/data.sql" >/dev/null
 fi
 
 # SMTP: every message the site sends lands in mail/new/ (Maildir).
-python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$root/mail" > "$run/smtp.log" 2>&1 &
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$root/mail" > "$run/smtp.log" 2>&1 &
 echo $! > "$run/smtp.pid"
 
 # The web host, from src/ so that ContentFolderRootPath (../content) is the checkout's content/.
