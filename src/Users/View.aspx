@@ -122,7 +122,7 @@
                 <tr>
                     <td><asp:Literal ID="ltrApplication" runat="server" /></td>
                     <td><asp:Literal ID="ltrStatus" runat="server" /></td>
-                    <td><asp:HyperLink ID="hlView" runat="server" Text="View" /> <asp:HyperLink ID="hlSave" runat="server" Text="PDF" /></td>
+                    <td><asp:HyperLink ID="hlView" runat="server" /> <asp:HyperLink ID="hlSave" runat="server" /></td>
                 </tr>
             </ItemTemplate>
             <FooterTemplate></table></FooterTemplate>
