@@ -1,0 +1,5 @@
+<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="LineBreakSettings.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.LineBreakSettings" %>
+<div class="settings-panel" data-object-type="<%= ViewModel.ObjectType %>">
+    <h3><%= ViewModel.ObjectTypeDisplay %> settings</h3>
+    <p>This object has no settings.</p>
+</div>

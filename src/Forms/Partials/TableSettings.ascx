@@ -1,0 +1,11 @@
+<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="TableSettings.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.TableSettings" %>
+<div class="settings-panel" data-object-type="<%= ViewModel.ObjectType %>">
+    <h3><%= ViewModel.ObjectTypeDisplay %> settings</h3>
+    <div class="form-row"><label for="field-label-text">Label</label><input id="field-label-text" type="text" value="<%: ViewModel.Properties.LabelText %>" /></div>
+    <div class="form-row"><%= LabelFormattingControls() %></div>
+    <div class="form-row"><label for="field-info-text">Info text</label><textarea id="field-info-text" rows="3" cols="30"><%: ViewModel.Properties.InfoText %></textarea></div>
+    <div class="form-row"><label for="field-name">Name</label><input id="field-name" type="text" value="<%: ViewModel.Name %>" /></div>
+    <div class="form-row"><label>Columns</label><div class="choices"><%= ColumnControls() %><a href="#" class="add-column-button">Add a column</a></div></div>
+    <div class="form-row"><label for="table-rows">Rows</label><input id="table-rows" type="number" min="1" value="<%= ViewModel.Properties.Rows %>" /></div>
+    <div class="form-row"><%= RequiredControlMarkup() %><%= AdministratorOnlyControlMarkup() %><%= ForPartnersControlMarkup() %><%= HideLabelOnPdfControlMarkup() %></div>
+</div>

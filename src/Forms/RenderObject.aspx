@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" EnableViewState="false" CodeBehind="RenderObject.aspx.cs" Inherits="ZalmeTra.App.Forms.RenderObject" %>
