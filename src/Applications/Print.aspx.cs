@@ -179,8 +179,8 @@ namespace ZalmeTra.App.Applications
                     else
                     {
                         var roundSubmissions = DbSession.CreateCriteria<RoundSubmission>()
-                            .CreateAlias("Reviewers", "r")
-                            .CreateAlias("Reviewers.Members", "m")
+                            .CreateAlias("Groups", "r")
+                            .CreateAlias("r.Members", "m")
                             .SetFetchMode("Submission", FetchMode.Join)
                             .Add(Restrictions.Eq("Round.Id", roundId))
                             .Add(Restrictions.Eq("m.Id", actsAsUser.Id))
@@ -350,6 +350,9 @@ namespace ZalmeTra.App.Applications
                 {
                     FlushToSubmissionPdf(converter, submissionWriter);
                 }
+
+                // The debug page is the HTML itself: no submission pdf to close
+                if (mode == "debug") continue;
 
                 // Close submission pdf
                 submissionPdf.Close();
