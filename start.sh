@@ -7,7 +7,7 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 run="$root/.run"
-mkdir -p "$run" "$root/content" "$root/mail"
+mkdir -p "$run" "$root/content" "$root/mail/new" "$root/mail/cur" "$root/mail/tmp"
 
 stop() {
   for name in nginx mono smtp; do
@@ -55,7 +55,7 @@ if ! su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname='welvir
 fi
 
 # SMTP: every message the site sends lands in mail/new/ (Maildir).
-python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$root/mail" > "$run/smtp.log" 2>&1 &
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$root/mail" > "$run/smtp.log" 2>&1 &
 echo $! > "$run/smtp.pid"
 
 # The web host, from src/ so that ContentFolderRootPath (../content) is the checkout's content/.
