@@ -149,6 +149,8 @@ namespace ZalmeTra.App.Applications
             headerWriter.WriteString("Status");
             headerWriter.WriteEndElement();
             headerWriter.WriteEndElement();
+            headerWriter.Flush();
+            ltrHeaderRow.Text = headerBuilder.ToString();
 
             XmlWriter writer = XmlWriter.Create(rowBuilder, writerSettings);
 
