@@ -193,7 +193,7 @@ namespace ZalmeTra.App.Applications
                         tbAwardDuration.Text = IntegerOrEmpty(submission.AwardDurationYears);
                         tbTotalAwardAmount.Text = DecimalOrEmpty(submission.TotalAwardAmount);
                         tbNihFundNumber.Text = submission.NihFundNumber;
-                        tbDateNceRequested.Text = DateOrEmpty(submission.DateNceDecided);
+                        tbDateNceRequested.Text = DateOrEmpty(submission.DateNceRequested);
                         ddlNceGranted.SelectedValue = BooleanOrEmpty(submission.NceGranted);
                         tbDateNceDecided.Text = DateOrEmpty(submission.DateNceDecided);
                         tbModifiedAwardEndDate.Text = DateOrEmpty(submission.ModifiedAwardEndDate);
@@ -277,7 +277,7 @@ namespace ZalmeTra.App.Applications
                 submission.AwardDurationYears = tbAwardDuration.Text.ToNullableInt();
                 submission.TotalAwardAmount = tbTotalAwardAmount.Text.ToNullableDecimal();
                 submission.NihFundNumber = tbNihFundNumber.Text;
-                submission.DateNceDecided = tbDateNceRequested.Text.ToNullableDateTime();
+                submission.DateNceRequested = tbDateNceRequested.Text.ToNullableDateTime();
                 submission.NceGranted = ddlNceGranted.SelectedValue.ToNullableBoolean();
                 submission.DateNceDecided = tbDateNceDecided.Text.ToNullableDateTime();
                 submission.ModifiedAwardEndDate = tbModifiedAwardEndDate.Text.ToNullableDateTime();
