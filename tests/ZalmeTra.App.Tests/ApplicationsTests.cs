@@ -17,6 +17,7 @@ namespace ZalmeTra.App.Tests
     public class ApplicationsTests
     {
         private const string Password = "Apps#2026";
+        private readonly DateTime started = DateTime.UtcNow;
         private static readonly Tuple<string, byte[]> Cv = Tuple.Create("cv.txt", Encoding.ASCII.GetBytes("my cv"));
         private static readonly Tuple<string, byte[]> Letter = Tuple.Create("letter.txt", Encoding.ASCII.GetBytes("A fine candidate."));
 
@@ -382,9 +383,12 @@ namespace ZalmeTra.App.Tests
                 "where v.SubmissionId = @p0 and f.\"Key\" = @p1", submissionId, k) ?? "").ToString()));
         }
 
-        private static List<string> MailsTo(string address)
+        /// <summary>The messages to the address that this test made the site send (mail/new/ outlives a run).</summary>
+        private List<string> MailsTo(string address)
         {
-            return SiteFixture.Mails().Where(m => Regex.IsMatch(m, "^To: .*" + Regex.Escape(address), RegexOptions.Multiline)).ToList();
+            var folder = new DirectoryInfo(Path.Combine(SiteFixture.Root, "mail", "new"));
+            return folder.GetFiles().Where(f => f.LastWriteTimeUtc >= started).OrderBy(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName))
+                .Where(m => Regex.IsMatch(m, "^To: .*" + Regex.Escape(address), RegexOptions.Multiline)).ToList();
         }
 
         private static string Encoded(string html)
