@@ -44,7 +44,7 @@ namespace ZalmeTra.App.Models
             writer.WriteAttributeString("style",
                                         string.Format("width: {0}px; height: {1}px;", Properties.Width,
                                                       Properties.Height));
-            writer.WriteEndElement();
+            writer.WriteFullEndElement();
             // Flush writes the buffered element into the builder; without it the returned string
             // can be empty.
             writer.Flush();

@@ -7,7 +7,7 @@ namespace ZalmeTra.App.Models.Mappings
         public CheckboxesObjectMap()
             : base()
         {
-            this.HasMany(x => x.Fields).KeyColumn("ObjectId").Cascade.All().Inverse();
+            this.HasMany(x => x.Fields).KeyColumn("ObjectId").OrderBy("Position").Cascade.All().Inverse();
             this.Map(x => x.PropertiesJson).Column("Properties").CustomType("StringClob");
         }
     }
