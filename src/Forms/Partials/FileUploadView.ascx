@@ -1,7 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="false" CodeBehind="FileUploadView.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.FileUploadView" %>
 <div class="<%= FormattedCssClasses %>" style="<%= ObjectBoxStyles() %>" data-object-id="<%= ViewModel.Id %>" data-required="<%= RequiredAttributeValue() %>" data-confidential="<%= ConfidentialValue() %>">
     <% if (ShowLabel()) { %><label class="<%= FormObjectHelper.LabelCssClass(ViewModel.Properties.LabelFormatting) %>" style="<%= LabelStyles() %>"><%: ViewModel.Properties.LabelText %><%= RequiredIndicatorMarkup() %></label><% } %><%= InfoTextMarkup() %>
-    <asp:PlaceHolder ID="phField" runat="server" />
+    <div class="object-field"><asp:PlaceHolder ID="phField" runat="server" /></div>
     <% if (Mode == FormObjectMode.Edit) { %>
     <asp:PlaceHolder ID="phScripts" runat="server"><script>
         (function () {
