@@ -96,5 +96,10 @@ CONF
 nginx -c "$run/nginx.conf" -p "$run"
 wait_port 9000 60
 wait_port 8080 30
+# The first request builds the NHibernate mapping cache in src/bin/, which restarts the site once;
+# make that happen now rather than in a visitor's first session.
+curl -s -o /dev/null http://127.0.0.1:8080/Login.aspx || true
+sleep 3
+curl -s -o /dev/null http://127.0.0.1:8080/Login.aspx || true
 echo "The site is on http://127.0.0.1:8080/ (sign in at /Login.aspx); mail lands in $root/mail/new/."
 echo "Stop it with: $root/start.sh stop"
