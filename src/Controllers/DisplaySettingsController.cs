@@ -16,7 +16,7 @@ namespace ZalmeTra.App.Controllers
             // exist.
             var s = DbSession.CreateCriteria<DisplaySetting>()
                 .Add(Restrictions.Eq("User.Id",CurrentUser.Id))
-                .Add(Restrictions.Eq("Grant.Id",model.GrantId))
+                .Add(Restrictions.Eq("Grant.Id",model.GrantId.ToInt()))
                 .Add(Restrictions.Eq("Key",model.Key))
                 .UniqueResult<DisplaySetting>();
             // First store for this key creates the row, tied to the current user rather than any
@@ -25,7 +25,7 @@ namespace ZalmeTra.App.Controllers
             {
                 s = new DisplaySetting();
                 s.Key = model.Key;
-                s.Grant = DbSession.Get<Grant>(model.GrantId);
+                s.Grant = DbSession.Get<Grant>(model.GrantId.ToInt());
                 s.User = CurrentUser;
             }
 

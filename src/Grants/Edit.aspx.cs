@@ -153,6 +153,8 @@ namespace ZalmeTra.App.Grants
 
     protected override void OnLoad(EventArgs e)
     {
+      // After the first save of a new grant, its id comes back in hfGrantId, so later saves update it.
+      if (Page.IsPostBack && grantId == null) grantId = hfGrantId.Value.ToNullableInt();
       // Controls are filled only on the first request. On postbacks, view state keeps the
       // administrator's edits, and reloading here would overwrite them with the stored values
       // before the save handlers run.
@@ -427,6 +429,7 @@ namespace ZalmeTra.App.Grants
 
         // For the preview link below
         grantId = grant.Id;
+        hfGrantId.Value = grant.Id.ToString();
       }
     }
 
