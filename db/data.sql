@@ -68,7 +68,7 @@ select
     setval(pg_get_serial_sequence('cfd.gm_users', 'userid'), (select max(UserId) from Gm_Users)),
     setval(pg_get_serial_sequence('cfd.gm_settings', 'settingid'), (select max(SettingId) from Gm_Settings));
 
--- Legacy thematic centres (Thematic Centers admin pages), mirroring the centre above.
+-- Legacy thematic centres (Thematic Centers admin pages), mirroring the Cancer Center unit.
 insert into Gm_ThematicCenters (ThematicCenterId, Name, Active, Position, Editable)
 values
     (1, 'Cancer Center', true, 1, true);
