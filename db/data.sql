@@ -71,3 +71,9 @@ select
 -- Users pages: the profile forms' academic rank list ends with "Other", which takes the rank
 -- typed in the box beside it.
 insert into Gm_AcademicRanks (Name, Position) values ('Other', 99);
+
+-- Legacy thematic centres (Thematic Centers admin pages), mirroring the Cancer Center unit.
+insert into Gm_ThematicCenters (ThematicCenterId, Name, Active, Position, Editable)
+values
+    (1, 'Cancer Center', true, 1, true);
+select setval(pg_get_serial_sequence('cfd.gm_thematiccenters', 'thematiccenterid'), (select max(ThematicCenterId) from Gm_ThematicCenters));
