@@ -26,7 +26,7 @@ namespace ZalmeTra.App.Tests
             var fieldId = Db.Scalar("insert into Gm_Fields (FieldType, \"Key\", Name, ObjectId, Properties) values ('DropDownField', 'color', 'Color', @p0, '{}') returning FieldId", objectId);
             Db.Scalar("insert into Gm_Choices (FieldId, Text, Position, Active) values (@p0, 'Red', 1, true), (@p0, 'Blue', 2, true)", fieldId);
 
-            var browser = Admin();
+            var browser = Browser.Admin();
             var list = browser.Get("/Grants/List.aspx");
             Assert.Contains("Grants Alpha", list.Html);
             Assert.DoesNotContain("Grants Gamma", list.Html);
@@ -77,13 +77,13 @@ namespace ZalmeTra.App.Tests
             Assert.DoesNotContain("Grants Unpublished Call", list.Html);
             Assert.DoesNotContain("Grants Past Call", list.Html);
             Assert.Contains("Grants Open Call", browser.Get("/Default.aspx?grantId=" + open).Html);
-            Assert.Equal("/AccessDenied.aspx", Admin().Get("/Grants/ListOpen.aspx").Url);
+            Assert.Equal("/AccessDenied.aspx", Browser.Admin().Get("/Grants/ListOpen.aspx").Url);
         }
 
         [Fact]
         public void AdministratorCreatesEditsAndPreviewsGrant()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var form = browser.Get("/Grants/Edit.aspx");
             var saved = browser.Post(form, new Dictionary<string, string>
             {
@@ -143,7 +143,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorManagesGrantTypes()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var edit = browser.Post(browser.Get("/GrantTypes/List.aspx"), Target("ctl00$MainContent$lbAddGrantType"));
             Assert.Equal("/GrantTypes/Edit.aspx", edit.Url);
             var empty = browser.Post(edit, new Dictionary<string, string> { { "tbName", "" } }, "btnSave");
@@ -167,7 +167,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorManagesOrganizationalUnits()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var list = browser.Get("/OrganizationalUnits/List.aspx");
             var department = browser.Post(list, Target("ctl00$MainContent$lbAddDepartment"));
             Assert.Equal("/OrganizationalUnits/Edit.aspx?type=Department", department.Url);
@@ -209,7 +209,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorManagesDepartments()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var edit = browser.Post(browser.Get("/Departments/List.aspx"), Target("ctl00$MainContent$lbAddDepartment"));
             var values = Unit("Departments Pediatrics", "", "Kim", "Lee", "kim.lee@localhost");
             values["tbFinanceAdminEmail"] = "fin.ped@localhost";
@@ -237,7 +237,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorManagesThematicCenters()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var list = browser.Get("/ThematicCenters/List.aspx");
             Assert.Contains("Cancer Center", list.Html);
             var edit = browser.Post(list, Target("ctl00$MainContent$lbAddThematicCenter"));
@@ -307,13 +307,6 @@ namespace ZalmeTra.App.Tests
             Assert.Equal(0, cloneChoice.Id);
             Assert.Same(cloneObject.Field, cloneChoice.Field);
             Assert.Same(field, field.Choices.Single().Field);
-        }
-
-        private static Browser Admin()
-        {
-            var browser = new Browser();
-            browser.SignIn("admin", "Admin#2026");
-            return browser;
         }
 
         private static int AddGrant(string name, DateTime? start, DateTime? end, string adminActive, string live)

@@ -20,13 +20,11 @@ namespace ZalmeTra.App.Tests
     [Collection("Site")]
     public class ReportsTests
     {
-        private const string ConnectionString = "Server=127.0.0.1;Port=5432;Database=welvirio;User Id=welvirio;Password=welvirio;Search Path=cfd,public";
-
         [Fact]
         public void MentorReportForOneGrantOrAllOnScreenAndAsSpreadsheet()
         {
             var s = Seed("Mnt");
-            var browser = Admin();
+            var browser = Browser.Admin();
             var page = browser.Get("/Reports/Mentor.aspx");
 
             var one = browser.Post(page, new Dictionary<string, string> { { "ddlGrant", s.GrantA.ToString() } }, "btnRun");
@@ -49,7 +47,7 @@ namespace ZalmeTra.App.Tests
         public void ReviewersPoolByEligibilityRankDepartmentReviewerDueDateAndGrant()
         {
             var s = Seed("Pool");
-            var browser = Admin();
+            var browser = Browser.Admin();
             var page = browser.Get("/Reports/ReviewersPool.aspx");
 
             // A due date that is not a date is no filter.
@@ -72,7 +70,7 @@ namespace ZalmeTra.App.Tests
         public void ReviewersStipendAggregateOnScreenAndDetailedSpreadsheet()
         {
             var s = Seed("Stp");
-            var browser = Admin();
+            var browser = Browser.Admin();
             var page = browser.Get("/Reports/ReviewersStipend.aspx");
 
             var aggregate = browser.Post(page, new Dictionary<string, string> { { "lbGrant", s.GrantA.ToString() }, { "ddlReportType", "Aggregate" }, { "tbStipendRequestMinDate", "13/45/2026" } }, "btnRun");
@@ -94,7 +92,7 @@ namespace ZalmeTra.App.Tests
         public void AdministratorBuildsSavesEditsAndDownloadsDynamicReport()
         {
             Seed("Dyn");
-            var browser = Admin();
+            var browser = Browser.Admin();
             var edit = browser.Get("/Reports/Dynamic/Edit.aspx");
             var fields = JArray.Parse(edit.FormFields()["ctl00$MainContent$hfReportFields"]);
             var grantType = fields.First(f => (string)f["fieldName"] == "welvirio-grant-type");
@@ -139,7 +137,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorRunsEditsDuplicatesAndDeletesSavedReports()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var json = Report("List check", true, new[] { "PI Demographics|last-name" }, Filter("PI Demographics|last-name", "Administrator"));
             var id = (int)JObject.Parse(browser.Ajax(HttpMethod.Post, "/mvc/DynamicReports/New", new Dictionary<string, string> { { "reportJson", json } }).Html)["id"];
 
@@ -298,13 +296,6 @@ namespace ZalmeTra.App.Tests
             return (int)Db.Scalar(sql, values);
         }
 
-        private static Browser Admin()
-        {
-            var browser = new Browser();
-            browser.SignIn("admin", "Admin#2026");
-            return browser;
-        }
-
         /// <summary>The rows of a function whose FirstName starts with the tag, as text, sorted.</summary>
         private static string Rows(string function, string tag, string row)
         {
@@ -380,7 +371,7 @@ namespace ZalmeTra.App.Tests
         private static List<string> Run(NpgsqlCommand command)
         {
             var rows = new List<string>();
-            using (var connection = new NpgsqlConnection(ConnectionString))
+            using (var connection = new NpgsqlConnection(Db.ConnectionString))
             {
                 connection.Open();
                 command.Connection = connection;

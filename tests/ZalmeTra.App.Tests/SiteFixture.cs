@@ -184,6 +184,14 @@ namespace ZalmeTra.App.Tests
             return client.GetByteArrayAsync(url).Result;
         }
 
+        /// <summary>A browser signed in as the first-run administrator.</summary>
+        public static Browser Admin()
+        {
+            var browser = new Browser();
+            browser.SignIn("admin", "Admin#2026");
+            return browser;
+        }
+
         public Page SignIn(string login, string password)
         {
             var page = Get("/Login.aspx");
@@ -216,7 +224,7 @@ namespace ZalmeTra.App.Tests
     /// <summary>Rows a test needs that no page of the job under test makes, and reads of what a job wrote.</summary>
     public static class Db
     {
-        private const string ConnectionString = "Server=127.0.0.1;Port=5432;Database=welvirio;User Id=welvirio;Password=welvirio;Search Path=cfd,public";
+        public const string ConnectionString = "Server=127.0.0.1;Port=5432;Database=welvirio;User Id=welvirio;Password=welvirio;Search Path=cfd,public";
 
         public static object Scalar(string sql, params object[] values)
         {

@@ -20,7 +20,7 @@ namespace ZalmeTra.App.Tests
         {
             var keep = Db.AddUser("usr-list-abel", "Abel#1", applicant: true);
             var leave = Db.AddUser("usr-list-zora", "Zora#1", reviewer: true);
-            var browser = Admin();
+            var browser = Browser.Admin();
 
             var list = browser.Post(browser.Get("/Users/List.aspx"), new Dictionary<string, string> { { "tbName", "usr-list-" }, { "ddlStatus", "All" } }, "btnFilterUsers");
             Assert.Contains("usr-list-abel", list.Html);
@@ -51,7 +51,7 @@ namespace ZalmeTra.App.Tests
         {
             Db.AddUser("usr-export-ines", "Ines#1", applicant: true);
             Db.AddUser("usr-export-old", "Old#1", active: false);
-            var browser = Admin();
+            var browser = Browser.Admin();
 
             var link = Regex.Match(browser.Get("/Users/List.aspx?status=All&name=usr-export").Html, @"href=""([^""]*Export\.aspx[^""]*)""").Groups[1].Value;
             var sheet = System.Text.Encoding.UTF8.GetString(browser.Download(System.Net.WebUtility.HtmlDecode(link)));
@@ -75,7 +75,7 @@ namespace ZalmeTra.App.Tests
             var form = (int)Db.Scalar("insert into Gm_Forms (GrantId, FormType) values (@p0, 'Application') returning FormId", grant);
             var submission = (int)Db.Scalar("insert into Gm_Submissions (FormId, CreatedForUserId, CreatedByUserId) values (@p0, @p1, @p1) returning SubmissionId", form, user);
 
-            var page = Admin().Get("/Users/View.aspx?userId=" + user);
+            var page = Browser.Admin().Get("/Users/View.aspx?userId=" + user);
             Assert.Contains("usr-view-vera", page.Html);
             Assert.Contains("Dr. Mentor Mae", page.Html);
             Assert.Contains("Department of Medicine", page.Html);
@@ -91,7 +91,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorCreatesAndEditsUser()
         {
-            var browser = Admin();
+            var browser = Browser.Admin();
             var edit = browser.Get("/Users/Edit.aspx");
             // Choosing the department lists its divisions and fills in its chief.
             edit = browser.Post(edit, new Dictionary<string, string> { { "__EVENTTARGET", Main + "ddlDepartment" }, { "ddlDepartment", "1" } });
@@ -247,7 +247,7 @@ namespace ZalmeTra.App.Tests
             Db.Scalar("update Gm_Users set SelfAdmin = true where UserId = @p0", user);
             Db.AddUser("usr-adm-dlg-pia", "Pia#1", applicant: true);
             Db.AddUser("usr-adm-dlg-quin", "Quin#1");
-            var browser = Admin();
+            var browser = Browser.Admin();
 
             var edit = browser.Get("/Users/Edit.aspx?userId=" + user);
             var quietly = new Dictionary<string, string>
@@ -301,7 +301,7 @@ namespace ZalmeTra.App.Tests
         public void OlderProfileFormEditsTheUserGiven(string page, string mghMit)
         {
             var user = Db.AddUser("usr-old-" + page.ToLower(), "Old#1", applicant: true);
-            var browser = Admin();
+            var browser = Browser.Admin();
             var form = browser.Get("/Users/" + page + ".aspx?userId=" + user);
             Assert.Contains("value=\"usr-old-" + page.ToLower() + "\"", form.Html);
 
@@ -331,13 +331,6 @@ namespace ZalmeTra.App.Tests
             Assert.Equal("/Users/EditMine.aspx", applicant.Get("/Users/EditMine.aspx").Url);
             Assert.StartsWith("/Login.aspx", new Browser().Get("/Users/EditMine.aspx").Url);
             Assert.Contains("Register as a new applicant", new Browser().Get("/Users/Register.aspx").Html);
-        }
-
-        private static Browser Admin()
-        {
-            var browser = new Browser();
-            browser.SignIn("admin", "Admin#2026");
-            return browser;
         }
 
         /// <summary>A complete own profile, as a person fills in Users/EditMine.</summary>
