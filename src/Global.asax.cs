@@ -24,6 +24,8 @@ namespace ZalmeTra.App
             ViewEngines.Engines.Add(new GmViewEngine());
 
             Mapper.Initialize(ConfigureMaps);
+
+            System.Web.Configuration.HttpCapabilitiesBase.BrowserCapabilitiesProvider = new TextBoxAdapter.Provider();
         }
 
         public static void RegisterRoutes(RouteCollection routes)
@@ -38,7 +40,8 @@ namespace ZalmeTra.App
 
         /// <summary>
         /// A clone is a new entity: it never carries the source's id, answers or child
-        /// collections; each Clone method copies the children it needs itself.
+        /// collections, nor a grant's friendly address, which only one grant may have; each Clone
+        /// method copies the children it needs itself.
         /// </summary>
         public static void ConfigureMaps(IMapperConfigurationExpression cfg)
         {
@@ -49,6 +52,7 @@ namespace ZalmeTra.App
                 .ForMember(d => d.Delegates, o => o.Ignore());
             cfg.CreateMap<Grant, Grant>()
                 .ForMember(d => d.Id, o => o.Ignore())
+                .ForMember(d => d.FriendlyUrl, o => o.Ignore())
                 .ForMember(d => d.Forms, o => o.Ignore())
                 .ForMember(d => d.Rounds, o => o.Ignore());
             cfg.CreateMap<Form, Form>()
@@ -117,6 +121,8 @@ namespace ZalmeTra.App
         protected void Application_BeginRequest(object sender, EventArgs e)
         {
             HttpContext.Current.Items["NHibernateSession"] = SessionFactory.Instance.OpenSession();
+            // Mono looks a control's adapter up only once the request's browser has been read.
+            var browser = Request.Browser;
         }
 
         protected void Application_EndRequest(object sender, EventArgs e)
