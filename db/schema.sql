@@ -9,7 +9,7 @@
 --   * properties of a non-nullable value type (bool, int, enum, DateTime, decimal, Guid) are
 --     NOT NULL with a default, everything nullable in C# is nullable here;
 --   * strings are text, decimals numeric(19,5), enums integer;
---   * every References() is a nullable foreign key; the tables come in dependency order.
+--   * a References() column is a plain nullable integer: no mapping needs a foreign key.
 -- The result shapes of the three report procedures (MentorRow, ReviewersPoolRow,
 -- ReviewersStipendRow) are not tables and are not created here.
 --
@@ -37,7 +37,7 @@ create table cfd.Gm_Departments (
     FinanceAdminEmail                  text,
     Active                             boolean not null default false,
     Position                           integer not null default 0,
-    ParentDepartmentId                 integer references cfd.Gm_Departments
+    ParentDepartmentId                 integer
 );
 
 -- GrantType
@@ -61,7 +61,7 @@ create table cfd.Gm_OrganizationalUnits (
     Active                             boolean not null default false,
     Editable                           boolean not null default false,
     Position                           integer not null default 0,
-    ParentId                           integer references cfd.Gm_OrganizationalUnits
+    ParentId                           integer
 );
 
 -- Setting
@@ -98,9 +98,9 @@ create table cfd.Gm_Users (
     Gender                             text,
     Race                               text,
     Ethnicity                          text,
-    DepartmentId                       integer references cfd.Gm_OrganizationalUnits,
-    DivisionId                         integer references cfd.Gm_OrganizationalUnits,
-    GrantOrganizationalUnitId          integer references cfd.Gm_OrganizationalUnits,
+    DepartmentId                       integer,
+    DivisionId                         integer,
+    GrantOrganizationalUnitId          integer,
     DepartmentName                     text,
     DepartmentChief                    text,
     DepartmentCode                     text,
@@ -151,17 +151,17 @@ create table cfd.Gm_Users (
     ReviewMallinckrodt                 boolean not null default false,
     ReviewPathways                     boolean not null default false,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- Link table read from both sides, both non-inverse bags: User.Principals
 -- (DelegateUserId -> PrincipalUserId) and User.Delegates (PrincipalUserId ->
 -- DelegateUserId). Bags, so no primary key.
 create table cfd.Gm_Delegations (
-    DelegateUserId                     integer not null references cfd.Gm_Users,
-    PrincipalUserId                    integer not null references cfd.Gm_Users
+    DelegateUserId                     integer not null,
+    PrincipalUserId                    integer not null
 );
 
 -- DynamicReport
@@ -171,9 +171,9 @@ create table cfd.Gm_DynamicReports (
     UniqueRowsOnly                     boolean not null default false,
     Saved                              boolean not null default false,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- DynamicReportColumn
@@ -182,7 +182,7 @@ create table cfd.Gm_DynamicReportColumns (
     Scope                              text,
     FieldName                          text,
     Position                           integer not null default 0,
-    DynamicReportId                    integer references cfd.Gm_DynamicReports
+    DynamicReportId                    integer
 );
 
 -- DynamicReportExpression
@@ -200,7 +200,7 @@ create table cfd.Gm_DynamicReportExpressions (
     CloseBracket                       boolean not null default false,
     BooleanOperator                    text,
     Position                           integer not null default 0,
-    DynamicReportId                    integer references cfd.Gm_DynamicReports
+    DynamicReportId                    integer
 );
 
 -- Grant
@@ -260,11 +260,11 @@ create table cfd.Gm_Grants (
     AwardToUnitChief                   boolean not null default false,
     ConfidentialUploadEmailSubject     text,
     ConfidentialUploadEmailTemplate    text,
-    GrantTypeId                        integer references cfd.Gm_GrantTypes,
+    GrantTypeId                        integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- DisplaySetting
@@ -272,20 +272,20 @@ create table cfd.Gm_DisplaySettings (
     DisplaySettingId                   integer generated by default as identity primary key,
     "Key"                              text,
     Value                              text,
-    GrantId                            integer references cfd.Gm_Grants,
-    UserId                             integer references cfd.Gm_Users
+    GrantId                            integer,
+    UserId                             integer
 );
 
 -- Form
 create table cfd.Gm_Forms (
     FormId                             integer generated by default as identity primary key,
     LastFormScopeUniqueId              integer not null default 0,
-    GrantId                            integer references cfd.Gm_Grants,
+    GrantId                            integer,
     FormType                           text,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- FormObjectBase and its subclasses, one table per hierarchy. ObjectType holds the
@@ -295,11 +295,11 @@ create table cfd.Gm_Objects (
     ObjectType                         text not null,
     Name                               text,
     Position                           integer not null default 0,
-    FormId                             integer references cfd.Gm_Forms,
+    FormId                             integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users,
+    UpdatedByUserId                    integer,
     Properties                         text
 );
 
@@ -312,25 +312,25 @@ create table cfd.Gm_Fields (
     "Key"                              text,
     Name                               text,
     Position                           integer not null default 0,
-    ObjectId                           integer references cfd.Gm_Objects,
+    ObjectId                           integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users,
+    UpdatedByUserId                    integer,
     Properties                         text
 );
 
 -- Choice
 create table cfd.Gm_Choices (
     ChoiceId                           integer generated by default as identity primary key,
-    FieldId                            integer references cfd.Gm_Fields,
+    FieldId                            integer,
     Text                               text,
     Position                           integer not null default 0,
     Active                             boolean not null default false,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- PageView
@@ -339,7 +339,7 @@ create table cfd.Gm_PageViews (
     Url                                text,
     Query                              text,
     IpAddress                          text,
-    UserId                             integer references cfd.Gm_Users,
+    UserId                             integer,
     Timestamp                          timestamp not null default now()
 );
 
@@ -352,11 +352,11 @@ create table cfd.Gm_Rounds (
     RankingMinimum                     integer not null default 0,
     AllowTies                          boolean not null default false,
     Active                             boolean not null default false,
-    GrantId                            integer references cfd.Gm_Grants,
+    GrantId                            integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- Group
@@ -366,17 +366,17 @@ create table cfd.Gm_Groups (
     Name                               text,
     WeightedRanking                    boolean not null default false,
     Active                             boolean not null default false,
-    RoundId                            integer references cfd.Gm_Rounds,
+    RoundId                            integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- Link table: Group.Members (set).
 create table cfd.Gm_GroupMembers (
-    GroupId                            integer not null references cfd.Gm_Groups,
-    UserId                             integer not null references cfd.Gm_Users,
+    GroupId                            integer not null,
+    UserId                             integer not null,
     primary                            key (GroupId, UserId)
 );
 
@@ -384,9 +384,9 @@ create table cfd.Gm_GroupMembers (
 create table cfd.Gm_RankingLocks (
     RankingLockId                      integer generated by default as identity primary key,
     LockedAt                           timestamp not null default now(),
-    RoundId                            integer references cfd.Gm_Rounds,
-    GroupId                            integer references cfd.Gm_Groups,
-    ReviewerUserId                     integer references cfd.Gm_Users
+    RoundId                            integer,
+    GroupId                            integer,
+    ReviewerUserId                     integer
 );
 
 -- RankWeight
@@ -394,17 +394,17 @@ create table cfd.Gm_RankWeights (
     RankWeightId                       integer generated by default as identity primary key,
     Position                           integer not null default 0,
     Weight                             integer not null default 0,
-    GroupId                            integer references cfd.Gm_Groups,
+    GroupId                            integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- Submission
 create table cfd.Gm_Submissions (
     SubmissionId                       integer generated by default as identity primary key,
-    FormId                             integer references cfd.Gm_Forms,
+    FormId                             integer,
     SubmissionStatus                   integer not null default 0,
     ReviewStatus                       integer not null default 0,
     Finalized                          boolean not null default false,
@@ -412,10 +412,10 @@ create table cfd.Gm_Submissions (
     RegretsSent                        boolean not null default false,
     AwardSent                          boolean not null default false,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
-    CreatedForUserId                   integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
+    CreatedForUserId                   integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users,
+    UpdatedByUserId                    integer,
     SubmittedAt                        timestamp,
     FirstName                          text,
     LastName                           text,
@@ -471,17 +471,17 @@ create table cfd.Gm_Comments (
     GrantAdminEmail                    text,
     Subject                            text,
     Text                               text,
-    SubmissionId                       integer references cfd.Gm_Submissions,
+    SubmissionId                       integer,
     CreatedAt                          timestamp not null default now(),
-    CreatedByUserId                    integer references cfd.Gm_Users,
+    CreatedByUserId                    integer,
     UpdatedAt                          timestamp not null default now(),
-    UpdatedByUserId                    integer references cfd.Gm_Users
+    UpdatedByUserId                    integer
 );
 
 -- NotificationLogEntry
 create table cfd.Gm_NotificationLogEntries (
     NotificationLogEntryId             integer generated by default as identity primary key,
-    SubmissionId                       integer references cfd.Gm_Submissions,
+    SubmissionId                       integer,
     Type                               integer not null default 0,
     Timestamp                          timestamp not null default now()
 );
@@ -489,14 +489,14 @@ create table cfd.Gm_NotificationLogEntries (
 -- RoundSubmission
 create table cfd.Gm_RoundSubmissions (
     RoundSubmissionId                  integer generated by default as identity primary key,
-    RoundId                            integer references cfd.Gm_Rounds,
-    SubmissionId                       integer references cfd.Gm_Submissions
+    RoundId                            integer,
+    SubmissionId                       integer
 );
 
 -- Link table: Group.Submissions (set) and, from the other side, RoundSubmission.Groups (bag).
 create table cfd.Gm_RoundSubmissionGroups (
-    GroupId                            integer not null references cfd.Gm_Groups,
-    RoundSubmissionId                  integer not null references cfd.Gm_RoundSubmissions,
+    GroupId                            integer not null,
+    RoundSubmissionId                  integer not null,
     primary                            key (GroupId, RoundSubmissionId)
 );
 
@@ -506,22 +506,22 @@ create table cfd.Gm_SubmissionRankings (
     Rank                               integer,
     Conflict                           boolean not null default false,
     Comment                            text,
-    RoundId                            integer references cfd.Gm_Rounds,
-    GroupId                            integer references cfd.Gm_Groups,
-    ReviewerUserId                     integer references cfd.Gm_Users,
-    SubmissionId                       integer references cfd.Gm_Submissions
+    RoundId                            integer,
+    GroupId                            integer,
+    ReviewerUserId                     integer,
+    SubmissionId                       integer
 );
 
 -- SubmissionValue
 create table cfd.Gm_SubmissionValues (
     SubmissionValueId                  integer generated by default as identity primary key,
-    SubmissionId                       integer references cfd.Gm_Submissions,
-    FieldId                            integer references cfd.Gm_Fields,
-    ObjectId                           integer references cfd.Gm_Objects,
-    FormId                             integer references cfd.Gm_Forms,
+    SubmissionId                       integer,
+    FieldId                            integer,
+    ObjectId                           integer,
+    FormId                             integer,
     BoolValue                          boolean,
     IntValue                           integer,
-    ChoiceId                           integer references cfd.Gm_Choices,
+    ChoiceId                           integer,
     StringValue                        text,
     DateTimeValue                      timestamp,
     SendSeparately                     boolean not null default false,
@@ -534,10 +534,10 @@ create table cfd.Gm_SubmissionValues (
 -- UploadRequest
 create table cfd.Gm_UploadRequests (
     UploadRequestId                    integer generated by default as identity primary key,
-    SubmissionId                       integer references cfd.Gm_Submissions,
-    FieldId                            integer references cfd.Gm_Fields,
-    ObjectId                           integer references cfd.Gm_Objects,
-    FormId                             integer references cfd.Gm_Forms,
+    SubmissionId                       integer,
+    FieldId                            integer,
+    ObjectId                           integer,
+    FormId                             integer,
     ReferenceEmail                     text,
     Subject                            text,
     Body                               text,
@@ -547,6 +547,6 @@ create table cfd.Gm_UploadRequests (
 -- Link table: User.ThematicCenters (bag). The elements are OrganizationalUnits
 -- (Type 2, thematic centres), not rows of Gm_ThematicCenters.
 create table cfd.Gm_UserThematicCenters (
-    UserId                             integer not null references cfd.Gm_Users,
-    ThematicCenterId                   integer not null references cfd.Gm_OrganizationalUnits
+    UserId                             integer not null,
+    ThematicCenterId                   integer not null
 );
