@@ -47,10 +47,14 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("<option selected=\"selected\" value=\"All\">", range.Html);
             Assert.Contains("class=\"grant expanded\" data-id=\"" + closed + "\"", range.Html);
 
+            // The copy leaves the friendly address to the original, whose public page still opens.
+            Db.Scalar("update Gm_Grants set FriendlyUrl = 'grants-alpha' where GrantId = @p0", open);
             var named = browser.Post(range, new Dictionary<string, string> { { "tbFromDate", "" }, { "tbToDate", "" }, { "tbGrantName", "Grants Alpha" } }, "btnFilterGrants");
             var duplicated = browser.Post(named, new Dictionary<string, string> { { GrantButton(named, open, "btnDuplicate"), "Duplicate" } });
             Assert.Contains("Grants Alpha ### Duplicate ###", duplicated.Html);
             var copy = (int)Db.Scalar("select GrantId from Gm_Grants where Name = 'Grants Alpha ### Duplicate ###'");
+            Assert.Equal(DBNull.Value, Db.Scalar("select FriendlyUrl from Gm_Grants where GrantId = @p0", copy));
+            Assert.Contains("Grants Alpha", new Browser().Get("/grants-alpha").Html);
             Assert.Equal("Red,Blue", Db.Scalar("select string_agg(c.Text, ',' order by c.Position) from Gm_Choices c join Gm_Fields f on f.FieldId = c.FieldId " +
                 "join Gm_Objects o on o.ObjectId = f.ObjectId join Gm_Forms fm on fm.FormId = o.FormId where fm.GrantId = @p0 and fm.FormType = 'Application'", copy));
 
@@ -113,10 +117,18 @@ namespace ZalmeTra.App.Tests
             Assert.Equal("07", fields[edit.Name("ddlApplicationEndMinute")]);
             Assert.Equal("12", fields[edit.Name("ddlApplicationEndHour")]);
             Assert.Equal("AM", fields[edit.Name("ddlApplicationEndPeriod")]);
+            // Three saves keep each multi-line text as it was typed.
+            Assert.Equal("<p>About <b>the pilot</b></p>", fields[edit.Name("tbDescription")]);
+            Assert.Equal("<p>About <b>the pilot</b></p>|", Db.Scalar("select Description || '|' || coalesce(ConfirmationMessage, '') from Gm_Grants where GrantId = @p0", grantId));
 
             var taken = browser.Post(browser.Get("/Grants/Edit.aspx"), new Dictionary<string, string> { { "tbName", "Grants Copycat" }, { "tbFriendlyUrl", "grants-spring-pilot" } }, "btnSaveEdit");
             Assert.Contains("Another grant already uses this friendly address.", taken.Html);
             Assert.Equal(0L, Db.Scalar("select count(*) from Gm_Grants where Name = 'Grants Copycat'"));
+
+            // A grant saved through its page, with its display settings, can be deleted.
+            var list = browser.Post(browser.Get("/Grants/List.aspx"), new Dictionary<string, string> { { "ddlStatus", "All" }, { "tbGrantName", "Grants Spring Pilot II" } }, "btnFilterGrants");
+            browser.Post(list, new Dictionary<string, string> { { GrantButton(list, grantId, "btnDelete"), "Delete" } });
+            Assert.Equal(0L, Db.Scalar("select count(*) from Gm_Grants where GrantId = @p0", grantId));
 
             // The template preview dialog: a sample applicant, then the template rendered for them.
             var applicant = Db.AddUser("grantsada", "Ada#2026", applicant: true);
