@@ -144,11 +144,9 @@ namespace ZalmeTra.App.Reports
                     {
                         applicationsAssigned += row.ApplicationsAssigned;
                         subtotal += (Decimal)row.ApplicationsAssigned * row.ReviewStipendAmount;
-                        // Recomputed on each row from the running subtotal, so only the last row's
-                        // IdcPercent counts and is applied to the whole group's subtotal. Example:
-                        // rows of 2 apps at $100 (10%) and 1 app at $50 (20%) give subtotal $250
-                        // and IDC $50.
-                        idcAmount = subtotal * ((Decimal)row.IdcPercent / new Decimal(100));
+                        // Each row's IDC is taken at that row's own IdcPercent. Example: rows of
+                        // 2 apps at $100 (10%) and 1 app at $50 (20%) give subtotal $250 and IDC $30.
+                        idcAmount += (Decimal)row.ApplicationsAssigned * row.ReviewStipendAmount * ((Decimal)row.IdcPercent / new Decimal(100));
                         total = subtotal + idcAmount;
                     }
 
@@ -270,9 +268,8 @@ namespace ZalmeTra.App.Reports
                 {
                     applicationsAssigned += row2.ApplicationsAssigned;
                     subtotal += (Decimal)row2.ApplicationsAssigned * row2.ReviewStipendAmount;
-                    // Recomputed from the running subtotal on each row, so the last row's
-                    // IdcPercent sets the IDC for the whole group, matching the web table.
-                    idcAmount = subtotal * ((Decimal)row2.IdcPercent / new Decimal(100));
+                    // Each row's IDC at that row's own IdcPercent, matching the web table.
+                    idcAmount += (Decimal)row2.ApplicationsAssigned * row2.ReviewStipendAmount * ((Decimal)row2.IdcPercent / new Decimal(100));
                     total = subtotal + idcAmount;
                 }
 
