@@ -24,7 +24,7 @@ namespace ZalmeTra.App.Controllers {
             viewModel.LastName = user.LastName;
             viewModel.Degrees = user.Degrees;
             viewModel.AcademicRank = user.AcademicRank;
-            viewModel.Department = user.Department.Name;
+            viewModel.Department = user.Department != null ? user.Department.Name : string.Empty;
 
             foreach (Submission submission in sortedHistoryItems) {
                 HistoryItemVm history = new HistoryItemVm();
