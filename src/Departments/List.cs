@@ -75,7 +75,7 @@ namespace ZalmeTra.App.Departments
                 // The name box is matched against the chief's first or last name, not the
                 // department name, as a contains search on either field.
                 if (!string.IsNullOrEmpty(departmentNameFilter))
-                    crit.Add(Restrictions.Or(Restrictions.Like("ChiefFirstName", "%" + departmentNameFilter + "%"), Restrictions.Like("ChiefLastName", "%" + departmentNameFilter + "%")));
+                    crit.Add(Restrictions.Or(Restrictions.InsensitiveLike("ChiefFirstName", "%" + departmentNameFilter + "%"), Restrictions.InsensitiveLike("ChiefLastName", "%" + departmentNameFilter + "%")));
 
                 // The list is read inside an open transaction that is disposed without commit, so
                 // this path only reads.

@@ -159,7 +159,7 @@ namespace ZalmeTra.App.Grants
 
                 // Grant Name
                 if (!string.IsNullOrEmpty(grantNameFilter))
-                    criteria.Add(Restrictions.Like("Name", "%" + grantNameFilter + "%"));
+                    criteria.Add(Restrictions.InsensitiveLike("Name", "%" + grantNameFilter + "%"));
 
                 // Order
                 if (grantSortDirection == SortDirection.Ascending)

@@ -71,7 +71,7 @@ namespace ZalmeTra.App.Models
 				if (fieldConfig.InputType == "text")
 				{
 					var paramName = string.Format("@stringValue{0}", i);
-					whereText.Append(string.Format("{0} LIKE {1}", this.ColumnReference(fieldConfig), paramName));
+					whereText.Append(string.Format("{0} ILIKE {1}", this.ColumnReference(fieldConfig), paramName));
 					command.Parameters.Add(paramName, NpgsqlDbType.Varchar).Value = string.Format("%{0}%", expression.StringValue);
 				}
 				else if (fieldConfig.InputType == "decimal")

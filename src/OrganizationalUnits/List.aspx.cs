@@ -64,7 +64,7 @@ namespace ZalmeTra.App.OrganizationalUnits
 
                 // Despite the textbox name, this matches the chief's first or last name as a
                 // substring.
-                if (!string.IsNullOrEmpty(this.organizationalUnitNameFilter)) criteria.Add(Restrictions.Or(Restrictions.Like("ChiefFirstName", "%" + this.organizationalUnitNameFilter + "%"), Restrictions.Like("ChiefLastName", "%" + this.organizationalUnitNameFilter + "%")));
+                if (!string.IsNullOrEmpty(this.organizationalUnitNameFilter)) criteria.Add(Restrictions.Or(Restrictions.InsensitiveLike("ChiefFirstName", "%" + this.organizationalUnitNameFilter + "%"), Restrictions.InsensitiveLike("ChiefLastName", "%" + this.organizationalUnitNameFilter + "%")));
 
                 // Divisions are left out of the top level and shown only nested under their
                 // department; DistinctRootEntity collapses the duplicate parent rows that the

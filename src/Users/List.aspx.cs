@@ -110,9 +110,9 @@ namespace ZalmeTra.App.Users
 				if ( StringExtensions.IsNotNullOrEmpty( userNameFilter) )
 				{
 					Disjunction nameFilter = new Disjunction();
-					nameFilter.Add(Restrictions.Like("FirstName", "%" + userNameFilter + "%"));
-					nameFilter.Add(Restrictions.Like("LastName", "%" + userNameFilter + "%"));
-					nameFilter.Add(Restrictions.Like("Login", "%" + userNameFilter + "%"));
+					nameFilter.Add(Restrictions.InsensitiveLike("FirstName", "%" + userNameFilter + "%"));
+					nameFilter.Add(Restrictions.InsensitiveLike("LastName", "%" + userNameFilter + "%"));
+					nameFilter.Add(Restrictions.InsensitiveLike("Login", "%" + userNameFilter + "%"));
 					criteria.Add(nameFilter);
 				}
 
