@@ -28,7 +28,7 @@ namespace ZalmeTra.App.Helpers {
             // If no user is found, redirect back to our login page.
             if (user == null && username.IsNullOrEmpty()) {
                 string curPath = request.RawUrl;
-                string redirectPath = "~/Login.aspx?redirectUrl=" + curPath;
+                string redirectPath = "~/Login.aspx?redirectUrl=" + HttpUtility.UrlEncode(curPath);
                 // Response.Redirect ends the request by default, so the role checks below never
                 // run here with a null user.
                 response.Redirect(redirectPath);

@@ -33,7 +33,7 @@ namespace ZalmeTra.App.Helpers
             if (user == null)
             {
                 var url = filterContext.HttpContext.Request.Url.PathAndQuery;
-                filterContext.Result = new RedirectResult("~/Login.aspx?redirectUrl=" + url);
+                filterContext.Result = new RedirectResult("~/Login.aspx?redirectUrl=" + HttpUtility.UrlEncode(url));
             }
             else
             {
