@@ -132,11 +132,12 @@ namespace ZalmeTra.App.Users
                      .Add(Restrictions.Eq("Active", true));
                 }
 
-                // The name filter matches anywhere in first or last name; with "an", both "Anna"
-                // and "Morgan" match.
+                // The name filter matches anywhere in first name, last name or login, as the list
+                // does; with "an", "Anna", "Morgan" and the login "jdean" match.
                 if (!string.IsNullOrEmpty(userNameFilter))
-                    q.Add(Restrictions.Or(Restrictions.Like("FirstName", "%" + userNameFilter + "%"),
-                                          Restrictions.Like("LastName", "%" + userNameFilter + "%")));
+                    q.Add(Restrictions.Or(Restrictions.InsensitiveLike("FirstName", "%" + userNameFilter + "%"),
+                                          Restrictions.Or(Restrictions.InsensitiveLike("LastName", "%" + userNameFilter + "%"),
+                                                          Restrictions.InsensitiveLike("Login", "%" + userNameFilter + "%"))));
                 
                 users = q.List<User>().ToList();
             }
