@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Web.Mvc;
+using NHibernate.Criterion;
 using ZalmeTra.App.Helpers;
 using ZalmeTra.App.Models;
 using ZalmeTra.App.ViewModels;
@@ -30,10 +31,20 @@ namespace ZalmeTra.App.Controllers
 			// A round submission belongs to one round, so its groups are all in that round.
 			rs.Groups.Clear();
 			rs.Groups.Add(DbSession.Get<Group>(model.SelectedGroup.Id));
+			// Its rankings in the group it leaves go, as when a group's Applicants dialog takes it out.
+			var rankings = DbSession.CreateCriteria<SubmissionRanking>()
+				.Add(Restrictions.Eq("Round.Id", rs.Round.Id))
+				.Add(Restrictions.Eq("Submission.Id", rs.Submission.Id))
+				.Add(Restrictions.Not(Restrictions.Eq("Group.Id", model.SelectedGroup.Id)))
+				.List<SubmissionRanking>();
 
 			using (var tran = DbSession.BeginTransaction())
 			{
 				DbSession.SaveOrUpdate(rs);
+				foreach (var ranking in rankings)
+				{
+					DbSession.Delete(ranking);
+				}
 				tran.Commit();
 			}
 
