@@ -222,6 +222,7 @@ namespace ZalmeTra.App.Tests
             Assert.Equal("3|2", Status(annaSubmission));
             Assert.Contains(MailsTo("apps_anna@localhost"), m => m.Contains("needs an update before it can be reviewed"));
 
+            Db.Scalar("update Gm_Users set DepartmentId = null where UserId = @p0", anna); // as after Users/Register.aspx
             var history = admin.Ajax(HttpMethod.Get, "/mvc/History/Show/?userId=" + anna);
             Assert.Contains("<td>Apps Manage Grant</td><td>Pending Applicant Update</td>", history.Html);
         }

@@ -75,7 +75,11 @@ namespace ZalmeTra.App.Tests
 
             var aggregate = browser.Post(page, new Dictionary<string, string> { { "lbGrant", s.GrantA.ToString() }, { "ddlReportType", "Aggregate" }, { "tbStipendRequestMinDate", "13/45/2026" } }, "btnRun");
             Assert.Contains("<td>Reviewer</td><td>StpRita</td><td>MD</td><td>Department of Medicine</td><td>Stp-F100</td><td>Round 1 Group 1<br>Round 1 Group 2</td><td>3</td><td>$750.00</td><td>$75.00</td><td>$825.00</td>", aggregate.Html);
-            Assert.Contains("<td>StpRon</td>", aggregate.Html);
+            // Over both grants, each of Ron's rows takes its own grant's IDC rate.
+            var both = browser.Post(page, new Dictionary<string, string> { { "lbGrant", null }, { "ddlReportType", "Aggregate" } }, "btnRun");
+            Assert.Contains("<td>StpRon</td><td>PhD</td><td>Legacy Stp</td><td>Stp-F200</td><td>Round 1 Group 1<br>Round 1 Group 1</td><td>3</td><td>$600.00</td><td>$70.00</td><td>$670.00</td>", both.Html);
+            Assert.Contains("Reviewer|StpRon|PhD|Legacy Stp|Stp-F200|Round 1 Group 1\nRound 1 Group 1|3|$600.00|70|$670.00",
+                Sheet(browser.Post(page, new Dictionary<string, string> { { "lbGrant", null }, { "ddlReportType", "Aggregate" } }, "btnExport").Bytes));
 
             var sheet = Sheet(browser.Post(page, new Dictionary<string, string>
             {
@@ -108,7 +112,7 @@ namespace ZalmeTra.App.Tests
                 Filter("Administration|other-funding-received", "False", close: true),
                 Filter("PI Demographics|last-name", "zzz", not: true),
                 Filter("Application Information|submitted-at", null, dateMin: "02/01/2026", dateMax: "not a date"),
-                Filter("Application Information|project-title", "Dyn"));
+                Filter("Application Information|project-title", "dyn"));
             var saved = JObject.Parse(browser.Ajax(HttpMethod.Post, "/mvc/DynamicReports/New", new Dictionary<string, string> { { "reportJson", report } }).Html);
             var id = (int)saved["id"];
             Assert.Null(saved["expressions"][3]["dateMaxValue"].Value<DateTime?>());
@@ -190,7 +194,7 @@ namespace ZalmeTra.App.Tests
         {
             var s = Seed("Sfn");
             string row = "FirstName || ':' || GroupNumber || ':' || ApplicationsAssigned || ':' || ReviewStipendAmount::int || ':' || IdcPercent";
-            Assert.Equal("SfnRita:1:2:250:10 SfnRita:2:1:250:10 SfnRon:1:0:0:0 SfnRon:1:2:250:10", Rows("calberel.ReviewersStipendRows_Search(null, null, null, null, null)", "Sfn", row));
+            Assert.Equal("SfnRita:1:2:250:10 SfnRita:2:1:250:10 SfnRon:1:1:100:20 SfnRon:1:2:250:10", Rows("calberel.ReviewersStipendRows_Search(null, null, null, null, null)", "Sfn", row));
             Assert.Equal("SfnRita:1:1:250:10 SfnRita:2:1:250:10 SfnRon:1:1:250:10", Rows("calberel.ReviewersStipendRows_Search('" + s.GrantA + "', '" + s.Bob + "', null, null, null)", "Sfn", row));
             Assert.Equal("SfnRita:1:2:250:10 SfnRita:2:1:250:10", Rows("calberel.ReviewersStipendRows_Search(null, null, '2026-03-01', '2026-03-01', 'Sfn-F100')", "Sfn", row));
             Assert.Equal("", Rows("calberel.ReviewersStipendRows_Search('Any," + s.GrantA + "', null, null, '2026-02-28', null)", "Sfn", row));
@@ -226,7 +230,7 @@ namespace ZalmeTra.App.Tests
                 + "LEFT JOIN cfd.Gm_GrantTypes gt ON gt.GrantTypeId = g.GrantTypeId "
                 + "LEFT JOIN cfd.Gm_OrganizationalUnits ou ON ou.OrganizationalUnitId = u.GrantOrganizationalUnitId "
                 + " WHERE (s.SubmissionStatus = 2 OR s.SubmissionStatus = 4) AND s.Active = true AND "
-                + "NOT (s.ReviewStatus = @stringValue0 OR s.OtherFundingReceived = @stringValue1) AND sv1.StringValue LIKE @stringValue2 ", negated.CommandText);
+                + "NOT (s.ReviewStatus = @stringValue0 OR s.OtherFundingReceived = @stringValue1) AND sv1.StringValue ILIKE @stringValue2 ", negated.CommandText);
             // Heart is Accepted and Lung has no other funding: NOT over the bracket drops both.
             Assert.Empty(Run(negated).Where(r => r.Contains("Qry")));
 
@@ -235,16 +239,16 @@ namespace ZalmeTra.App.Tests
             title.Invert = true;
             title.StringValue = "Heart";
             var bracketed = new DynamicReportQuery(configs, false, Columns("Application Information|project-title", "Application Information|status"), Expressions(status, funding, title)).ToSqlCommand();
-            Assert.EndsWith("AND (s.ReviewStatus = @stringValue0 OR s.OtherFundingReceived = @stringValue1) AND NOT sv1.StringValue LIKE @stringValue2 ", bracketed.CommandText);
+            Assert.EndsWith("AND (s.ReviewStatus = @stringValue0 OR s.OtherFundingReceived = @stringValue1) AND NOT sv1.StringValue ILIKE @stringValue2 ", bracketed.CommandText);
             Assert.Equal(new[] { "Lung Qry|8" }, Run(bracketed).Where(r => r.Contains("Qry")));
         }
 
         // Rows of one test: a grant A (Scholars, $250 a review, 10% IDC, stipend request sent
         // 03/01/2026) with two submitted applications, by Ann (Accepted, other funding) and Bob
-        // (Awarded, none); a grant B with only a saved and an inactive application; reviewers
-        // Rita (Claflin, Professor, Medicine) in groups 1 and 2 of A's round, Ron (Instructor,
-        // a legacy department) in group 1 of A's round and of B's; group 1 holds both
-        // applications, group 2 Bob's.
+        // (Awarded, none); a grant B ($100 a review, 20% IDC) with a saved and an inactive
+        // application; reviewers Rita (Claflin, Professor, Medicine) in groups 1 and 2 of A's
+        // round, Ron (Instructor, a legacy department) in group 1 of A's round and of B's; group 1
+        // holds both applications, group 2 Bob's, B's group the saved one.
         private class Seeded
         {
             public int GrantA, GrantB, Ann, Bob, Rita, Ron;
@@ -254,7 +258,7 @@ namespace ZalmeTra.App.Tests
         {
             var s = new Seeded();
             s.GrantA = Id("insert into Gm_Grants (Name, GrantTypeId, ReviewStipendAmount, IdcPercent, SentStipendRequestToRm) values (@p0, 1, 250, 10, '2026-03-01') returning GrantId", tag + " Grant A");
-            s.GrantB = Id("insert into Gm_Grants (Name, GrantTypeId) values (@p0, 2) returning GrantId", tag + " Grant B");
+            s.GrantB = Id("insert into Gm_Grants (Name, GrantTypeId, ReviewStipendAmount, IdcPercent) values (@p0, 2, 100, 20) returning GrantId", tag + " Grant B");
             var formA = Id("insert into Gm_Forms (GrantId, FormType) values (@p0, 'Application') returning FormId", s.GrantA);
             var formB = Id("insert into Gm_Forms (GrantId, FormType) values (@p0, 'Application') returning FormId", s.GrantB);
             var title = Id("insert into Gm_Objects (ObjectType, Name, FormId) values ('SingleLineTextObject', 'project-title', @p0) returning ObjectId", formA);
@@ -265,7 +269,7 @@ namespace ZalmeTra.App.Tests
                 "values (@p0, 2, 4, true, @p1, '2026-02-10', 5000, true) returning SubmissionId", formA, s.Ann);
             var subBob = Id("insert into Gm_Submissions (FormId, SubmissionStatus, ReviewStatus, Active, CreatedForUserId, SubmittedAt, TotalAwardAmount, OtherFundingReceived, Mentor) " +
                 "values (@p0, 4, 8, true, @p1, '2026-02-20', 800, false, 'Dr. Snapshot') returning SubmissionId", formA, s.Bob);
-            Db.Scalar("insert into Gm_Submissions (FormId, SubmissionStatus, Active, CreatedForUserId) values (@p0, 1, true, @p1), (@p0, 2, false, @p2)", formB, s.Ann, s.Bob);
+            var savedB = Id("insert into Gm_Submissions (FormId, SubmissionStatus, Active, CreatedForUserId) values (@p0, 1, true, @p1), (@p0, 2, false, @p2) returning SubmissionId", formB, s.Ann, s.Bob);
             Db.Scalar("insert into Gm_SubmissionValues (SubmissionId, ObjectId, FormId, StringValue) values (@p0, @p2, @p3, 'Heart ' || @p4), (@p1, @p2, @p3, 'Lung ' || @p4)", subAnn, subBob, title, formA, tag);
             s.Rita = Id("insert into Gm_Users (Login, FirstName, LastName, Degrees, Email, Reviewer, ReviewClaflin, AcademicRank, DepartmentId, SundryFundNumber, CommentsAboutReviewer, Active) " +
                 "values (@p0, @p0, 'Reviewer', 'MD', 'rita@localhost', true, true, 'Professor', 1, @p1, 'Thorough', true) returning UserId", tag + "Rita", tag + "-F100");
@@ -280,7 +284,8 @@ namespace ZalmeTra.App.Tests
             Db.Scalar("insert into Gm_GroupMembers values (@p0, @p2), (@p1, @p2), (@p0, @p3), (@p4, @p3)", group1, group2, s.Rita, s.Ron, groupB);
             var inRoundAnn = Id("insert into Gm_RoundSubmissions (RoundId, SubmissionId) values (@p0, @p1) returning RoundSubmissionId", roundA, subAnn);
             var inRoundBob = Id("insert into Gm_RoundSubmissions (RoundId, SubmissionId) values (@p0, @p1) returning RoundSubmissionId", roundA, subBob);
-            Db.Scalar("insert into Gm_RoundSubmissionGroups values (@p0, @p2), (@p0, @p3), (@p1, @p3)", group1, group2, inRoundAnn, inRoundBob);
+            var inRoundB = Id("insert into Gm_RoundSubmissions (RoundId, SubmissionId) values (@p0, @p1) returning RoundSubmissionId", roundB, savedB);
+            Db.Scalar("insert into Gm_RoundSubmissionGroups values (@p0, @p2), (@p0, @p3), (@p1, @p3), (@p4, @p5)", group1, group2, inRoundAnn, inRoundBob, groupB, inRoundB);
             return s;
         }
 

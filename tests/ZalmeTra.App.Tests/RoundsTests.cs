@@ -137,7 +137,8 @@ namespace ZalmeTra.App.Tests
             Click(grant.Browser, Click(grant.Browser, grant.List(), "btnAddGroup_" + roundId), "btnAddGroup_" + roundId);
             var group1 = grant.GroupId(roundId, 1);
             var group2 = grant.GroupId(roundId, 2);
-            grant.Assign(group1, grant.Adams);
+            grant.Assign(group1, grant.Adams, grant.Baker);
+            grant.Rank(roundId, group1, grant.Reviewer1, grant.Adams, 1, grant.Baker, 2);
 
             var adams = Db.Scalar("select RoundSubmissionId from Gm_RoundSubmissions where RoundId = @p0 and SubmissionId = @p1", roundId, grant.Adams);
             var baker = Db.Scalar("select RoundSubmissionId from Gm_RoundSubmissions where RoundId = @p0 and SubmissionId = @p1", roundId, grant.Baker);
@@ -148,6 +149,8 @@ namespace ZalmeTra.App.Tests
             var dialog = grant.Browser.Ajax(HttpMethod.Get, "/mvc/RoundSubmissions/Edit/" + adams);
             Assert.Contains("<option value=\"" + group1 + "\" selected=\"selected\">Group 1</option>", dialog.Html);
             Submit(grant.Browser, dialog, null, new Dictionary<string, string> { { "SelectedGroup.Id", group2.ToString() } });
+            // Its ranking in the group it left goes with it; the other application's stays.
+            Assert.Equal(grant.Baker.ToString(), Db.Scalar("select string_agg(SubmissionId::text, ' ') from Gm_SubmissionRankings where GroupId = @p0", group1));
             Submit(grant.Browser, grant.Browser.Ajax(HttpMethod.Get, "/mvc/RoundSubmissions/Edit/" + baker), null, new Dictionary<string, string> { { "SelectedGroup.Id", group2.ToString() } });
 
             Assert.Equal(group2 + " " + group2, Db.Scalar("select string_agg(GroupId::text, ' ') from Gm_RoundSubmissionGroups where RoundSubmissionId in (@p0, @p1)", adams, baker));

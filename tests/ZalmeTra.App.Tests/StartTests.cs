@@ -43,11 +43,12 @@ namespace ZalmeTra.App.Tests
         public void ProtectedPageSendsToSignInAndBack()
         {
             var browser = new Browser();
-            var login = browser.Get("/Settings.aspx");
-            Assert.Equal("/Login.aspx?redirectUrl=/Settings.aspx", login.Url);
+            var login = browser.Get("/Settings.aspx?tab=1&view=all");
+            Assert.Equal("/Login.aspx?redirectUrl=%2fSettings.aspx%3ftab%3d1%26view%3dall", login.Url);
 
             var back = browser.Post(login, new Dictionary<string, string> { { "tbLogin", "admin" }, { "tbPassword", "Admin#2026" } }, "btnLogin");
-            Assert.Equal("/Settings.aspx", back.Url);
+            Assert.Equal("/Settings.aspx?tab=1&view=all", back.Url);
+            Assert.EndsWith("%26actsAsUserId%3d1", new Browser().Get("/mvc/SubmissionRankings/BulkRank?groupId=1&actsAsUserId=1").Url);
         }
 
         [Fact]
@@ -94,7 +95,7 @@ namespace ZalmeTra.App.Tests
 
             var apply = browser.Post(byId, null, "btnApply");
             var formId = Db.Scalar("select FormId from Gm_Forms where GrantId = @p0", open);
-            Assert.Contains("/Applications/Edit.aspx?formId=" + formId, apply.Url);
+            Assert.Contains(System.Web.HttpUtility.UrlEncode("/Applications/Edit.aspx?formId=" + formId), apply.Url);
 
             Assert.Contains("Spring Pilot", browser.Get("/spring-pilot").Html);
 

@@ -28,6 +28,7 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("View.aspx?userId=" + keep, list.Html);
             Assert.DoesNotContain(">admin<", list.Html);
             Assert.DoesNotContain("usr-list-abel", browser.Post(list, new Dictionary<string, string> { { "tbName", "usr-list-nobody" } }, "btnFilterUsers").Html);
+            Assert.Contains("usr-list-abel", browser.Post(list, new Dictionary<string, string> { { "tbName", "USR-LIST-A" } }, "btnFilterUsers").Html);
 
             var byLoginDown = browser.Get("/Users/List.aspx?status=All&name=usr-list-&sortColumn=login&sortDirection=desc");
             Assert.True(byLoginDown.Html.IndexOf("usr-list-zora") < byLoginDown.Html.IndexOf("usr-list-abel"));
@@ -49,7 +50,8 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorDownloadsUserListAsSpreadsheet()
         {
-            Db.AddUser("usr-export-ines", "Ines#1", applicant: true);
+            var ines = Db.AddUser("usr-export-ines", "Ines#1", applicant: true);
+            Db.Scalar("update Gm_Users set FirstName = 'Ines' where UserId = @p0", ines); // found by her login alone
             Db.AddUser("usr-export-old", "Old#1", active: false);
             var browser = Browser.Admin();
 
@@ -326,7 +328,7 @@ namespace ZalmeTra.App.Tests
             foreach (var url in new[] { "/Users/List.aspx", "/Users/Export.aspx", "/Users/View.aspx?userId=1", "/Users/Edit.aspx?userId=1" })
             {
                 Assert.Equal("/AccessDenied.aspx", applicant.Get(url).Url);
-                Assert.Equal("/Login.aspx?redirectUrl=" + url, new Browser().Get(url).Url);
+                Assert.Equal("/Login.aspx?redirectUrl=" + System.Web.HttpUtility.UrlEncode(url), new Browser().Get(url).Url);
             }
             Assert.Equal("/Users/EditMine.aspx", applicant.Get("/Users/EditMine.aspx").Url);
             Assert.StartsWith("/Login.aspx", new Browser().Get("/Users/EditMine.aspx").Url);
