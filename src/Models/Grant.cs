@@ -252,7 +252,7 @@ public class Grant : IHaveAuditInformation
 
     #region public virtual ISet<Round> Rounds {get;set;} 
     /// <summary>
-    /// Uses the Iesi set type that NHibernate maps, so a round is held at most once.
+    /// A set, as NHibernate maps it, so a round is held at most once.
     /// </summary>
     public virtual System.Collections.Generic.ISet<Round> Rounds { get; set; }
     #endregion 

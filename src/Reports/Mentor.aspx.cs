@@ -211,7 +211,7 @@ namespace ZalmeTra.App.Reports
 
         private List<MentorRow> RunReport()
         {
-            // The stored procedure is passed the grant id as a bound parameter, which is null when
+            // The report function is passed the grant id as a bound parameter, which is null when
             // no grant is selected.
             string sql = "select * from MentorRows_Search(:GrantId) ";
            

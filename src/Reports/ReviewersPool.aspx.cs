@@ -405,7 +405,7 @@ namespace ZalmeTra.App.Reports {
 		/// <summary>
 		/// Runs the search procedure and returns one row per reviewer per recently reviewed grant,
 		/// so a reviewer can appear in several rows. The procedure takes its arguments by position,
-		/// so the order of names in the exec string must match its parameter list. The order of the
+		/// so the order of names in the call must match its parameter list. The order of the
 		/// SetParameter calls below does not matter.
 		/// </summary>
 		private List<ReviewersPoolRow> RunReport() {

@@ -5,7 +5,7 @@ namespace ZalmeTra.App.Models.Mappings {
         public DisplaySettingMap() {
             Table("Gm_DisplaySettings");
             Id(x => x.Id).Column("DisplaySettingId");
-            // Key is bracketed because the column name is quoted for the database as written.
+            // Key is back-quoted, so NHibernate quotes the column name for the database as written.
             Map(x => x.Key).Column("`Key`");
             Map(x => x.Value);
             // A setting may be tied to a grant, a user, or both through these references.

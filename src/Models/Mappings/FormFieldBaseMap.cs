@@ -16,7 +16,7 @@ namespace ZalmeTra.App.Models.Mappings
 
             Id(x => x.Id).Column("FieldId");
 
-            // Key is bracketed because KEY is a reserved word in SQL Server.
+            // Key is back-quoted, so NHibernate quotes it for the database: KEY is a reserved word in SQL.
             Map(x => x.Key).Column("`Key`");
             Map(x => x.Name);
             Map(x => x.Position);

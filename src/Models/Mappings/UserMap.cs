@@ -5,7 +5,7 @@ namespace ZalmeTra.App.Models.Mappings {
         public UserMap() {
             Table("Gm_Users");
             Id(x => x.Id).Column("UserId");
-            // External is bracketed because the column name is quoted for the database as written.
+            // External is back-quoted, so NHibernate quotes the column name for the database as written.
             Map(x => x.External).Column("`External`");
             Map(x => x.Login);
             Map(x => x.EncryptedPassword);
