@@ -6,7 +6,6 @@ namespace NReco.PdfGenerator
     public enum PageSize
     {
         Default,
-        A4,
         Letter,
     }
 }

@@ -43,14 +43,14 @@ namespace iTextSharp.text.pdf.parser
             var first = word.Letters.First();
             var last = word.Letters.Last();
             var baseline = new LineSegment(
-                new Vector((float)first.StartBaseLine.X, (float)first.StartBaseLine.Y, 1),
-                new Vector((float)last.EndBaseLine.X, (float)last.EndBaseLine.Y, 1));
+                new Vector((float)first.StartBaseLine.X, (float)first.StartBaseLine.Y),
+                new Vector((float)last.EndBaseLine.X, (float)last.EndBaseLine.Y));
             var ascent = new LineSegment(
-                new Vector((float)box.Left, (float)box.Top, 1),
-                new Vector((float)box.Right, (float)box.Top, 1));
+                new Vector((float)box.Left, (float)box.Top),
+                new Vector((float)box.Right, (float)box.Top));
             var descent = new LineSegment(
-                new Vector((float)box.Left, (float)box.Bottom, 1),
-                new Vector((float)box.Right, (float)box.Bottom, 1));
+                new Vector((float)box.Left, (float)box.Bottom),
+                new Vector((float)box.Right, (float)box.Bottom));
             // A space is about a quarter of the font size in most fonts.
             float spaceWidth = (float)first.PointSize / 4;
             return new TextRenderInfo(word.Text, baseline, ascent, descent, spaceWidth);
