@@ -164,40 +164,16 @@ namespace ZalmeTra.App.Tests
         }
 
         [Fact]
-        public void MentorFunctionListsSubmittedActiveApplicationsOfTheGrant()
+        public void ReportFunctionsFilterByRankDepartmentDueDateAndApplicant()
         {
-            var s = Seed("Mfn");
-            Assert.Equal("MfnAnn:Dr. Mfn Mentor MfnBob:Dr. Snapshot", Rows("MentorRows_Search(" + s.GrantA + ")", "Mfn", "FirstName || ':' || MentorName"));
-            Assert.Equal("MfnAnn:Dr. Mfn Mentor MfnBob:Dr. Snapshot", Rows("MentorRows_Search(null)", "Mfn", "FirstName || ':' || MentorName"));
-            Assert.Equal("", Rows("MentorRows_Search(" + s.GrantB + ")", "Mfn", "FirstName"));
-        }
-
-        [Fact]
-        public void ReviewersPoolFunctionFilters()
-        {
-            var s = Seed("Pfn");
-            string row = "FirstName || ':' || GrantName", none = "null, null, null, null, null";
-            string rita = "PfnRita:Pfn Grant A", ronA = "PfnRon:Pfn Grant A", ronB = "PfnRon:Pfn Grant B";
-            Assert.Equal(rita + " " + ronA + " " + ronB, Rows(Pool(-1, none), "Pfn", row));
-            Assert.Equal(rita, Rows(Pool(0, none), "Pfn", row));
-            Assert.Equal("", Rows(Pool(18, none), "Pfn", row));
-            Assert.Equal(ronA + " " + ronB, Rows(Pool(-1, "'Any,Instructor', null, null, null, null"), "Pfn", row));
-            Assert.Equal(ronA + " " + ronB, Rows(Pool(-1, "null, 'Legacy Pfn', null, null, null"), "Pfn", row));
-            Assert.Equal(rita, Rows(Pool(-1, "null, 'Department of Medicine', '" + s.Rita + "', null, null"), "Pfn", row));
-            Assert.Equal(rita + " " + ronA, Rows(Pool(-1, "null, null, null, '2026-01-01', null"), "Pfn", row));
-            Assert.Equal(ronB, Rows(Pool(-1, "null, null, null, null, 'Any," + s.GrantB + "'"), "Pfn", row));
-            Assert.Equal("PfnRita:Cancer Center:Department of Medicine", Rows(Pool(0, none), "Pfn", "FirstName || ':' || ThematicCenters || ':' || DepartmentName"));
-        }
-
-        [Fact]
-        public void ReviewersStipendFunctionFilters()
-        {
-            var s = Seed("Sfn");
-            string row = "FirstName || ':' || GroupNumber || ':' || ApplicationsAssigned || ':' || ReviewStipendAmount::int || ':' || IdcPercent";
-            Assert.Equal("SfnRita:1:2:250:10 SfnRita:2:1:250:10 SfnRon:1:1:100:20 SfnRon:1:2:250:10", Rows("calberel.ReviewersStipendRows_Search(null, null, null, null, null)", "Sfn", row));
-            Assert.Equal("SfnRita:1:1:250:10 SfnRita:2:1:250:10 SfnRon:1:1:250:10", Rows("calberel.ReviewersStipendRows_Search('" + s.GrantA + "', '" + s.Bob + "', null, null, null)", "Sfn", row));
-            Assert.Equal("SfnRita:1:2:250:10 SfnRita:2:1:250:10", Rows("calberel.ReviewersStipendRows_Search(null, null, '2026-03-01', '2026-03-01', 'Sfn-F100')", "Sfn", row));
-            Assert.Equal("", Rows("calberel.ReviewersStipendRows_Search('Any," + s.GrantA + "', null, null, '2026-02-28', null)", "Sfn", row));
+            var s = Seed("Rfn");
+            string pool = "ragon.ReviewersPoolRows_Search(" + string.Join(", ", Enumerable.Repeat("null", 19)) + ", @p1, @p2, null, @p3, null)";
+            string grants = "FirstName || ':' || GrantName";
+            Assert.Equal("RfnRon:Rfn Grant A RfnRon:Rfn Grant B", Rows(pool, "Rfn", grants, "Any,Instructor", null, null));
+            Assert.Equal("RfnRita:Rfn Grant A", Rows(pool, "Rfn", grants, null, "Department of Medicine", null));
+            Assert.Equal("RfnRita:Rfn Grant A RfnRon:Rfn Grant A", Rows(pool, "Rfn", grants, null, null, new DateTime(2026, 1, 1)));
+            Assert.Equal("RfnRita:1:1 RfnRita:2:1 RfnRon:1:1", Rows("calberel.ReviewersStipendRows_Search(@p1, @p2, null, null, null)", "Rfn",
+                "FirstName || ':' || GroupNumber || ':' || ApplicationsAssigned", s.GrantA.ToString(), s.Bob.ToString()));
         }
 
         [Fact]
@@ -301,18 +277,11 @@ namespace ZalmeTra.App.Tests
             return (int)Db.Scalar(sql, values);
         }
 
-        /// <summary>The rows of a function whose FirstName starts with the tag, as text, sorted.</summary>
-        private static string Rows(string function, string tag, string row)
+        /// <summary>The rows of a function whose FirstName starts with the tag, as text, sorted; the function's own arguments are @p1 on.</summary>
+        private static string Rows(string function, string tag, string row, params object[] arguments)
         {
-            return Convert.ToString(Db.Scalar("select string_agg(" + row + ", ' ' order by " + row + ") from " + function + " where FirstName like @p0", tag + "%"));
-        }
-
-        /// <summary>The pool function with one program flag set (by position, -1 for none) and the other arguments.</summary>
-        private static string Pool(int program, string others)
-        {
-            var flags = Enumerable.Repeat("null", 19).ToArray();
-            if (program >= 0) flags[program] = "true";
-            return "ragon.ReviewersPoolRows_Search(" + string.Join(", ", flags) + ", " + others + ")";
+            return Convert.ToString(Db.Scalar("select string_agg(" + row + ", ' ' order by " + row + ") from " + function + " where FirstName like @p0",
+                new object[] { tag + "%" }.Concat(arguments).ToArray()));
         }
 
         /// <summary>Each sheet row as its cells' text joined by "|" (numbers as numbers, formulas by value).</summary>

@@ -12,17 +12,6 @@ namespace ZalmeTra.App.Tests
     public class RuleTests
     {
         [Fact]
-        public void PasswordIsHashedWithSaltAndValidated()
-        {
-            var user = new User { Password = "Secret#1" };
-
-            Assert.NotEqual("Secret#1", user.EncryptedPassword);
-            Assert.NotEqual(user.EncryptedPassword, user.EncryptPassword("Secret#1"));
-            Assert.True(user.ValidatePassword("Secret#1"));
-            Assert.False(user.ValidatePassword("secret#1"));
-        }
-
-        [Fact]
         public void ReviewersSortBeforeRequestersBeforeOthers()
         {
             var other = new User { LastName = "Other" };

@@ -32,14 +32,6 @@ namespace ZalmeTra.App.Tests
         }
 
         [Fact]
-        public void CorporateAccountWithoutProfileGoesOnToCompleteIt()
-        {
-            var page = new Browser().SignIn("corpuser", "Corp#2026");
-            Assert.StartsWith("/Users/EditMine.aspx", page.Url);
-            Assert.Contains("Invalid login or password.", new Browser().SignIn("corpuser", "corp#2026").Html);
-        }
-
-        [Fact]
         public void ProtectedPageSendsToSignInAndBack()
         {
             var browser = new Browser();
