@@ -143,10 +143,11 @@ namespace ZalmeTra.App.Reports
                     foreach (ReviewersStipendRow row in g)
                     {
                         applicationsAssigned += row.ApplicationsAssigned;
-                        subtotal += (Decimal)row.ApplicationsAssigned * row.ReviewStipendAmount;
+                        Decimal rowAmount = (Decimal)row.ApplicationsAssigned * row.ReviewStipendAmount;
+                        subtotal += rowAmount;
                         // Each row's IDC is taken at that row's own IdcPercent. Example: rows of
                         // 2 apps at $100 (10%) and 1 app at $50 (20%) give subtotal $250 and IDC $30.
-                        idcAmount += (Decimal)row.ApplicationsAssigned * row.ReviewStipendAmount * ((Decimal)row.IdcPercent / new Decimal(100));
+                        idcAmount += rowAmount * ((Decimal)row.IdcPercent / new Decimal(100));
                         total = subtotal + idcAmount;
                     }
 
@@ -267,9 +268,10 @@ namespace ZalmeTra.App.Reports
                 foreach (ReviewersStipendRow row2 in g)
                 {
                     applicationsAssigned += row2.ApplicationsAssigned;
-                    subtotal += (Decimal)row2.ApplicationsAssigned * row2.ReviewStipendAmount;
+                    Decimal rowAmount = (Decimal)row2.ApplicationsAssigned * row2.ReviewStipendAmount;
+                    subtotal += rowAmount;
                     // Each row's IDC at that row's own IdcPercent, matching the web table.
-                    idcAmount += (Decimal)row2.ApplicationsAssigned * row2.ReviewStipendAmount * ((Decimal)row2.IdcPercent / new Decimal(100));
+                    idcAmount += rowAmount * ((Decimal)row2.IdcPercent / new Decimal(100));
                     total = subtotal + idcAmount;
                 }
 
