@@ -135,9 +135,10 @@ namespace ZalmeTra.App.Users
                 // The name filter matches anywhere in first name, last name or login, as the list
                 // does; with "an", "Anna", "Morgan" and the login "jdean" match.
                 if (!string.IsNullOrEmpty(userNameFilter))
-                    q.Add(Restrictions.Or(Restrictions.InsensitiveLike("FirstName", "%" + userNameFilter + "%"),
-                                          Restrictions.Or(Restrictions.InsensitiveLike("LastName", "%" + userNameFilter + "%"),
-                                                          Restrictions.InsensitiveLike("Login", "%" + userNameFilter + "%"))));
+                    q.Add(Restrictions.Disjunction()
+                        .Add(Restrictions.InsensitiveLike("FirstName", "%" + userNameFilter + "%"))
+                        .Add(Restrictions.InsensitiveLike("LastName", "%" + userNameFilter + "%"))
+                        .Add(Restrictions.InsensitiveLike("Login", "%" + userNameFilter + "%")));
                 
                 users = q.List<User>().ToList();
             }
