@@ -37,18 +37,19 @@ namespace ZalmeTra.App.Helpers {
             if (_allowedRoles.Length == 0 && (user != null || username.IsNotNullOrEmpty())) {
                 return;
             }
-            // Check if the user has the proper designation, and return if so.
-            if (_allowedRoles.Contains<UserRole>(UserRole.Administrator) && user.Administrator) {
+            // Check if the user has the proper designation, and return if so. A signed-in login
+            // with no user row yet holds no role.
+            if (_allowedRoles.Contains<UserRole>(UserRole.Administrator) && user != null && user.Administrator) {
                 return;
             }
-            if (_allowedRoles.Contains<UserRole>(UserRole.Reviewer) && user.Reviewer) {
+            if (_allowedRoles.Contains<UserRole>(UserRole.Reviewer) && user != null && user.Reviewer) {
                 return;
             }
-            if (_allowedRoles.Contains<UserRole>(UserRole.Applicant) && user.Applicant) {
+            if (_allowedRoles.Contains<UserRole>(UserRole.Applicant) && user != null && user.Applicant) {
                 return;
             }
             // Delegate access means the user acts for at least one principal.
-            if (_allowedRoles.Contains<UserRole>(UserRole.Delegate) && user.Principals.Count > 0) {
+            if (_allowedRoles.Contains<UserRole>(UserRole.Delegate) && user != null && user.Principals.Count > 0) {
                 return;
             }
             // Otherwise, redirect to an Access Denied page.

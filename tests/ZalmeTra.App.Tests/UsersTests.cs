@@ -136,6 +136,8 @@ namespace ZalmeTra.App.Tests
                 var browser = new Browser();
                 var mine = browser.SignIn("corpuser", "Corp#2026");
                 Assert.StartsWith("/Users/EditMine.aspx", mine.Url);
+                // With no profile yet the login holds no role, so an administrator's page is denied.
+                Assert.Equal("/AccessDenied.aspx", browser.Get("/Settings.aspx").Url);
 
                 var fields = Profile("usr-corp@localhost");
                 fields["ddlEthnicity"] = "";
