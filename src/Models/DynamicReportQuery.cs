@@ -36,8 +36,8 @@ namespace ZalmeTra.App.Models
                 joinText.Append("JOIN cfd.Gm_Forms f ON f.FormId = s.FormId ");
                 joinText.Append("JOIN cfd.Gm_Grants g ON g.GrantId = f.GrantId ");
 
-                // This ends with "AND ", so the text is complete only once at least one expression
-                // follows.
+                // This ends with "AND ", so an expression, or the "true" written when there is
+                // none, must follow.
                 whereText.Append("(s.SubmissionStatus = 2 OR s.SubmissionStatus = 4) AND s.Active = true AND ");
             }
 
@@ -132,6 +132,12 @@ namespace ZalmeTra.App.Models
                 {
                     whereText.Append(" ");
                 }
+            }
+
+            // With no filter expression every row is kept.
+            if (expressions.Count == 0)
+            {
+                whereText.Append("true");
             }
         }
 

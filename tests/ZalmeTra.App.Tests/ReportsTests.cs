@@ -150,6 +150,9 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("href=\"Edit.aspx?reportId=" + id + "\"", list.Html);
             var run = new Uri(new Uri(SiteFixture.BaseUrl + list.Url), Regex.Match(list.Html, "href=\"([^\"]*/mvc/dynamicreports/show/" + id + ")\"").Groups[1].Value);
             Assert.Equal("Administrator", Sheet(browser.Download(run.PathAndQuery)).Last());
+            // A report with no filter lists every row.
+            var all = (int)JObject.Parse(browser.Ajax(HttpMethod.Post, "/mvc/DynamicReports/New", new Dictionary<string, string> { { "reportJson", Report("All users", true, new[] { "PI Demographics|last-name" }) } }).Html)["id"];
+            Assert.Contains("Administrator", Sheet(browser.Download("/mvc/DynamicReports/Show/" + all)));
 
             var duplicated = browser.Post(list, new Dictionary<string, string> { { "__EVENTTARGET", Command(list, "List check", "lbDuplicate") } });
             Assert.Contains("<td>List check - Copy 1</td>", duplicated.Html);
