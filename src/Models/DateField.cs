@@ -72,7 +72,7 @@ namespace ZalmeTra.App.Models
 
         public DateField()
         {
-            this.FieldType = "TextBoxField";
+            this.FieldType = "DateField";
         }
 
         /// <summary>

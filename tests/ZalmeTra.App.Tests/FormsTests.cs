@@ -77,6 +77,7 @@ namespace ZalmeTra.App.Tests
 
             objects = Objects(browser.Get("/Forms/Build.aspx?formId=" + formId));
             Assert.Equal(new[] { "DateObject", "SingleLineTextObject" }, objects.Take(2).Select(o => (string)o["objectType"]));
+            Assert.Equal("DateField", (string)objects[0]["field"]["fieldType"]);
             Assert.Equal("Project title", (string)objects[1]["properties"]["labelText"]);
             Assert.True((bool)objects[1]["properties"]["required"]);
             Assert.DoesNotContain(objects, o => (string)o["objectType"] == "PdfAnchorObject");

@@ -210,8 +210,7 @@ namespace ZalmeTra.App.Tests
 
         /// <summary>
         /// Adds a form object and its fields, their properties stored as the models serialize them and
-        /// their class names as discriminators (a DateField's FieldType says TextBoxField); returns the
-        /// object's id and the fields' ids.
+        /// their class names as discriminators; returns the object's id and the fields' ids.
         /// </summary>
         private static int[] Obj(Seeded s, FormObjectBase formObject, params FormFieldBase[] fields)
         {
