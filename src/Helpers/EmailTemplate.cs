@@ -17,26 +17,30 @@ namespace ZalmeTra.App.Helpers
         {
             Regex tagRegex = new Regex(@"\{(.*?)\}");
             MatchCollection tagMatches = tagRegex.Matches(subjectMarkup);
+            // Rendered into a local copy, so the markup keeps its tags for the next recipient.
+            string rendered = subjectMarkup;
             
             foreach (Match match in tagMatches)
             {
-                subjectMarkup = subjectMarkup.Replace(match.Value, AttributeValue(grantName, grantSponsorName, user, submission, match.Value));
+                rendered = rendered.Replace(match.Value, AttributeValue(grantName, grantSponsorName, user, submission, match.Value));
             }
             
-            return subjectMarkup;
+            return rendered;
         }
         
         public string RenderBody(string grantName, string grantSponsorName, User user, Submission submission)
         {
             Regex tagRegex = new Regex(@"\{(.*?)\}");
             MatchCollection tagMatches = tagRegex.Matches(bodyMarkup);
+            // Rendered into a local copy, so the markup keeps its tags for the next recipient.
+            string rendered = bodyMarkup;
 
             foreach (Match match in tagMatches)
             {
-                bodyMarkup = bodyMarkup.Replace(match.Value, AttributeValue(grantName, grantSponsorName, user, submission, match.Value));
+                rendered = rendered.Replace(match.Value, AttributeValue(grantName, grantSponsorName, user, submission, match.Value));
             }
 
-            return bodyMarkup;
+            return rendered;
         }
         
         protected string AttributeValue(string grantName, string grantSponsorName, User user, Submission submission, string key)

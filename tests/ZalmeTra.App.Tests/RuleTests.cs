@@ -32,6 +32,11 @@ namespace ZalmeTra.App.Tests
 
             Assert.Equal("Pilot Grant for Ada", template.RenderSubject("Pilot Grant", "The Fund", user, new Submission()));
             Assert.Equal("Dear Ada Lovelace of Medicine, from The Fund.", template.RenderBody("Pilot Grant", "The Fund", user, new Submission()));
+
+            // The same template serves the next recipient with that recipient's values.
+            var next = new User { FirstName = "Bob", LastName = "Byron" };
+            Assert.Equal("Pilot Grant for Bob", template.RenderSubject("Pilot Grant", "The Fund", next, new Submission()));
+            Assert.Equal("Dear Bob Byron of , from The Fund.", template.RenderBody("Pilot Grant", "The Fund", next, new Submission()));
         }
     }
 }
