@@ -110,16 +110,15 @@ namespace ZalmeTra.App.Helpers
         }
 
         /// <summary>
-        /// Only SingleLineTextObject is handled; for any other type newInstance stays null and the
-        /// next assignment throws.
+        /// Every type gets a new instance of its own type with the form, type, name and position;
+        /// only a SingleLineTextObject also takes its Properties.
         /// </summary>
         public static IFormObject Copy(IFormObject objectToDuplicate, Form duplicateForm)
         {
-            FormObjectBase newInstance = null;
+            FormObjectBase newInstance = (FormObjectBase) Activator.CreateInstance(objectToDuplicate.GetType());
             if (objectToDuplicate is SingleLineTextObject)
             {
                 // The Properties object is assigned by reference, not cloned.
-                newInstance = (SingleLineTextObject) Activator.CreateInstance(objectToDuplicate.GetType());
                 (newInstance as SingleLineTextObject).Properties = (objectToDuplicate as SingleLineTextObject).Properties;
             }
             newInstance.Form = duplicateForm;

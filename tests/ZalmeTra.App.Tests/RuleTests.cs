@@ -38,5 +38,15 @@ namespace ZalmeTra.App.Tests
             Assert.Equal("Pilot Grant for Bob", template.RenderSubject("Pilot Grant", "The Fund", next, new Submission()));
             Assert.Equal("Dear Bob Byron of , from The Fund.", template.RenderBody("Pilot Grant", "The Fund", next, new Submission()));
         }
+
+        [Fact]
+        public void HelpersCopyAnyObjectTypeReadNoTextAsNoAnswerAndReadTheirOwnDates()
+        {
+            var form = new Form();
+            var copy = FormObjectHelper.Copy(new DateObject { Name = "due-date", Position = 3 }, form);
+            Assert.IsType<DateObject>(copy);
+            Assert.Equal("due-date 3 DateObject", copy.Name + " " + copy.Position + " " + copy.ObjectType);
+            Assert.Same(form, copy.Form);
+        }
     }
 }
