@@ -78,9 +78,9 @@ namespace ZalmeTra.App.Helpers
             // gives null.
             if (bool.TryParse(value, out result))
                 return result;
-            else if (value.ToLowerInvariant() == "yes")
+            else if (value?.ToLowerInvariant() == "yes")
                 return true;
-            else if (value.ToLowerInvariant() == "no")
+            else if (value?.ToLowerInvariant() == "no")
                 return false;
             else
                 return null;

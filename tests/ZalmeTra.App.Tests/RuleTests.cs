@@ -47,6 +47,8 @@ namespace ZalmeTra.App.Tests
             Assert.IsType<DateObject>(copy);
             Assert.Equal("due-date 3 DateObject", copy.Name + " " + copy.Position + " " + copy.ObjectType);
             Assert.Same(form, copy.Form);
+
+            Assert.Null(((string)null).ToNullableBoolean());
         }
     }
 }
