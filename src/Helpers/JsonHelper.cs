@@ -22,15 +22,14 @@ namespace ZalmeTra.App.Helpers
                                        Converters = converters
                                    };
 
-            // Output is indented; dates use the default converter, unlike Deserialize.
+            // Output is indented; dates are written as ISO 8601 text, which Deserialize reads.
             return JsonConvert.SerializeObject(value, Formatting.Indented, jsonSettings);
         }
 
         public static T Deserialize<T>(string value)
         {
-            // Reads dates written as JavaScript "new Date(...)" constructors, which Serialize
-            // never writes.
-            var converters = new List<JsonConverter> { new JavaScriptDateTimeConverter() };
+            // Reads dates as the ISO 8601 text that Serialize writes.
+            var converters = new List<JsonConverter> { new IsoDateTimeConverter() };
 
             var jsonSettings = new JsonSerializerSettings
                                    {

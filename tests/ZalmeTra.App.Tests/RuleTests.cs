@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -49,6 +50,9 @@ namespace ZalmeTra.App.Tests
             Assert.Same(form, copy.Form);
 
             Assert.Null(((string)null).ToNullableBoolean());
+
+            var expression = JsonHelper.Deserialize<DynamicReportExpression>(JsonHelper.Serialize(new DynamicReportExpression { DateMinValue = new DateTime(2026, 2, 1) }));
+            Assert.Equal(new DateTime(2026, 2, 1), expression.DateMinValue);
         }
     }
 }
