@@ -49,7 +49,7 @@ namespace ZalmeTra.App.Models
 
 			writer.WriteStartElement("input");
 			writer.WriteAttributeString("type", "checkbox");
-			writer.WriteAttributeString("id", Id.ToString());
+			writer.WriteAttributeString("id", "Field" + Id);
 			writer.WriteAttributeString("disabled", "true");
 			writer.WriteEndElement();
 
