@@ -73,10 +73,12 @@ namespace ZalmeTra.App.Helpers
                     string smtpPassword = ConfigurationManager.AppSettings["SmtpPassword"];
 
                     // Port 25 is fixed; only host, login and password come from config.
-                    SmtpClient smtp = new SmtpClient(smtpServer, 25);
-                    NetworkCredential cred = new NetworkCredential(smtpLogin, smtpPassword);
-                    smtp.Credentials = cred;
-                    smtp.Send(mm);
+                    using (SmtpClient smtp = new SmtpClient(smtpServer, 25))
+                    {
+                        NetworkCredential cred = new NetworkCredential(smtpLogin, smtpPassword);
+                        smtp.Credentials = cred;
+                        smtp.Send(mm);
+                    }
                 }
             }
         }
