@@ -29,8 +29,9 @@ namespace ZalmeTra.App.Helpers {
 
             string pathToDuplicate = GetFilePath("Banners", null, fileNameToDuplicate);
             if (File.Exists(pathToDuplicate)) {
-                Stream fileContents = File.OpenRead(pathToDuplicate);
-                return SaveFile("Banners", null, newFileName, fileContents);
+                using (Stream fileContents = File.OpenRead(pathToDuplicate)) {
+                    return SaveFile("Banners", null, newFileName, fileContents);
+                }
             }
             return string.Empty;
         }
