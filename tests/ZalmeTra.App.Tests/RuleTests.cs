@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -32,6 +33,26 @@ namespace ZalmeTra.App.Tests
 
             Assert.Equal("Pilot Grant for Ada", template.RenderSubject("Pilot Grant", "The Fund", user, new Submission()));
             Assert.Equal("Dear Ada Lovelace of Medicine, from The Fund.", template.RenderBody("Pilot Grant", "The Fund", user, new Submission()));
+
+            // The same template serves the next recipient with that recipient's values.
+            var next = new User { FirstName = "Bob", LastName = "Byron" };
+            Assert.Equal("Pilot Grant for Bob", template.RenderSubject("Pilot Grant", "The Fund", next, new Submission()));
+            Assert.Equal("Dear Bob Byron of , from The Fund.", template.RenderBody("Pilot Grant", "The Fund", next, new Submission()));
+        }
+
+        [Fact]
+        public void HelpersCopyAnyObjectTypeReadNoTextAsNoAnswerAndReadTheirOwnDates()
+        {
+            var form = new Form();
+            var copy = FormObjectHelper.Copy(new DateObject { Name = "due-date", Position = 3 }, form);
+            Assert.IsType<DateObject>(copy);
+            Assert.Equal("due-date 3 DateObject", copy.Name + " " + copy.Position + " " + copy.ObjectType);
+            Assert.Same(form, copy.Form);
+
+            Assert.Null(((string)null).ToNullableBoolean());
+
+            var expression = JsonHelper.Deserialize<DynamicReportExpression>(JsonHelper.Serialize(new DynamicReportExpression { DateMinValue = new DateTime(2026, 2, 1) }));
+            Assert.Equal(new DateTime(2026, 2, 1), expression.DateMinValue);
         }
     }
 }
