@@ -13,6 +13,7 @@ using NHibernate.Criterion;
 
 namespace ZalmeTra.App.Rounds
 {
+	[AspAuthorize(UserRole.Administrator)]
 	public partial class Export : GmPage
 	{
 		#region Fields

@@ -186,6 +186,11 @@ namespace ZalmeTra.App.Tests
 
             var groupSheet = Flat(grant.Browser.Get("/Rounds/Export.aspx?grantId=" + grant.Id + "&roundId=" + roundId + "&groupId=" + groupId + "&sortColumn=name&sortDirection=desc").Html);
             Assert.True(groupSheet.IndexOf("rdsheetbaker</a>") < groupSheet.IndexOf("rdsheetadams</a>"));
+
+            // The sheets are the administrator's, as Rounds/List is: a reviewer is turned away.
+            var reviewer = new Browser();
+            reviewer.SignIn(grant.Prefix + "rev1", "Review#1");
+            Assert.Equal("/AccessDenied.aspx", reviewer.Get("/Rounds/" + href).Url);
         }
 
         [Fact]
