@@ -102,6 +102,10 @@ namespace ZalmeTra.App.Controllers
 
             var vm = new EditSubmissionRankingVm();
             var ranking = DbSession.Get<SubmissionRanking>(id);
+            if (ranking == null || ranking.Reviewer == null || ranking.Reviewer.Id != reviewer.Id)
+            {
+                return HttpNotFound();
+            }
             vm.Id = ranking.Id.ToString();
             vm.RoundId = ranking.Round.Id.ToString();
             vm.GroupId = ranking.Group.Id.ToString();

@@ -231,6 +231,7 @@ namespace ZalmeTra.App.Tests
             SaveDialog(browser, url, "1", null);
             Assert.Equal(mine.Reviewer, Db.Scalar("select ReviewerUserId from Gm_SubmissionRankings where SubmissionId = @p0", mine.Submissions[0]));
 
+            Assert.Equal(HttpStatusCode.NotFound, browser.Ajax(HttpMethod.Get, "/mvc/SubmissionRankings/Edit/" + theirRanking + "?actsAsUserId=" + theirs.Reviewer).Status);
             var edit = browser.Ajax(HttpMethod.Post, "/mvc/SubmissionRankings/Edit/" + theirRanking + "?actsAsUserId=" + theirs.Reviewer,
                 new Dictionary<string, string> { { "SelectedRank", "Conflict" }, { "Comment", "Mine now" } });
             Assert.Equal(HttpStatusCode.NotFound, edit.Status);
