@@ -116,11 +116,12 @@ namespace ZalmeTra.App.Controllers
 
 			// Fetch submission rankings in round with either now-unassigned or newly-assigned submissions, since this particular competition group changed.
 			var removeCompetitionGroupUserIds = group.Members.Select(m => m.Id).ToArray();
-			// Despite the names, these are the ids that remain after the edit. The query keeps
-			// rankings of this group's members for submissions no longer in the group.
+			// Despite the names, these are the ids that remain after the edit. The query takes this
+			// group's rankings by its members for submissions no longer in the group.
 			var removeSubmissionIds = group.Submissions.Select(s => s.Submission.Id).ToArray();
 			var rankings = DbSession.CreateCriteria<SubmissionRanking>()
 				.Add(Restrictions.Eq("Round.Id", group.Round.Id))
+				.Add(Restrictions.Eq("Group.Id", group.Id))
 				.Add(Restrictions.Not(Restrictions.In("Submission.Id", removeSubmissionIds)))
 				.Add(Restrictions.In("Reviewer.Id", removeCompetitionGroupUserIds))
 				.List<SubmissionRanking>();
@@ -193,11 +194,12 @@ namespace ZalmeTra.App.Controllers
 
 			// Fetch submission rankings in round with either now-unassigned or newly-assigned users.
 			var removeSubmissionIds = group.Submissions.Select(s => s.Submission.Id).ToArray();
-			// Holds the remaining members. Rankings of this group's submissions by anyone outside
+			// Holds the remaining members. This group's rankings of its submissions by anyone outside
 			// the group are deleted, including rankings from reviewers who were never members.
 			var removeCompetitionGroupUserIds = group.Members.Select(m => m.Id).ToArray();
 			var rankings = DbSession.CreateCriteria<SubmissionRanking>()
 				.Add(Restrictions.Eq("Round.Id", group.Round.Id))
+				.Add(Restrictions.Eq("Group.Id", group.Id))
 				.Add(Restrictions.In("Submission.Id", removeSubmissionIds))
 				.Add(Restrictions.Not(Restrictions.In("Reviewer.Id", removeCompetitionGroupUserIds)))
 				.List<SubmissionRanking>();

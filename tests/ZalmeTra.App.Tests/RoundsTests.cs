@@ -199,20 +199,24 @@ namespace ZalmeTra.App.Tests
             var grant = new Review("rdkeep");
             grant.Browser.Post(grant.List(), null, "btnAddRound");
             var roundId = grant.RoundId(1);
-            grant.Include(roundId, grant.Adams, grant.Baker);
-            Click(grant.Browser, grant.List(), "btnAddGroup_" + roundId);
+            grant.Include(roundId, grant.Adams, grant.Baker, grant.Chen);
+            Click(grant.Browser, Click(grant.Browser, grant.List(), "btnAddGroup_" + roundId), "btnAddGroup_" + roundId);
             var groupId = grant.GroupId(roundId, 1);
+            var other = grant.GroupId(roundId, 2);
             grant.Assign(groupId, grant.Adams, grant.Baker);
+            grant.Assign(other, grant.Baker, grant.Chen);
             grant.Rank(roundId, groupId, grant.Reviewer1, grant.Adams, 1, grant.Baker, 2);
             grant.Rank(roundId, groupId, grant.Reviewer2, grant.Adams, 2, grant.Baker, 1);
-            Func<string> left = () => (string)Db.Scalar("select string_agg(substr(u.Login, 7) || '/' || substr(r.Login, 7), ' ' order by u.Login, r.Login) from Gm_SubmissionRankings k " +
-                "join Gm_Submissions s using (SubmissionId) join Gm_Users u on u.UserId = s.CreatedForUserId join Gm_Users r on r.UserId = k.ReviewerUserId where k.RoundId = @p0", roundId);
+            // rev1 also reviews in the round's other group; those rankings are not this group's.
+            grant.Rank(roundId, other, grant.Reviewer1, grant.Baker, 1, grant.Chen, 2);
+            Func<string> left = () => (string)Db.Scalar("select string_agg(substr(u.Login, 7) || '/' || substr(r.Login, 7) || '/' || g.Number, ' ' order by u.Login, r.Login, g.Number) from Gm_SubmissionRankings k " +
+                "join Gm_Submissions s using (SubmissionId) join Gm_Users u on u.UserId = s.CreatedForUserId join Gm_Users r on r.UserId = k.ReviewerUserId join Gm_Groups g on g.GroupId = k.GroupId where k.RoundId = @p0", roundId);
 
             Submit(grant.Browser, grant.Browser.Ajax(HttpMethod.Get, "/mvc/Groups/Submissions/" + groupId), name => name.Contains("baker"));
-            Assert.Equal("baker/rev1 baker/rev2", left());
+            Assert.Equal("baker/rev1/1 baker/rev1/2 baker/rev2/1 chen/rev1/2", left());
 
             Submit(grant.Browser, grant.Browser.Ajax(HttpMethod.Get, "/mvc/Groups/Reviewers/" + groupId), name => name.Contains("rev2"));
-            Assert.Equal("baker/rev2", left());
+            Assert.Equal("baker/rev1/2 baker/rev2/1 chen/rev1/2", left());
         }
 
         [Fact]
