@@ -353,7 +353,7 @@ namespace ZalmeTra.App.Controllers
                 if (savedRankings.Any(r => r.Rank == savedRanking.Rank && r.Id != savedRanking.Id))
                 {
                     // Have to adjust ranks here as will be breaking a tie.
-                    var sameAndHigherRankings = savedRankings.Where(r => r.Rank >= savedRanking.Rank && r.Id != savedRanking.Id);
+                    var sameAndHigherRankings = savedRankings.Where(r => r.Rank >= savedRanking.Rank && r.Id != savedRanking.Id).OrderBy(r => r.Rank);
                     using (var tx = DbSession.BeginTransaction())
                     {
                         SubmissionRanking highestTaken = null;

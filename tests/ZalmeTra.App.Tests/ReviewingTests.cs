@@ -72,6 +72,13 @@ namespace ZalmeTra.App.Tests
             Assert.Null(RankOf(review, 0));
             Assert.Equal(1, RankOf(review, 1));
             Assert.Contains("data-sort=\"1000\"", browser.Get(queue.Url).Html);
+
+            // Ranks 3 and 1 stored in that order: a new rank 1 moves only the tied 1 down.
+            var gapped = AddReview("rvr_gap", RankAll, false, 3, review.Reviewer);
+            AddRanking(gapped, 0, 3, false, null);
+            AddRanking(gapped, 1, 1, false, null);
+            SaveDialog(browser, "/mvc/SubmissionRankings/New/?roundId=" + gapped.Round + "&groupId=" + gapped.Group + "&submissionId=" + gapped.Submissions[2], "1", null);
+            Assert.Equal(new int?[] { 3, 2, 1 }, gapped.Submissions.Select((s, i) => RankOf(gapped, i)).ToArray());
         }
 
         [Fact]
