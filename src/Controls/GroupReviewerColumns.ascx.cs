@@ -94,7 +94,7 @@ namespace ZalmeTra.App.Controls
             List<RoundSubmission> list = null;
             if (this.Round.ScoreBasedReview || this.Group.WeightedRanking)
             {
-                list = this.Group.Submissions.OrderByDescending(s => s.AverageRanking).ToList();
+                list = this.Group.Submissions.OrderByDescending(s => s.AverageRanking < 1000).ThenByDescending(s => s.AverageRanking).ToList();
             }
             else
             {

@@ -47,11 +47,11 @@ namespace ZalmeTra.App.Controls
             List<RoundSubmission> sortedSubmissions = null;
 
             // Scores and weights rank higher when larger, so those order descending. Plain ranks
-            // rank higher when smaller, so they order ascending. Unranked submissions sit at 1000,
-            // which puts them first when ordering descending.
+            // rank higher when smaller, so they order ascending. Unranked submissions sit at 1000
+            // and come last either way.
             if (Round.ScoreBasedReview || Group.WeightedRanking)
             {
-                sortedSubmissions = Group.Submissions.OrderByDescending(s => s.AverageRanking).ToList();
+                sortedSubmissions = Group.Submissions.OrderByDescending(s => s.AverageRanking < 1000).ThenByDescending(s => s.AverageRanking).ToList();
             }
             else
             {

@@ -250,21 +250,24 @@ namespace ZalmeTra.App.Tests
             group.WeightedRanking = true;
             group.Ranks.Add(new RankWeight { Position = 1, Weight = 10 });
             group.Ranks.Add(new RankWeight { Position = 2, Weight = 4 });
-            var s = Enumerable.Range(1, 3).Select(i => Entry(round, group, i)).ToList();
+            // The fourth application has no ranking yet: it comes last, not first.
+            var s = Enumerable.Range(1, 4).Select(i => Entry(round, group, i)).ToList();
             Ranks(round, a, s, 1, 2, 3);
             Ranks(round, b, s, 2, 1, 3);
             Ranks(round, a, s, null, null, null);
 
             new ColumnsProbe { Round = round, Group = group }.Compute();
 
-            Assert.Equal(new[] { 7m, 7m, 3m }, s.Select(x => x.AverageRanking));
-            Assert.Equal(new[] { 1, 1, 3 }, s.Select(x => x.OverallRanking));
+            Assert.Equal(new[] { 7m, 7m, 3m, 1000m }, s.Select(x => x.AverageRanking));
+            Assert.Equal(new[] { 1, 1, 3, 4 }, s.Select(x => x.OverallRanking));
 
             round.RankingMethod = RankingMethod.ScoreAll;
             group.WeightedRanking = false;
             new ColumnsProbe { Round = round, Group = group }.Compute();
-            Assert.Equal(new[] { 1.5m, 1.5m, 3m }, s.Select(x => x.AverageRanking));
-            Assert.Equal(new[] { 2, 2, 1 }, s.Select(x => x.OverallRanking));
+            Assert.Equal(new[] { 1.5m, 1.5m, 3m, 1000m }, s.Select(x => x.AverageRanking));
+            Assert.Equal(new[] { 2, 2, 1, 4 }, s.Select(x => x.OverallRanking));
+            new RowsProbe { Round = round, Group = group }.Compute();
+            Assert.Equal(new[] { 2, 2, 1, 4 }, s.Select(x => x.OverallRanking));
         }
 
         /// <summary>The computation of GroupReviewerRows.OnLoad, on repeaters that render nothing.</summary>
