@@ -91,6 +91,8 @@ namespace ZalmeTra.App.Controllers
 
                 if (model.Period == "PM" && hour != 12)
                     hour += 12;
+                else if (model.Period == "AM" && hour == 12)
+                    hour = 0;
 
                 return new DateTime(datePart.Value.Year,
                                     datePart.Value.Month,

@@ -182,7 +182,12 @@ namespace ZalmeTra.App.Tests
             var fields = comment.FormFields();
             fields["Text"] = "<p>Budget <b>checked</b></p>";
             fields["SendToApplicant"] = "true";
+            fields["Date"] = "03/04/2027";
+            fields["Hour"] = "12";
+            fields["Minute"] = "05";
+            fields["Period"] = "AM";
             admin.Ajax(HttpMethod.Post, FormAction(comment), fields);
+            Assert.Equal("2027-03-04 00:05", Db.Scalar("select to_char(Timestamp, 'YYYY-MM-DD HH24:MI') from Gm_Comments where SubmissionId = @p0 and Text like '%Budget%'", submissionId));
             Assert.Contains(MailsTo("apps_review@localhost"), m => m.Contains("<p>Budget <b>checked</b></p>") && m.Contains("Applications/Edit.aspx?submissionId=" + submissionId));
             Assert.Equal(2L, Db.Scalar("select count(*) from Gm_Comments where SubmissionId = @p0", submissionId));
 
