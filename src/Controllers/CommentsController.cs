@@ -21,7 +21,7 @@ namespace ZalmeTra.App.Controllers
             model.Date = now.ToString("MM/dd/yyyy");
 
             model.Hour = now.ToString("hh");
-            model.Minute = (now.Minute / 5 * 5).ToString();
+            model.Minute = (now.Minute / 5 * 5).ToString("00");
             model.Period = now.ToString("tt");
 
             for (int h = 1; h <= 12; h++)
