@@ -144,9 +144,9 @@ namespace ZalmeTra.App.Controllers
                     {
                         FileHelper.DeleteAttachment(submissionId, fieldId, value.StringValue);
                         value.StringValue = string.Empty;
+                        DbSession.SaveOrUpdate(value);
                     }
 
-                    DbSession.SaveOrUpdate(value);
                     transaction.Commit();
                 }
             }
