@@ -223,6 +223,7 @@ namespace ZalmeTra.App.Controls
             // one so the colspan matches the rendered header.
             int columnCount = 6;
 
+            if (Round.Grant.GrantType != null && Round.Grant.GrantType.Name.Equals("Scholars", StringComparison.CurrentCultureIgnoreCase)) columnCount++;
             if (Round.Grant.ShowGrantType) columnCount++;
             if (Round.Grant.ShowGrantPercent) columnCount++;
 
