@@ -93,7 +93,7 @@ namespace ZalmeTra.App.Rounds
 			var round = new Round();
 
 			round.Grant = grant;
-			round.Number = rounds.Count + 1;
+			round.Number = rounds.Count > 0 ? rounds.Max(r => r.Number) + 1 : 1;
 			round.Active = true;
 
 			using (var transaction = DbSession.BeginTransaction()) {
