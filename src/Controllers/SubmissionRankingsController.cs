@@ -277,6 +277,7 @@ namespace ZalmeTra.App.Controllers
                 foreach (var submission in assignments)
                 {
                     var item = model.Rankings.FirstOrDefault(im => im.SubmissionId == submission.Submission.Id.ToString());
+                    if (item == null) continue;
                     item.CreatedForFullName = submission.Submission.CreatedFor.FullNameAndDegrees;
                     item.AvailableRanks = new SelectList(availableRanks, "Value", "Text", item.SelectedRank);
                     item.RankBasedReview = round.RankBasedReview;
@@ -287,6 +288,7 @@ namespace ZalmeTra.App.Controllers
                 foreach (var submission in assignments)
                 {
                     var item = model.Rankings.FirstOrDefault(im => im.SubmissionId == submission.Submission.Id.ToString());
+                    if (item == null) continue;
                     var ranking = otherRankings.FirstOrDefault(sr => sr.Submission.Id == submission.Submission.Id);
                     if (ranking == null)
                     {
