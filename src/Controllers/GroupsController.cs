@@ -263,14 +263,15 @@ namespace ZalmeTra.App.Controllers
 				.SetFetchMode("Ranks", FetchMode.Join)
 				.UniqueResult<Group>();
 			group.WeightedRanking = model.WeightedRanking;
-			// All existing weights are replaced, so the weights posted back must cover every
-			// position from 1 to Submissions.Count.
+			// All existing weights are replaced by the posted ones, for positions 1 to
+			// Submissions.Count.
 			group.Ranks.Clear();
 			for (var rank = 0; rank < group.Submissions.Count; rank++)
 			{
-				// If a position is missing from the posted weights, w is null and the next lines
-				// throw.
+				// A position missing from the posted weights (a submission added after the form was
+				// loaded) gets no weight, so it counts as its own number, as the form offers it.
 				var w = model.Weights.FirstOrDefault(r => r.Position.ToInt() == (rank + 1));
+				if (w == null) continue;
 				var weight = new RankWeight();
 				weight.Group = group;
 				weight.Position = w.Position.ToInt();
