@@ -21,7 +21,7 @@ namespace ZalmeTra.App.Controllers
             model.Date = now.ToString("MM/dd/yyyy");
 
             model.Hour = now.ToString("hh");
-            model.Minute = (now.Minute / 5 * 5).ToString();
+            model.Minute = (now.Minute / 5 * 5).ToString("00");
             model.Period = now.ToString("tt");
 
             for (int h = 1; h <= 12; h++)
@@ -91,6 +91,8 @@ namespace ZalmeTra.App.Controllers
 
                 if (model.Period == "PM" && hour != 12)
                     hour += 12;
+                else if (model.Period == "AM" && hour == 12)
+                    hour = 0;
 
                 return new DateTime(datePart.Value.Year,
                                     datePart.Value.Month,

@@ -116,11 +116,12 @@ namespace ZalmeTra.App.Controllers
 
 			// Fetch submission rankings in round with either now-unassigned or newly-assigned submissions, since this particular competition group changed.
 			var removeCompetitionGroupUserIds = group.Members.Select(m => m.Id).ToArray();
-			// Despite the names, these are the ids that remain after the edit. The query keeps
-			// rankings of this group's members for submissions no longer in the group.
+			// Despite the names, these are the ids that remain after the edit. The query takes this
+			// group's rankings by its members for submissions no longer in the group.
 			var removeSubmissionIds = group.Submissions.Select(s => s.Submission.Id).ToArray();
 			var rankings = DbSession.CreateCriteria<SubmissionRanking>()
 				.Add(Restrictions.Eq("Round.Id", group.Round.Id))
+				.Add(Restrictions.Eq("Group.Id", group.Id))
 				.Add(Restrictions.Not(Restrictions.In("Submission.Id", removeSubmissionIds)))
 				.Add(Restrictions.In("Reviewer.Id", removeCompetitionGroupUserIds))
 				.List<SubmissionRanking>();
@@ -193,11 +194,12 @@ namespace ZalmeTra.App.Controllers
 
 			// Fetch submission rankings in round with either now-unassigned or newly-assigned users.
 			var removeSubmissionIds = group.Submissions.Select(s => s.Submission.Id).ToArray();
-			// Holds the remaining members. Rankings of this group's submissions by anyone outside
+			// Holds the remaining members. This group's rankings of its submissions by anyone outside
 			// the group are deleted, including rankings from reviewers who were never members.
 			var removeCompetitionGroupUserIds = group.Members.Select(m => m.Id).ToArray();
 			var rankings = DbSession.CreateCriteria<SubmissionRanking>()
 				.Add(Restrictions.Eq("Round.Id", group.Round.Id))
+				.Add(Restrictions.Eq("Group.Id", group.Id))
 				.Add(Restrictions.In("Submission.Id", removeSubmissionIds))
 				.Add(Restrictions.Not(Restrictions.In("Reviewer.Id", removeCompetitionGroupUserIds)))
 				.List<SubmissionRanking>();
@@ -261,14 +263,15 @@ namespace ZalmeTra.App.Controllers
 				.SetFetchMode("Ranks", FetchMode.Join)
 				.UniqueResult<Group>();
 			group.WeightedRanking = model.WeightedRanking;
-			// All existing weights are replaced, so the weights posted back must cover every
-			// position from 1 to Submissions.Count.
+			// All existing weights are replaced by the posted ones, for positions 1 to
+			// Submissions.Count.
 			group.Ranks.Clear();
 			for (var rank = 0; rank < group.Submissions.Count; rank++)
 			{
-				// If a position is missing from the posted weights, w is null and the next lines
-				// throw.
+				// A position missing from the posted weights (a submission added after the form was
+				// loaded) gets no weight, so it counts as its own number, as the form offers it.
 				var w = model.Weights.FirstOrDefault(r => r.Position.ToInt() == (rank + 1));
+				if (w == null) continue;
 				var weight = new RankWeight();
 				weight.Group = group;
 				weight.Position = w.Position.ToInt();

@@ -102,6 +102,10 @@ namespace ZalmeTra.App.Controllers
 
             var vm = new EditSubmissionRankingVm();
             var ranking = DbSession.Get<SubmissionRanking>(id);
+            if (ranking == null || ranking.Reviewer == null || ranking.Reviewer.Id != reviewer.Id)
+            {
+                return HttpNotFound();
+            }
             vm.Id = ranking.Id.ToString();
             vm.RoundId = ranking.Round.Id.ToString();
             vm.GroupId = ranking.Group.Id.ToString();
@@ -273,6 +277,7 @@ namespace ZalmeTra.App.Controllers
                 foreach (var submission in assignments)
                 {
                     var item = model.Rankings.FirstOrDefault(im => im.SubmissionId == submission.Submission.Id.ToString());
+                    if (item == null) continue;
                     item.CreatedForFullName = submission.Submission.CreatedFor.FullNameAndDegrees;
                     item.AvailableRanks = new SelectList(availableRanks, "Value", "Text", item.SelectedRank);
                     item.RankBasedReview = round.RankBasedReview;
@@ -283,6 +288,7 @@ namespace ZalmeTra.App.Controllers
                 foreach (var submission in assignments)
                 {
                     var item = model.Rankings.FirstOrDefault(im => im.SubmissionId == submission.Submission.Id.ToString());
+                    if (item == null) continue;
                     var ranking = otherRankings.FirstOrDefault(sr => sr.Submission.Id == submission.Submission.Id);
                     if (ranking == null)
                     {
@@ -349,7 +355,7 @@ namespace ZalmeTra.App.Controllers
                 if (savedRankings.Any(r => r.Rank == savedRanking.Rank && r.Id != savedRanking.Id))
                 {
                     // Have to adjust ranks here as will be breaking a tie.
-                    var sameAndHigherRankings = savedRankings.Where(r => r.Rank >= savedRanking.Rank && r.Id != savedRanking.Id);
+                    var sameAndHigherRankings = savedRankings.Where(r => r.Rank >= savedRanking.Rank && r.Id != savedRanking.Id).OrderBy(r => r.Rank);
                     using (var tx = DbSession.BeginTransaction())
                     {
                         SubmissionRanking highestTaken = null;

@@ -186,6 +186,11 @@ namespace ZalmeTra.App.Tests
 
             var groupSheet = Flat(grant.Browser.Get("/Rounds/Export.aspx?grantId=" + grant.Id + "&roundId=" + roundId + "&groupId=" + groupId + "&sortColumn=name&sortDirection=desc").Html);
             Assert.True(groupSheet.IndexOf("rdsheetbaker</a>") < groupSheet.IndexOf("rdsheetadams</a>"));
+
+            // The sheets are the administrator's, as Rounds/List is: a reviewer is turned away.
+            var reviewer = new Browser();
+            reviewer.SignIn(grant.Prefix + "rev1", "Review#1");
+            Assert.Equal("/AccessDenied.aspx", reviewer.Get("/Rounds/" + href).Url);
         }
 
         [Fact]
@@ -194,20 +199,24 @@ namespace ZalmeTra.App.Tests
             var grant = new Review("rdkeep");
             grant.Browser.Post(grant.List(), null, "btnAddRound");
             var roundId = grant.RoundId(1);
-            grant.Include(roundId, grant.Adams, grant.Baker);
-            Click(grant.Browser, grant.List(), "btnAddGroup_" + roundId);
+            grant.Include(roundId, grant.Adams, grant.Baker, grant.Chen);
+            Click(grant.Browser, Click(grant.Browser, grant.List(), "btnAddGroup_" + roundId), "btnAddGroup_" + roundId);
             var groupId = grant.GroupId(roundId, 1);
+            var other = grant.GroupId(roundId, 2);
             grant.Assign(groupId, grant.Adams, grant.Baker);
+            grant.Assign(other, grant.Baker, grant.Chen);
             grant.Rank(roundId, groupId, grant.Reviewer1, grant.Adams, 1, grant.Baker, 2);
             grant.Rank(roundId, groupId, grant.Reviewer2, grant.Adams, 2, grant.Baker, 1);
-            Func<string> left = () => (string)Db.Scalar("select string_agg(substr(u.Login, 7) || '/' || substr(r.Login, 7), ' ' order by u.Login, r.Login) from Gm_SubmissionRankings k " +
-                "join Gm_Submissions s using (SubmissionId) join Gm_Users u on u.UserId = s.CreatedForUserId join Gm_Users r on r.UserId = k.ReviewerUserId where k.RoundId = @p0", roundId);
+            // rev1 also reviews in the round's other group; those rankings are not this group's.
+            grant.Rank(roundId, other, grant.Reviewer1, grant.Baker, 1, grant.Chen, 2);
+            Func<string> left = () => (string)Db.Scalar("select string_agg(substr(u.Login, 7) || '/' || substr(r.Login, 7) || '/' || g.Number, ' ' order by u.Login, r.Login, g.Number) from Gm_SubmissionRankings k " +
+                "join Gm_Submissions s using (SubmissionId) join Gm_Users u on u.UserId = s.CreatedForUserId join Gm_Users r on r.UserId = k.ReviewerUserId join Gm_Groups g on g.GroupId = k.GroupId where k.RoundId = @p0", roundId);
 
             Submit(grant.Browser, grant.Browser.Ajax(HttpMethod.Get, "/mvc/Groups/Submissions/" + groupId), name => name.Contains("baker"));
-            Assert.Equal("baker/rev1 baker/rev2", left());
+            Assert.Equal("baker/rev1/1 baker/rev1/2 baker/rev2/1 chen/rev1/2", left());
 
             Submit(grant.Browser, grant.Browser.Ajax(HttpMethod.Get, "/mvc/Groups/Reviewers/" + groupId), name => name.Contains("rev2"));
-            Assert.Equal("baker/rev2", left());
+            Assert.Equal("baker/rev1/2 baker/rev2/1 chen/rev1/2", left());
         }
 
         [Fact]
@@ -241,21 +250,24 @@ namespace ZalmeTra.App.Tests
             group.WeightedRanking = true;
             group.Ranks.Add(new RankWeight { Position = 1, Weight = 10 });
             group.Ranks.Add(new RankWeight { Position = 2, Weight = 4 });
-            var s = Enumerable.Range(1, 3).Select(i => Entry(round, group, i)).ToList();
+            // The fourth application has no ranking yet: it comes last, not first.
+            var s = Enumerable.Range(1, 4).Select(i => Entry(round, group, i)).ToList();
             Ranks(round, a, s, 1, 2, 3);
             Ranks(round, b, s, 2, 1, 3);
             Ranks(round, a, s, null, null, null);
 
             new ColumnsProbe { Round = round, Group = group }.Compute();
 
-            Assert.Equal(new[] { 7m, 7m, 3m }, s.Select(x => x.AverageRanking));
-            Assert.Equal(new[] { 1, 1, 3 }, s.Select(x => x.OverallRanking));
+            Assert.Equal(new[] { 7m, 7m, 3m, 1000m }, s.Select(x => x.AverageRanking));
+            Assert.Equal(new[] { 1, 1, 3, 4 }, s.Select(x => x.OverallRanking));
 
             round.RankingMethod = RankingMethod.ScoreAll;
             group.WeightedRanking = false;
             new ColumnsProbe { Round = round, Group = group }.Compute();
-            Assert.Equal(new[] { 1.5m, 1.5m, 3m }, s.Select(x => x.AverageRanking));
-            Assert.Equal(new[] { 2, 2, 1 }, s.Select(x => x.OverallRanking));
+            Assert.Equal(new[] { 1.5m, 1.5m, 3m, 1000m }, s.Select(x => x.AverageRanking));
+            Assert.Equal(new[] { 2, 2, 1, 4 }, s.Select(x => x.OverallRanking));
+            new RowsProbe { Round = round, Group = group }.Compute();
+            Assert.Equal(new[] { 2, 2, 1, 4 }, s.Select(x => x.OverallRanking));
         }
 
         /// <summary>The computation of GroupReviewerRows.OnLoad, on repeaters that render nothing.</summary>
