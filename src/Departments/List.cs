@@ -46,9 +46,11 @@ namespace ZalmeTra.App.Departments
             if (!string.IsNullOrEmpty(tbGrantName.Text))
                 departmentNameFilter = tbGrantName.Text;
 
-            // Runs on every load, postbacks included, so the repeater is rebound before button
-            // events fire; the activate and deactivate handlers bind it again afterwards.
-            PopulateDepartmentList();
+            // Runs on every load but a row button's postback, whose rows (and the department ids
+            // their buttons carry) must stay as they were shown; the activate and deactivate
+            // handlers bind the list afterwards with the filter.
+            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptDepartments.UniqueID))
+                PopulateDepartmentList();
         }
 
         private void PopulateDepartmentList()

@@ -38,9 +38,11 @@ namespace ZalmeTra.App.OrganizationalUnits
             // filter applies.
             if (!string.IsNullOrEmpty(this.tbGrantName.Text)) this.organizationalUnitNameFilter = this.tbGrantName.Text;
 
-            // Runs on every load, postbacks included, before the activate and deactivate handlers,
-            // which then repopulate again.
-            this.PopulateOrganizationalUnitList();
+            // Runs on every load but a row button's postback, whose rows (and the unit ids their
+            // buttons carry) must stay as they were shown; the activate and deactivate handlers
+            // then repopulate with the filter.
+            if (!this.IsPostBack || !(this.Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(this.rptOrganizationalUnits.UniqueID))
+                this.PopulateOrganizationalUnitList();
         }
 
         private void PopulateOrganizationalUnitList()

@@ -30,8 +30,11 @@ namespace ZalmeTra.App.ThematicCenters {
             else {
                 thematicCenterStatusFilter = ThematicCenterStatus.Active;
             }
-            // Populate the list of Thematic Centers.
-            PopulateThematicCenterList();
+            // Populate the list of Thematic Centers, but not before a row button's event, whose
+            // rows (and the center ids their buttons carry) must stay as they were shown; the
+            // handlers populate it afterwards.
+            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptThematicCenters.UniqueID))
+                PopulateThematicCenterList();
         }
 
         // Querying to get the list of Thematic Centers based on filter values selected.

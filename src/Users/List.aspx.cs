@@ -82,7 +82,9 @@ namespace ZalmeTra.App.Users
 			// assign new url to the export hyperlink
 			hlExport.NavigateUrl = ExportUrl();
 
-			PopulateUserList();
+			// fill the list, but not before a row button's event: its rows (and the user ids they carry) stay as shown until its handler reloads the list
+			if (!Page.IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptUsers.UniqueID))
+				PopulateUserList();
 		}
 
 		private void PopulateUserList()

@@ -236,10 +236,15 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("Departments Child Health", view.Html);
             Assert.Contains("fin.ped@localhost", view.Html);
 
-            list = browser.Post(browser.Get("/Departments/List.aspx"), new Dictionary<string, string> { { "tbGrantName", "Lee" } }, "btnFilterDepartments");
+            var all = browser.Get("/Departments/List.aspx");
+            list = browser.Post(all, new Dictionary<string, string> { { "tbGrantName", "Lee" } }, "btnFilterDepartments");
             Assert.Contains("Departments Child Health", list.Html);
             Assert.DoesNotContain("Department of Surgery", list.Html);
-            list = browser.Post(list, Target(RowControl(list, "Departments Child Health", "lbDeactivateDepartment")));
+            // A name typed in the filter before a row's button is clicked changes that row's department.
+            var typed = Target(RowControl(all, "Departments Child Health", "lbDeactivateDepartment"));
+            typed["tbGrantName"] = "Lee";
+            list = browser.Post(all, typed);
+            Assert.Equal(false, Db.Scalar("select Active from Gm_Departments where DepartmentId = @p0", id));
             Assert.DoesNotContain("Departments Child Health", list.Html);
             var inactive = browser.Post(list, new Dictionary<string, string> { { "ddlStatus", "Inactive" } }, "btnFilterDepartments");
             browser.Post(inactive, Target(RowControl(inactive, "Departments Child Health", "lbActivateDepartment")));
