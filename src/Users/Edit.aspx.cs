@@ -498,12 +498,10 @@ namespace ZalmeTra.App.Users
                 user.Principals.Clear();
                 user.Principals = dpDelegateFor.Users;
 
-                // This reads the Applicant flag as stored, because the checkbox value is only
-                // applied further down. The delegate list is therefore saved only for users who
-                // were already applicants, which matches the panel being hidden for non-applicants
-                // when the page loads. Ticking Applicant takes effect on this save, but delegates
-                // can only be edited on the next one.
-                if (user.Applicant) {
+                // The delegate list is saved for users who were applicants or are made applicants
+                // on this save (the checkbox value itself is applied further down), so a new
+                // user's delegates come with its first save.
+                if (user.Applicant || cbApplicant.Checked) {
                     var newDelegates = dpMyDelegates.Users.Where(d => !user.Delegates.Contains(d)).ToList();
                     if (!cbDoNotNotify.Checked)
                     {

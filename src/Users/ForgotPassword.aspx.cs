@@ -363,7 +363,7 @@ namespace ZalmeTra.App.Users
 				user.Principals.Clear();
 				user.Principals = dpDelegateFor.Users;
 
-				if (user.Applicant)
+				if (user.Applicant || cbApplicant.Checked)
 				{
 					var delegatesAdded = this.dpMyDelegates.Users.Where(d => !this.user.Delegates.Contains(d)).ToList();
 

@@ -398,7 +398,7 @@ namespace ZalmeTra.App.Users
                 user.Principals.Clear();
                 user.Principals = dpDelegateFor.Users;
                 
-                if (user.Applicant)
+                if (user.Applicant || cbApplicant.Checked)
                 {
                     var addedDelegates = dpMyDelegates.Users.Where(d => !user.Delegates.Contains(d)).ToList();
                     if (!cbDoNotNotify.Checked) {
