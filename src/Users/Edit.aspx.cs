@@ -533,8 +533,9 @@ namespace ZalmeTra.App.Users
                 user.BasicResearcher = (ddlBasicResearcher.SelectedValue == "Yes" ? true : false);
                 user.OutcomesResearcher = (ddlOutcomesResearcher.SelectedValue == "Yes" ? true : false);
                 // The biosketch is replaced only when a new file is uploaded. Otherwise the stored
-                // file name is kept.
+                // file name is kept. A new user is saved first, so the file goes under its own id.
                 if (fuBiosketch.HasFile) {
+                    if (user.Id == 0) DbSession.Save(user);
                     user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);
                 }
                 user.ReviewerReasons = tbReviewerReasons.Text;

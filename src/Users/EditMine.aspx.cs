@@ -594,7 +594,9 @@ namespace ZalmeTra.App.Users
                     user.OutcomesResearcher = ddlOutcomesResearcher.SelectedValue == "Yes" ? true : false;
 
                     // An existing attachment is kept unless a new file is uploaded. This matches
-                    // the validators, which accept either one.
+                    // the validators, which accept either one. A login with no stored record is
+                    // saved first, so its files go under its own id.
+                    if (user.Id == 0 && (fuBiosketch.HasFile || fuNihStudyExperienceList.HasFile)) DbSession.Save(user);
                     if (fuBiosketch.HasFile)
                     {
                         user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);

@@ -430,6 +430,7 @@ namespace ZalmeTra.App.Users
 
                 if (fuBiosketch.HasFile)
                 {
+                    if (user.Id == 0) DbSession.Save(user); // a new user gets its id before its file is filed under it
                     user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);
                 }
 
