@@ -34,12 +34,12 @@ namespace ZalmeTra.App.Users
             base.OnLoad(e);
 
             // The user is loaded on every request, postbacks included, so the Edit link is rebuilt
-            // each time. If no user has this id, Get returns null and reading user.Id throws.
+            // each time. If no user has this id, Get returns null and LoadUser shows no user.
             if (userId.HasValue)
             {
                 user = DbSession.Get<User>(userId);
 
-                hlEdit.NavigateUrl = string.Format("~/Users/Edit.aspx?userId={0}", user.Id);
+                hlEdit.NavigateUrl = string.Format("~/Users/Edit.aspx?userId={0}", userId);
             }
 
             // The lookup list is filled before LoadUser because LoadUser ticks items in

@@ -77,7 +77,9 @@ namespace ZalmeTra.App.Tests
             var form = (int)Db.Scalar("insert into Gm_Forms (GrantId, FormType) values (@p0, 'Application') returning FormId", grant);
             var submission = (int)Db.Scalar("insert into Gm_Submissions (FormId, CreatedForUserId, CreatedByUserId) values (@p0, @p1, @p1) returning SubmissionId", form, user);
 
-            var page = Browser.Admin().Get("/Users/View.aspx?userId=" + user);
+            var admin = Browser.Admin();
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.Get("/Users/View.aspx?userId=987654").Status);
+            var page = admin.Get("/Users/View.aspx?userId=" + user);
             Assert.Contains("usr-view-vera", page.Html);
             Assert.Contains("Dr. Mentor Mae", page.Html);
             Assert.Contains("Department of Medicine", page.Html);
@@ -93,6 +95,7 @@ namespace ZalmeTra.App.Tests
         [Fact]
         public void AdministratorCreatesAndEditsUser()
         {
+            Db.AddUser("usr-newman-aide", "Aide#1");
             var browser = Browser.Admin();
             var edit = browser.Get("/Users/Edit.aspx");
             // Choosing the department lists its divisions and fills in its chief.
@@ -105,15 +108,18 @@ namespace ZalmeTra.App.Tests
             {
                 { "tbFirst", "" }, { "tbLast", "Usr-Newman" }, { "tbEmail", "usr-newman@localhost" }, { "ddlAcademicRank", "Other" },
                 { "tbAcademicRank", "Visiting Scholar" }, { "ddlGender", "Male" }, { Main + "cblThematicCenters$0", "4" }, { "cbSelfAdmin", "on" },
-                { "tbLogin", "usr-newman" }, { "ddlExternal", "Yes" }, { "tbPassword", "Newman#1" }, { "cbApplicant", "on" }
+                { "tbLogin", "usr-newman" }, { "ddlExternal", "Yes" }, { "tbPassword", "Newman#1" }, { "cbApplicant", "on" },
+                { Main + "dpMyDelegates$hfUsers", "[" + Data(Lookup(browser, "Delegate", "usr-newman-aide", 0)) + "]" }
             };
             var refused = browser.Post(edit, fields, "btnSave");
             Assert.Contains("First name is required.", refused.Html);
             Assert.Null(Db.Scalar("select UserId from Gm_Users where Login = 'usr-newman'"));
 
             fields["tbFirst"] = "Nils";
-            Assert.Equal("/Users/List.aspx", browser.Post(refused, fields, "btnSave").Url);
+            Assert.Equal("/Users/List.aspx", browser.Post(refused, fields, "btnSave", Biosketch("nils-bio.pdf")).Url);
             var id = (int)Db.Scalar("select UserId from Gm_Users where Login = 'usr-newman'");
+            Assert.True(File.Exists(ProfileFile(id, "nils-bio.pdf")));
+            Assert.Equal(1L, Db.Scalar("select count(*) from Gm_Delegations where PrincipalUserId = @p0", id));
             Assert.Equal("Visiting Scholar|2|true|true", Db.Scalar("select AcademicRank || '|' || DivisionId || '|' || Applicant || '|' || ProfileComplete from Gm_Users where UserId = @p0", id).ToString());
             Assert.Equal(4, Db.Scalar("select ThematicCenterId from Gm_UserThematicCenters where UserId = @p0", id));
             Assert.Equal("/Grants/ListOpen.aspx", new Browser().SignIn("usr-newman", "Newman#1").Url);
@@ -151,6 +157,14 @@ namespace ZalmeTra.App.Tests
 
                 // Signed in now, the person finds the saved profile on the same page.
                 Assert.Contains("value=\"usr-corp@localhost\"", browser.Get("/Users/EditMine.aspx").Html);
+
+                // Another first sign-in applies to become a reviewer, with its biosketch, on its first save.
+                Db.Scalar("update Gm_Users set Login = 'usr-corp-first' where Login = 'corpuser'");
+                var second = new Browser();
+                var form = second.Post(second.SignIn("corpuser", "Corp#2026"), new Dictionary<string, string> { { "__EVENTTARGET", Main + "lbBecomeReviewer" }, { "ddlAcademicRank", "Professor" } });
+                fields["ddlNihStudyExperience"] = "No";
+                Assert.Contains("your application to become a reviewer has been sent", second.Post(form, fields, "btnSave", Biosketch("corp-bio.pdf")).Html);
+                Assert.True(File.Exists(ProfileFile((int)Db.Scalar("select UserId from Gm_Users where Login = 'corpuser'"), "corp-bio.pdf")));
             }
             finally
             {
@@ -175,14 +189,13 @@ namespace ZalmeTra.App.Tests
             var refused = browser.Post(form, fields, "btnSave");
             Assert.Contains("Please upload your biosketch.", refused.Html);
 
-            var files = new Dictionary<string, Tuple<string, byte[]>> { { "fuBiosketch", Tuple.Create("ada-bio.pdf", new byte[] { 37, 80, 68, 70 }) } };
             fields["tbReviewerReasons"] = "I know pilot grants.";
-            var done = browser.Post(refused, fields, "btnSave", files);
+            var done = browser.Post(refused, fields, "btnSave", Biosketch("ada-bio.pdf"));
             Assert.Contains("your application to become a reviewer has been sent", done.Html);
             Assert.Equal("true|true|ada-bio.pdf", Db.Scalar("select InterestInReviewing || '|' || ReviewerRequested || '|' || Biosketch from Gm_Users where Login = 'usr-rev-ada'").ToString());
             Assert.Contains(MailsTo("grants-admin@localhost"), m => m.Contains("Subject: New Application To Become A Reviewer") && m.Contains("Corin Usr has applied"));
             var id = (int)Db.Scalar("select UserId from Gm_Users where Login = 'usr-rev-ada'");
-            Assert.True(File.Exists(Path.Combine(SiteFixture.Root, "content", "ProfileAttachments", id.ToString("D9").Substring(0, 3), id.ToString("D9").Substring(3, 3), id.ToString("D9").Substring(6, 3), "biosketch", "ada-bio.pdf")));
+            Assert.True(File.Exists(ProfileFile(id, "ada-bio.pdf")));
         }
 
         [Fact]
@@ -317,6 +330,20 @@ namespace ZalmeTra.App.Tests
             fields["tbPhone"] = "555-0199";
             Assert.Equal("/Users/List.aspx", browser.Post(refused, fields, "btnSave").Url);
             Assert.Equal("555-0199|Instructor|Department of Surgery|SURG|Lindqvist, Helen|true", Db.Scalar("select Phone || '|' || AcademicRank || '|' || DepartmentName || '|' || DepartmentCode || '|' || DepartmentChief || '|' || ReviewMghMit from Gm_Users where UserId = @p0", user).ToString());
+
+            // A new user, made an applicant with a delegate and a biosketch in the same save.
+            var login = "usr-old-new-" + page.ToLower();
+            Db.AddUser(login + "-aide", "Aide#1");
+            var created = new Dictionary<string, string>
+            {
+                { "tbFirst", "Olga" }, { "tbLast", "Usr" }, { "tbEmail", login + "@localhost" }, { "tbPhone", "555-0198" }, { "tbDegrees", "PhD" },
+                { "ddlAcademicRank", "Professor" }, { "ddlDepartmentChief", "Santos, Maria" }, { "cbSelfAdmin", "on" }, { "tbLogin", login }, { "cbApplicant", "on" },
+                { Main + "dpMyDelegates$hfUsers", "[" + Data(Lookup(browser, "Delegate", login + "-aide", 0)) + "]" }
+            };
+            Assert.Equal("/Users/List.aspx", browser.Post(browser.Get("/Users/" + page + ".aspx"), created, "btnSave", Biosketch(login + ".pdf")).Url);
+            var id = (int)Db.Scalar("select UserId from Gm_Users where Login = @p0", login);
+            Assert.True(File.Exists(ProfileFile(id, login + ".pdf")));
+            Assert.Equal(1L, Db.Scalar("select count(*) from Gm_Delegations where PrincipalUserId = @p0", id));
         }
 
         [Fact]
@@ -344,6 +371,18 @@ namespace ZalmeTra.App.Tests
                 { "ddlAcademicRank", "Professor" }, { "ddlGender", "Female" }, { "ddlRace", "White" }, { "ddlEthnicity", "Non-Hispanic" },
                 { "ddlDepartment", "1" }, { "ddlGrantOrganizationalUnit", "1" }, { Main + "cblThematicCenters$0", "4" }, { "cbSelfAdmin", "on" }
             };
+        }
+
+        private static Dictionary<string, Tuple<string, byte[]>> Biosketch(string fileName)
+        {
+            return new Dictionary<string, Tuple<string, byte[]>> { { "fuBiosketch", Tuple.Create(fileName, new byte[] { 37, 80, 68, 70 }) } };
+        }
+
+        /// <summary>Where a user's uploaded biosketch is kept: its id split in three folders.</summary>
+        private static string ProfileFile(int userId, string fileName)
+        {
+            var d9 = userId.ToString("D9");
+            return Path.Combine(SiteFixture.Root, "content", "ProfileAttachments", d9.Substring(0, 3), d9.Substring(3, 3), d9.Substring(6, 3), "biosketch", fileName);
         }
 
         private static string Lookup(Browser browser, string action, string login, int subjectUserId)
