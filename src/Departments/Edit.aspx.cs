@@ -76,7 +76,7 @@ namespace ZalmeTra.App.Departments
                 {
                     department = DbSession.Get<Models.Department>(departmentId);
                 }
-                else
+                if (department == null)
                 {
                     // New departments start active; an existing one keeps its Active flag.
                     department = new Models.Department();

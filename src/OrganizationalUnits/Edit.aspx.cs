@@ -131,7 +131,8 @@ namespace ZalmeTra.App.OrganizationalUnits
                     // name, code and chief fields are edited.
                     organizationalUnit = DbSession.Get<OrganizationalUnit>(organizationalUnitId);
                 }
-                else
+                // No id, or one that matches no unit (the form then loaded empty): a new unit.
+                if (organizationalUnit == null)
                 {
                     organizationalUnit = new OrganizationalUnit();
                     organizationalUnit.Type = organizationalUnitType;

@@ -64,8 +64,7 @@ namespace ZalmeTra.App.ThematicCenters
                 {
                     ThematicCenter thematicCenter = DbSession.Get<ThematicCenter>(thematicCenterId);
 
-                    // An unknown id leaves the fields empty, but saving with that id still goes
-                    // through the Get path.
+                    // An unknown id leaves the fields empty, and saving then creates a new center.
                     if (thematicCenter != null)
                     {
                         hfThematicCenterId.Value = thematicCenter.Id.ToString();
@@ -89,9 +88,9 @@ namespace ZalmeTra.App.ThematicCenters
                     // An id was given in the QueryString, so retrieve the object from the database
                     thematicCenter = DbSession.Get<ThematicCenter>(thematicCenterId);
                 }
-                else
+                if (thematicCenter == null)
                 {
-                    // Create a new instance of the ThematicCenter objectf
+                    // None given, or none found: create a new instance of the ThematicCenter objectf
                     thematicCenter = new ThematicCenter();
                     // Only new centers are set active; editing never changes Active.
                     thematicCenter.Active = true;
