@@ -83,6 +83,11 @@ namespace ZalmeTra.App.Users
 
                 tbDivisionChief.Text = string.Empty;
                 tbDivisionChiefEmail.Text = string.Empty;
+            } else {
+                // The blank item: no department, so no division or chiefs are left from the old one.
+                ddlDivision.Items.Clear();
+                ddlDivision.Items.Add(new ListItem());
+                tbDepartmentChief.Text = tbDepartmentChiefEmail.Text = tbDivisionChief.Text = tbDivisionChiefEmail.Text = string.Empty;
             }
         }
 
