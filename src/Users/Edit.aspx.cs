@@ -83,6 +83,11 @@ namespace ZalmeTra.App.Users
 
                 tbDivisionChief.Text = string.Empty;
                 tbDivisionChiefEmail.Text = string.Empty;
+            } else {
+                // The blank item: no department, so no division or chiefs are left from the old one.
+                ddlDivision.Items.Clear();
+                ddlDivision.Items.Add(new ListItem());
+                tbDepartmentChief.Text = tbDepartmentChiefEmail.Text = tbDivisionChief.Text = tbDivisionChiefEmail.Text = string.Empty;
             }
         }
 
@@ -498,12 +503,10 @@ namespace ZalmeTra.App.Users
                 user.Principals.Clear();
                 user.Principals = dpDelegateFor.Users;
 
-                // This reads the Applicant flag as stored, because the checkbox value is only
-                // applied further down. The delegate list is therefore saved only for users who
-                // were already applicants, which matches the panel being hidden for non-applicants
-                // when the page loads. Ticking Applicant takes effect on this save, but delegates
-                // can only be edited on the next one.
-                if (user.Applicant) {
+                // The delegate list is saved for users who were applicants or are made applicants
+                // on this save (the checkbox value itself is applied further down), so a new
+                // user's delegates come with its first save.
+                if (user.Applicant || cbApplicant.Checked) {
                     var newDelegates = dpMyDelegates.Users.Where(d => !user.Delegates.Contains(d)).ToList();
                     if (!cbDoNotNotify.Checked)
                     {
@@ -535,8 +538,9 @@ namespace ZalmeTra.App.Users
                 user.BasicResearcher = (ddlBasicResearcher.SelectedValue == "Yes" ? true : false);
                 user.OutcomesResearcher = (ddlOutcomesResearcher.SelectedValue == "Yes" ? true : false);
                 // The biosketch is replaced only when a new file is uploaded. Otherwise the stored
-                // file name is kept.
+                // file name is kept. A new user is saved first, so the file goes under its own id.
                 if (fuBiosketch.HasFile) {
+                    if (user.Id == 0) DbSession.Save(user);
                     user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);
                 }
                 user.ReviewerReasons = tbReviewerReasons.Text;

@@ -363,7 +363,7 @@ namespace ZalmeTra.App.Users
 				user.Principals.Clear();
 				user.Principals = dpDelegateFor.Users;
 
-				if (user.Applicant)
+				if (user.Applicant || cbApplicant.Checked)
 				{
 					var delegatesAdded = this.dpMyDelegates.Users.Where(d => !this.user.Delegates.Contains(d)).ToList();
 
@@ -400,6 +400,7 @@ namespace ZalmeTra.App.Users
 
 				if (fuBiosketch.HasFile)
 				{
+					if (user.Id == 0) DbSession.Save(user); // a new user gets its id before its file is filed under it
 					user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);
 				}
 

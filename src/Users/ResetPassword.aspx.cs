@@ -398,7 +398,7 @@ namespace ZalmeTra.App.Users
                 user.Principals.Clear();
                 user.Principals = dpDelegateFor.Users;
                 
-                if (user.Applicant)
+                if (user.Applicant || cbApplicant.Checked)
                 {
                     var addedDelegates = dpMyDelegates.Users.Where(d => !user.Delegates.Contains(d)).ToList();
                     if (!cbDoNotNotify.Checked) {
@@ -430,6 +430,7 @@ namespace ZalmeTra.App.Users
 
                 if (fuBiosketch.HasFile)
                 {
+                    if (user.Id == 0) DbSession.Save(user); // a new user gets its id before its file is filed under it
                     user.Biosketch = FileHelper.SaveProfileAttachment(user.Id, "biosketch", fuBiosketch.FileName, fuBiosketch.FileContent);
                 }
 
