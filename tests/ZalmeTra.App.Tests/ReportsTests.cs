@@ -161,6 +161,9 @@ namespace ZalmeTra.App.Tests
             Assert.DoesNotContain("List check - Copy 1", deleted.Html);
             Assert.Contains("<td>List check</td>", deleted.Html);
             Assert.Equal(0L, Db.Scalar("select count(*) from Gm_DynamicReportColumns where DynamicReportId = @p0", copy));
+            // The deleted report's Edit link opens the builder as a new report.
+            Assert.Equal("0", (string)JObject.Parse(browser.Get("/Reports/Dynamic/Edit.aspx?reportId=" + copy).FormFields()["ctl00$MainContent$hfReport"])["id"]);
+
         }
 
         [Fact]

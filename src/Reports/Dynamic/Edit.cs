@@ -143,9 +143,9 @@ namespace ZalmeTra.App.Reports.Dynamic
                 DynamicReport report = new DynamicReport();
                 if (this.reportId.HasValue)
                 {
-                    // Get returns null for an unknown id, and the property reads below would then
-                    // throw.
-                    report = DbSession.Get<DynamicReport>(this.reportId.Value);
+                    // Get returns null for an unknown or deleted id; the page then acts as a new
+                    // report.
+                    report = DbSession.Get<DynamicReport>(this.reportId.Value) ?? new DynamicReport();
                 }
                 else
                 {
