@@ -164,6 +164,15 @@ namespace ZalmeTra.App.Tests
             // The deleted report's Edit link opens the builder as a new report.
             Assert.Equal("0", (string)JObject.Parse(browser.Get("/Reports/Dynamic/Edit.aspx?reportId=" + copy).FormFields()["ctl00$MainContent$hfReport"])["id"]);
 
+            // A second tab still lists a report deleted in the first: its Duplicate and Delete
+            // change nothing, and act on no other report.
+            var tab = browser.Post(deleted, new Dictionary<string, string> { { "__EVENTTARGET", Command(deleted, "List check", "lbDuplicate") } });
+            browser.Post(tab, new Dictionary<string, string> { { "__EVENTTARGET", Command(tab, "List check", "lbDelete") } });
+            var stale = browser.Post(tab, new Dictionary<string, string> { { "__EVENTTARGET", Command(tab, "List check", "lbDuplicate") } });
+            Assert.Contains("<td>List check - Copy 1</td>", stale.Html);
+            Assert.DoesNotContain("Copy 1 - Copy 1", stale.Html);
+            Assert.Contains("<td>List check - Copy 1</td>", browser.Post(tab, new Dictionary<string, string> { { "__EVENTTARGET", Command(tab, "List check", "lbDelete") } }).Html);
+            Assert.Equal(1L, Db.Scalar("select count(*) from Gm_DynamicReports where Title like 'List check%'"));
         }
 
         [Fact]

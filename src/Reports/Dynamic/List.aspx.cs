@@ -16,7 +16,10 @@ namespace ZalmeTra.App.Reports.Dynamic
 
         protected override void OnLoad(EventArgs e)
         {
-            PopulateReportList();
+            // On a postback the rows come back from view state, so Duplicate and Delete get the id
+            // of the row that was clicked even if the reports changed since the page was sent.
+            if (!IsPostBack)
+                PopulateReportList();
 
             base.OnLoad(e);
         }
@@ -83,6 +86,10 @@ namespace ZalmeTra.App.Reports.Dynamic
             using (var tx = DbSession.BeginTransaction())
             {
                 var report = DbSession.Get<DynamicReport>(reportId);
+                // A report deleted since the page was sent, e.g. from a second tab, has nothing to
+                // copy.
+                if (report == null)
+                    return;
 
                 // Copy titles are numbered from 1 upward until one is found that no other report
                 // uses; e.g. with "Budget - Copy 1" taken, the copy becomes "Budget - Copy 2".
@@ -164,9 +171,10 @@ namespace ZalmeTra.App.Reports.Dynamic
             using (var tx = DbSession.BeginTransaction())
             {
                 // Get returns null when the id no longer matches a report, for example after a
-                // second delete from a stale page.
+                // second delete from a stale page; that report is already gone.
                 var report = DbSession.Get<DynamicReport>(reportId);
-                DbSession.Delete(report);
+                if (report != null)
+                    DbSession.Delete(report);
 
                 tx.Commit();
             }
