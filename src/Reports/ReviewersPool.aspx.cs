@@ -320,6 +320,11 @@ namespace ZalmeTra.App.Reports {
 
 			rowCount++;
 			
+			// The grant list cells wrap in a style of their own, so the workbook's shared default
+			// style stays as it is.
+			var wrapStyle = workbook.CreateCellStyle();
+			wrapStyle.WrapText = true;
+
 			// Uses the same grouping as the on-page table: one spreadsheet row per user, filled
 			// from the group's first row.
 			foreach (var userGroup in data.GroupBy(r => r.UserId)) {
@@ -366,7 +371,7 @@ namespace ZalmeTra.App.Reports {
 				// Appends the grant list as the final cell, which matches the last header column.
 				var cell = row.CreateCell(j++);
 				cell.SetCellValue(sb);
-				cell.CellStyle.WrapText = true;
+				cell.CellStyle = wrapStyle;
 
 				rowCount++;
 			}

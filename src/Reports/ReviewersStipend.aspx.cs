@@ -228,6 +228,9 @@ namespace ZalmeTra.App.Reports
             // "$.50".
             currencyStyle.DataFormat = xlsWorkBook.CreateDataFormat().GetFormat("$#,###.00");
 
+            ICellStyle wrapStyle = xlsWorkBook.CreateCellStyle();
+            wrapStyle.WrapText = true;
+
             List<IGrouping<ReviewersStipendRowKey, ReviewersStipendRow>> groups = null;
             if (ddlReportType.SelectedValue == "Aggregate")
                 groups = rows.GroupBy(r => new ReviewersStipendRowKey { UserId = r.UserId, RoundId = r.RoundId, GroupId = r.GroupId }, new ReviewersStipendRowAggregateComparer()).ToList();
@@ -255,10 +258,9 @@ namespace ZalmeTra.App.Reports
                 string rounds = string.Join("\n", g.Select(rr => "Round " + rr.RoundNumber + " Group " + rr.GroupNumber).ToArray());
                 var roundsCell = row.CreateCell(colCounter);
                 roundsCell.SetCellValue(rounds);
-                // This row never gets its own style, so CellStyle here is the workbook's shared
-                // default style. Turning on wrapping therefore affects every cell that uses the
-                // default style, not only this one.
-                roundsCell.CellStyle.WrapText = true;
+                // Wrapping comes from a style of its own, so the workbook's shared default style,
+                // which every other unstyled cell uses, stays as it is.
+                roundsCell.CellStyle = wrapStyle;
                 colCounter++;
 
                 Int32 applicationsAssigned = 0;
