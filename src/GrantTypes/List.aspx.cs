@@ -39,9 +39,11 @@ namespace ZalmeTra.App.GrantTypes
                 grantTypeStatusFilter = GrantTypeStatus.Active;
             }
 
-            // Rebinding here also runs before the activate and deactivate handlers. Those handlers
-            // bind again afterwards so the list shows the change.
-            PopulateGrantTypeList();
+            // Runs on every load but a row button's postback, whose rows (and the grant type ids
+            // their buttons carry) must stay as they were shown; the activate and deactivate
+            // handlers bind the list afterwards with the filter.
+            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptGrantTypes.UniqueID))
+                PopulateGrantTypeList();
         }
 
         private void PopulateGrantTypeList()

@@ -174,6 +174,13 @@ namespace ZalmeTra.App.Tests
             var active = browser.Post(inactive, Target(RowControl(inactive, "GrantTypes Fellows", "lbActivateGrantType")));
             Assert.DoesNotContain("GrantTypes Fellows", active.Html);
             Assert.Equal(true, Db.Scalar("select Active from Gm_GrantTypes where GrantTypeId = @p0", id));
+
+            // A status chosen before a row's button is clicked leaves the button on its own row's grant type.
+            var shown = browser.Get("/GrantTypes/List.aspx");
+            var chosen = Target(RowControl(shown, "GrantTypes Fellows", "lbDeactivateGrantType"));
+            chosen["ddlStatus"] = "Inactive";
+            browser.Post(shown, chosen);
+            Assert.Equal(false, Db.Scalar("select Active from Gm_GrantTypes where GrantTypeId = @p0", id));
         }
 
         [Fact]
