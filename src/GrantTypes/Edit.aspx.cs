@@ -80,11 +80,11 @@ namespace ZalmeTra.App.GrantTypes
 
                 if (grantTypeId != null)
                 {
-                    // Get returns null for an unknown id, so the Name assignment below would
-                    // throw.
+                    // Get returns null for an unknown id (the form then loaded empty): a new
+                    // grant type is made below.
                     grantType = DbSession.Get<GrantType>(grantTypeId);
                 }
-                else
+                if (grantType == null)
                 {
                     grantType = new GrantType();
                     // New grant types start active; existing ones keep their Active flag.
