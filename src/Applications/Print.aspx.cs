@@ -75,10 +75,14 @@ namespace ZalmeTra.App.Applications
         protected override void OnInit (EventArgs e)
         {
             // If Acts as user is defined and is different from logged in user for report auth check
-            if ((CurrentUser.Administrator || CurrentUser.Reviewer) && actsAsUserId.HasValue)
+            // (only an administrator acts as another user)
+            if (CurrentUser.Administrator && actsAsUserId.HasValue)
                 actsAsUser = DbSession.Get<User>(actsAsUserId.Value);
             else
                 actsAsUser = CurrentUser;
+
+            // An unknown user is denied
+            if (actsAsUser == null) Response.Redirect("~/AccessDenied.aspx");
 
             // Only administrators may act as an administrator
             if (actsAsUser != null && actsAsUser.Administrator && !CurrentUser.Administrator)

@@ -89,8 +89,11 @@ namespace ZalmeTra.App.Tests
                 Assert.Equal(ann, print(browser, s.SubAnn, ""));
                 Assert.Equal("/AccessDenied.aspx", print(browser, s.SubBob, ""));
             }
-            // A reviewer may not act as an administrator; an administrator prints anything.
-            Assert.Equal("/AccessDenied.aspx", print(SignIn(s.Tag + "rita"), s.SubAnn, "&actsAsUserId=1"));
+            // Only an administrator acts as another user: Rita, as an administrator or as the applicant
+            // Bob, still prints only what she reviews. An administrator prints anything.
+            var rita = SignIn(s.Tag + "rita");
+            Assert.Equal("/AccessDenied.aspx", print(rita, s.SubBob, "&actsAsUserId=1"));
+            Assert.Equal("/AccessDenied.aspx", print(rita, s.SubBob, "&actsAsUserId=" + Db.Scalar("select CreatedForUserId from Gm_Submissions where SubmissionId = @p0", s.SubBob)));
             Assert.Equal(bob, print(SignIn("admin", "Admin#2026"), s.SubBob, ""));
             Assert.StartsWith("/Login.aspx", print(new Browser(), s.SubAnn, ""));
         }
