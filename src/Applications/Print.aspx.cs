@@ -110,6 +110,8 @@ namespace ZalmeTra.App.Applications
 					.SetResultTransformer(Transformers.DistinctRootEntity)
 					.List<Submission>().ToList();
 
+				if (submissions.Count == 0) Response.Redirect("~/AccessDenied.aspx");
+
 				form = DbSession.CreateCriteria<Form>()
 				    .Add(Restrictions.Eq("Id", submissions.First().Form.Id))
                     .SetFetchMode("Objects", FetchMode.Join)
