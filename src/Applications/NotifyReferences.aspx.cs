@@ -23,6 +23,11 @@ namespace ZalmeTra.App.Applications
             if (Request.QueryString["submissionId"].IsNotNullOrEmpty())
                 submission = DbSession.Get<Submission>(Request.QueryString["submissionId"].ToInt());
 
+            // An unknown submission is denied; non-administrators must own the submission or be a
+            // delegate of its owner, as in Edit
+            if (submission == null || (!CurrentUser.Administrator && !submission.UserIsOwnerOrOwnerDelegate(CurrentUser)))
+                Response.Redirect(GetWebRoot() + "/AccessDenied.aspx");
+
             form = DbSession.Get<Form>(submission.Form.Id);
 
             base.OnInit(e);

@@ -308,6 +308,7 @@ namespace ZalmeTra.App.Tests
             other.SignIn("apps_other", Password);
             Assert.Equal("/AccessDenied.aspx", other.Get(edit).Url);
             Assert.Equal("/AccessDenied.aspx", other.Get(view).Url);
+            Assert.Equal("/AccessDenied.aspx", other.Get("/Applications/NotifyReferences.aspx?submissionId=" + submissionId).Url);
             Assert.Equal("/AccessDenied.aspx", other.Get("/Applications/List.aspx?formId=" + form.FormId).Url);
         }
 
