@@ -108,6 +108,11 @@ namespace ZalmeTra.App.Tests
             var paragraph = NewObject("ParagraphTextObject", ref counter);
             html = new Browser().Ajax(HttpMethod.Post, "/Forms/RenderObject.aspx", new Dictionary<string, string> { { "formObject", paragraph.ToString() } }).Html;
             Assert.Matches("<textarea id=\"Field-\\d+\" disabled=\"true\" style=\"width: 500px; height: 150px;\"></textarea>", html);
+
+            var table = NewObject("TableObject", ref counter);
+            table["properties"]["columns"][1]["title"] = "Cost <b>USD</b>";
+            html = new Browser().Ajax(HttpMethod.Post, "/Forms/RenderObject.aspx", new Dictionary<string, string> { { "formObject", Escape(table.ToString()) } }).Html;
+            Assert.Contains("<th>Column 1</th><th>Cost &lt;b&gt;USD&lt;/b&gt;</th>", html);
         }
 
         [Fact]

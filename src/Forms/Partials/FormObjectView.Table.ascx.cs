@@ -47,7 +47,7 @@ namespace ZalmeTra.App.Forms.Partials
 
 			ltrTableHead.Text = "<tr>";
 			foreach (TableObjectColumn tbColumn in ViewModel.Properties.Columns) {
-				ltrTableHead.Text += string.Format("<th>{0}</th>", tbColumn.Title);
+				ltrTableHead.Text += string.Format("<th>{0}</th>", Server.HtmlEncode(tbColumn.Title));
 			}
 			ltrTableHead.Text += "</tr>";
 
