@@ -162,10 +162,13 @@ namespace ZalmeTra.App.Tests
             var form = AddGrantWithForm("Apps Review Grant");
             var submissionId = AddSubmission(form, AddApplicant("apps_review"), 2, 6);
             Db.Scalar("insert into Gm_SubmissionValues (SubmissionId, FieldId, ObjectId, FormId, StringValue) select @p0, FieldId, ObjectId, @p1, 'Reviewed study' from Gm_Fields where FieldId = @p2", submissionId, form.FormId, form.Fields["title"]);
+            Db.Scalar("insert into Gm_SubmissionValues (SubmissionId, FieldId, ObjectId, FormId, StringValue) select @p0, FieldId, ObjectId, @p1, '<p>Aims <b>first</b></p><small>draft</small>' from Gm_Fields where FieldId = @p2", submissionId, form.FormId, form.Fields["abstract"]);
             var owner = new Browser();
             owner.SignIn("apps_review", Password);
             var own = owner.Get("/Applications/View.aspx?submissionId=" + submissionId);
             Assert.Contains("Reviewed study", own.Html);
+            // The abstract keeps the editor's bold; other markup shows as text.
+            Assert.Contains("<p>Aims <b>first</b></p>&lt;small&gt;draft&lt;/small&gt;", own.Html);
             Assert.DoesNotContain("ddlStatus", own.Html);
 
             var admin = new Browser();

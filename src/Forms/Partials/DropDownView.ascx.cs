@@ -61,7 +61,7 @@ namespace ZalmeTra.App.Forms.Partials
                 if (this.SubmittedValue != null)
                 {
                     var valueLabel = new Literal();
-                    valueLabel.Text = this.SubmittedValue.StringValue;
+                    valueLabel.Text = Server.HtmlEncode(this.SubmittedValue.StringValue);
                     panel.Controls.Add(valueLabel);
                 }
 

@@ -170,7 +170,7 @@ namespace ZalmeTra.App.Forms.Partials
 					var submissionId = this.SubmittedValue.Submission.Id;
 					var fieldId = this.ViewModel.Field.Id;
 					var downloadLink = new HyperLink();
-					downloadLink.Text = this.SubmittedValue.StringValue;
+					downloadLink.Text = Server.HtmlEncode(this.SubmittedValue.StringValue);
 					downloadLink.NavigateUrl = FileHelper.GetAttachmentUrl(submissionId, fieldId, this.SubmittedValue.StringValue);
 					downloadLink.Target = "_blank";
 					this.phField.Controls.Add(downloadLink);
@@ -212,7 +212,7 @@ namespace ZalmeTra.App.Forms.Partials
 					var fieldId = this.ViewModel.Field.Id;
 					fileNameField.Value = this.SubmittedValue.StringValue;
 					var downloadLink = new HyperLink();
-					downloadLink.Text = this.SubmittedValue.StringValue;
+					downloadLink.Text = Server.HtmlEncode(this.SubmittedValue.StringValue);
 					downloadLink.NavigateUrl = FileHelper.GetAttachmentUrl(submissionId, fieldId, this.SubmittedValue.StringValue);
 					downloadLink.Target = "_blank";
 					downloadLink.CssClass = "download-link";

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZalmeTra.App.Helpers;
@@ -57,7 +58,7 @@ namespace ZalmeTra.App.Forms.Partials
                 if (SubmittedValue != null)
                 {
                     var ltrValue = new Literal();
-                    ltrValue.Text = SubmittedValue.StringValue;
+                    ltrValue.Text = EditorMarkup(SubmittedValue.StringValue);
                     pnlField.Controls.Add(ltrValue);
                 }
                 phField.Controls.Add(pnlField);
@@ -78,7 +79,7 @@ namespace ZalmeTra.App.Forms.Partials
                 var submittedValue = SubmittedValue;
                 if (submittedValue != null)
                 {
-                    textBox.Text = submittedValue.StringValue;
+                    textBox.Text = EditorMarkup(submittedValue.StringValue);
                 }
 
                 phField.Controls.Add(textBox);
@@ -102,6 +103,17 @@ namespace ZalmeTra.App.Forms.Partials
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The stored text HTML-encoded, except the rich-text editor's own tags (bold, italic,
+        /// underline, lists, paragraphs and line breaks, with no attributes) and character
+        /// references, so any other markup shows as text.
+        /// </summary>
+        private string EditorMarkup(string value)
+        {
+            return Regex.Replace(Server.HtmlEncode(value ?? string.Empty), @"&lt;(/?(?:b|i|u|ul|ol|li|p|div|br)\s*/?)&gt;|&amp;(#?\w+;)",
+                m => m.Groups[1].Success ? "<" + m.Groups[1].Value + ">" : "&" + m.Groups[2].Value, RegexOptions.IgnoreCase);
         }
 
         protected bool ShowLabel()
