@@ -11,7 +11,13 @@ namespace ZalmeTra.App.Forms
 		{
 			var formObject = FormObjectHelper.DeserializeFromJson(Request.Form["formObject"]);
 			
-			var control = LoadControl(string.Format("~/Forms/Partials/{0}View.ascx", formObject.ObjectType.Replace("Object", "")));
+			// The type goes into a virtual path, so separators, wildcards and ".." are rejected with
+			// a 400 before LoadControl, as in RenderSettings.
+			string viewName = formObject.ObjectType.Replace("Object", "");
+			if (viewName.IndexOfAny(new[] { '/', '\\', ':', '?', '#', '*', '%' }) >= 0 || viewName.Contains(".."))
+				throw new System.Web.HttpException(400, "Invalid form object type.");
+
+			var control = LoadControl(string.Format("~/Forms/Partials/{0}View.ascx", viewName));
 			((IFormObjectView)control).Mode = FormObjectMode.Build;
 			((IFormObjectView)control).SetFormObject(formObject);
 
