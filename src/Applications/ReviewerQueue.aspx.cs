@@ -360,7 +360,7 @@ namespace ZalmeTra.App.Applications
             {
                 List<RoundSubmission> roundSubmissions = Submissions.Where(s => s.Round.Id == round.Id).ToList();
                 // A conflict counts as a completed ranking even though it has no rank.
-                List<SubmissionRanking> submissionRankings = Rankings.Where(r => r.Round.Id == round.Id && (r.Rank != null || r.Conflict == true)).ToList();
+                List<SubmissionRanking> submissionRankings = Rankings.Where(r => r.Round.Id == round.Id && r.Group.Id == group.Id && (r.Rank != null || r.Conflict == true)).ToList();
 
                 // For "all" methods, the number of rankings must reach the number of submissions
                 // in this group. Example: 8 submissions with 7 rankings shows the error.

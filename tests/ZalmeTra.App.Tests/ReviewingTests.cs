@@ -46,6 +46,16 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("rvq_old Grant", all.Html);
             Assert.Contains("class=\"queue-round collapsed\" data-id=\"" + old.Round + "\"", all.Html);
             Assert.DoesNotContain("hlShowAll", all.Html);
+
+            // A ranking in another group of the round does not complete this one: app2, unranked
+            // in group 1, is ranked in group 2, and only group 2 may be submitted.
+            var group2 = (int)Db.Scalar("insert into Gm_Groups (Number, Name, Active, RoundId) values (2, 'Group 2', true, @p0) returning GroupId", review.Round);
+            Db.Scalar("insert into Gm_GroupMembers (GroupId, UserId) values (@p0, @p1)", group2, review.Reviewer);
+            Db.Scalar("insert into Gm_RoundSubmissionGroups (GroupId, RoundSubmissionId) select @p0, RoundSubmissionId from Gm_RoundSubmissions where SubmissionId = @p1", group2, review.Submissions[1]);
+            Db.Scalar("insert into Gm_SubmissionRankings (Rank, Conflict, RoundId, GroupId, ReviewerUserId, SubmissionId) values (1, false, @p0, @p1, @p2, @p3)", review.Round, group2, review.Reviewer, review.Submissions[1]);
+            queue = browser.Get("/Applications/ReviewerQueue.aspx");
+            Assert.Contains("data-error=\"You must rank all", Regex.Match(queue.Html, "<input[^>]*btnSubmit_0\"[^>]*>").Value);
+            Assert.DoesNotContain("data-error", Regex.Match(queue.Html, "<input[^>]*btnSubmit_1\"[^>]*>").Value);
         }
 
         [Fact]
