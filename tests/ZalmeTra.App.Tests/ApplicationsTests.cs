@@ -268,6 +268,10 @@ namespace ZalmeTra.App.Tests
             var browser = new Browser();
             browser.SignIn("apps_remove", Password);
             var edit = browser.Get("/Applications/Edit.aspx?formId=" + form.FormId);
+            // A secured PDF is refused even where the file is optional, and nothing is saved.
+            Db.Scalar("update Gm_Objects set Properties = replace(Properties, '\"required\":true', '\"required\":false') where ObjectId = (select ObjectId from Gm_Fields where FieldId = @p0)", form.Fields["cv"]);
+            Assert.Contains("It appears to be marked as a secure file.", browser.Post(edit, form.Answers("Study"), "btnSave", form.Files(Tuple.Create("cv.pdf", LockedPdf()))).Html);
+            Assert.Equal(0L, Db.Scalar("select count(*) from Gm_Submissions where FormId = @p0", form.FormId));
             browser.Post(edit, form.Answers("Study"), "btnSave", form.Files(Cv));
             var submissionId = SubmissionOf(form, "apps_remove");
             var url = "/mvc/Submissions/DeleteAttachment?submissionId=" + submissionId + "&fieldId=" + form.Fields["cv"];
@@ -399,6 +403,21 @@ namespace ZalmeTra.App.Tests
         private static string Encoded(string html)
         {
             return Uri.EscapeDataString(html);
+        }
+
+        /// <summary>A PDF that opens without a password but is encrypted against changes.</summary>
+        private static byte[] LockedPdf()
+        {
+            using (var stream = new MemoryStream())
+            {
+                var document = new iTextSharp.text.Document();
+                var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                writer.SetEncryption(null, Encoding.ASCII.GetBytes("owner"), iTextSharp.text.pdf.PdfWriter.ALLOW_PRINTING, iTextSharp.text.pdf.PdfWriter.STANDARD_ENCRYPTION_128);
+                document.Open();
+                document.Add(new iTextSharp.text.Paragraph("Locked"));
+                document.Close();
+                return stream.ToArray();
+            }
         }
 
         private static string FormAction(Page dialog)

@@ -353,19 +353,18 @@ namespace ZalmeTra.App.Forms.Partials
 								this.AwaitingFile = true;
 							}
 						}
+					}
 
-						// The secured-PDF check runs only inside the Required branch, so an
-						// optional field accepts a locked PDF. It reads FileBytes, which loads the
-						// whole upload into memory.
-						if (fileInput != null && fileInput.HasFile && UploadIsLockedPdf(fileInput.FileName, fileInput.FileBytes))
-						{
-							this.HasInvalidFile = true;
-							var invalidPdfMessage = "There is a problem with this PDF. It appears to be marked as a secure file. Please contact <a href=\"mailto:help@grantsoffice.example\">WELVIRIO</a> for assistance.";
-							var invalidPdfMessageContainer = new HtmlGenericControl("div");
-							invalidPdfMessageContainer.Attributes.Add("class", "alert alert-error");
-							invalidPdfMessageContainer.InnerHtml = invalidPdfMessage;
-							this.phField.Controls.Add(invalidPdfMessageContainer);
-						}
+					// The secured-PDF check runs for required and optional fields alike. It reads
+					// FileBytes, which loads the whole upload into memory.
+					if (fileInput != null && fileInput.HasFile && UploadIsLockedPdf(fileInput.FileName, fileInput.FileBytes))
+					{
+						this.HasInvalidFile = true;
+						var invalidPdfMessage = "There is a problem with this PDF. It appears to be marked as a secure file. Please contact <a href=\"mailto:help@grantsoffice.example\">WELVIRIO</a> for assistance.";
+						var invalidPdfMessageContainer = new HtmlGenericControl("div");
+						invalidPdfMessageContainer.Attributes.Add("class", "alert alert-error");
+						invalidPdfMessageContainer.InnerHtml = invalidPdfMessage;
+						this.phField.Controls.Add(invalidPdfMessageContainer);
 					}
 					if (this.ViewModel.Properties.CanSendSeparately)
 					{
