@@ -197,6 +197,9 @@ namespace ZalmeTra.App.Applications
 
         protected void SaveStatusHandler(object sender, EventArgs e)
         {
+            // The blank first item chooses no status: nothing to save.
+            if (ddlStatus.SelectedValue.IsNullOrEmpty()) Response.Redirect(SamePageUrl);
+
             string[] selection = hfSelectedSubmissions.Value.Split(',');
 
             List<int> selectedIds = selection.Select(x => x.ToInt()).ToList();

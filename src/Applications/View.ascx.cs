@@ -220,6 +220,9 @@ namespace ZalmeTra.App.Applications
 
         protected void SaveStatusHandler(object sender, EventArgs e)
         {
+            // The blank first item chooses no status: nothing to save.
+            if (ddlStatus.SelectedValue.IsNullOrEmpty()) Response.Redirect(Request.RawUrl);
+
             using (ITransaction transaction = DbSession.BeginTransaction())
             {
                 ReviewStatus status = (ReviewStatus)Enum.Parse(typeof(ReviewStatus), ddlStatus.SelectedValue);

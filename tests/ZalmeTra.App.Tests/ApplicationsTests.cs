@@ -175,6 +175,8 @@ namespace ZalmeTra.App.Tests
             admin.SignIn("admin", "Admin#2026");
             var view = admin.Get("/Applications/View.aspx?submissionId=" + submissionId);
             Assert.Contains("ChangeStatus?submissionId=" + submissionId, view.Html);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.Post(view, new Dictionary<string, string> { { "ddlStatus", "" } }, "btnSaveStatus").Status);
+            Assert.Equal("2|6", Status(submissionId));
             var dialog = admin.Get("/mvc/Submissions/ChangeStatus?submissionId=" + submissionId + "&status=Accepted");
             Assert.Contains("Your application for Apps Review Grant has been accepted for review.", System.Net.WebUtility.HtmlDecode(dialog.Html));
             admin.Ajax(HttpMethod.Post, FormAction(dialog), dialog.FormFields());
@@ -241,6 +243,8 @@ namespace ZalmeTra.App.Tests
             admin.SignIn("admin", "Admin#2026");
 
             var list = admin.Get("/Applications/List.aspx?formId=" + form.FormId);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", won.ToString() }, { "ddlStatus", "" } }, "btnSaveStatus").Status);
+            Assert.Equal("2|6", Status(won));
             list = admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", won.ToString() }, { "ddlStatus", "Awarded" } }, "btnSaveStatus");
             list = admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", lost.ToString() }, { "ddlStatus", "NotFunded" } }, "btnSaveStatus");
             Assert.Equal("2|8", Status(won));
