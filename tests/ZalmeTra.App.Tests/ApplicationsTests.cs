@@ -39,8 +39,11 @@ namespace ZalmeTra.App.Tests
             var submissionId = SubmissionOf(form, "apps_apply");
             Assert.Equal("/Applications/Edit.aspx?submissionId=" + submissionId, saved.Url);
 
+            // A choice taken off the list later stays this applicant's answer.
+            Db.Scalar("update Gm_Choices set Active = false where ChoiceId = @p0", form.Fields["clinical"]);
             var again = browser.Get(saved.Url);
             Assert.Contains("value=\"Heart study\"", again.Html);
+            Assert.Contains("<option selected=\"selected\" value=\"" + form.Fields["clinical"] + "\">Clinical</option>", again.Html);
             Assert.Contains("value=\"02/01/2027\"", again.Html);
             Assert.Contains(">cv.txt</a>", again.Html);
 

@@ -78,7 +78,8 @@ namespace ZalmeTra.App.Forms.Partials
                 dropdown.ID = "Field" + this.ViewModel.Field.Id.ToString();
                 dropdown.Style.Add("width", this.ViewModel.Field.Properties.Width.ToString() + "px");
 
-                foreach (var choice in this.ViewModel.Field.Choices.Where(c => c.Active))
+                // A choice deactivated after it was chosen stays listed for this submission.
+                foreach (var choice in this.ViewModel.Field.Choices.Where(c => c.Active || (this.SubmittedValue != null && this.SubmittedValue.Choice != null && c.Id == this.SubmittedValue.Choice.Id)))
                 {
                     dropdown.Items.Add(new ListItem(choice.Text, choice.Id.ToString()));
                 }
