@@ -338,7 +338,7 @@ namespace ZalmeTra.App.Applications
             if (instanceDecimal != null)
             {
                 decimal objectDec = Convert.ToDecimal(instanceDecimal);
-                return objectDec.ToString("N0");
+                return objectDec.ToString("N2");
             }
             else
                 return string.Empty;

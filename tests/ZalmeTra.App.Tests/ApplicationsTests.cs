@@ -196,10 +196,12 @@ namespace ZalmeTra.App.Tests
 
             var awarded = admin.Post(view, new Dictionary<string, string> { { "ddlStatus", "Awarded" } }, "btnSaveStatus");
             Assert.Contains("Post-Award Information", awarded.Html);
-            var saved = admin.Post(awarded, new Dictionary<string, string> { { "tbFiscalYear", "2027" }, { "tbBaseAwardAmount", "50,000" }, { "tbDateNceRequested", "2027-03-04" }, { "tbDateNceDecided", "04/05/2027" }, { "ddlNceGranted", "Yes" }, { "tbFundComments", "Fund opened" } }, "btnSaveAward");
+            var saved = admin.Post(awarded, new Dictionary<string, string> { { "tbFiscalYear", "2027" }, { "tbBaseAwardAmount", "50,000.25" }, { "tbDateNceRequested", "2027-03-04" }, { "tbDateNceDecided", "04/05/2027" }, { "ddlNceGranted", "Yes" }, { "tbFundComments", "Fund opened" } }, "btnSaveAward");
             Assert.Contains("Fund opened", saved.Html);
-            Assert.Equal("2027|50000.00000|2027-03-04|2027-04-05|true", Db.Scalar("select FiscalYear || '|' || BaseAwardAmount || '|' || to_char(DateNceRequested, 'YYYY-MM-DD') || '|' || to_char(DateNceDecided, 'YYYY-MM-DD') || '|' || NceGranted from Gm_Submissions where SubmissionId = @p0", submissionId));
-            Assert.Contains("value=\"03/04/2027\"", admin.Get("/Applications/View.aspx?submissionId=" + submissionId).Html);
+            Assert.Equal("2027|50000.25000|2027-03-04|2027-04-05|true", Db.Scalar("select FiscalYear || '|' || BaseAwardAmount || '|' || to_char(DateNceRequested, 'YYYY-MM-DD') || '|' || to_char(DateNceDecided, 'YYYY-MM-DD') || '|' || NceGranted from Gm_Submissions where SubmissionId = @p0", submissionId));
+            var reopened = admin.Get("/Applications/View.aspx?submissionId=" + submissionId).Html;
+            Assert.Contains("value=\"03/04/2027\"", reopened);
+            Assert.Contains("value=\"50,000.25\"", reopened);
         }
 
         [Fact]
