@@ -667,7 +667,7 @@ namespace ZalmeTra.App.Applications
 
         private string ShowDeletedUrl()
         {
-            string viewState = "sortColumn=" + sortColumn + "&sortDirection=" + sortDirection;
+            string viewState = "sortColumn=" + sortColumn + "&sortDirection=" + (sortDirection == SortDirection.Ascending ? "asc" : "desc");
             if (showDeleted)
             {
                 return string.Format("~/Applications/List.aspx?formId={0}&{1}", formId, viewState );
@@ -710,7 +710,7 @@ namespace ZalmeTra.App.Applications
 
             if (sortColumn == "submitted")
             {
-                sortParam = x => x.CreatedAt;
+                sortParam = x => x.SubmittedAt;
             }
             else if (sortColumn == "name")
             {
