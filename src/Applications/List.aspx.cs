@@ -366,7 +366,7 @@ namespace ZalmeTra.App.Applications
                     {
                         writer.WriteStartElement("div");
                         writer.WriteAttributeString("class", "comment-heading");
-                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy HH:mm tt"));
+                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy hh:mm tt"));
                         writer.WriteEndElement();
                         writer.WriteRaw(comment.Text);
                     }

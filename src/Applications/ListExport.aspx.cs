@@ -202,7 +202,7 @@ namespace ZalmeTra.App.Applications
                     foreach (var comment in comments
                             .Where(x => x.Submission.Id == submission.Id))
                     {
-                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy HH:mm tt"));
+                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy hh:mm tt"));
                         writer.WriteString(comment.Text);
                     }
                     writer.WriteEndElement();

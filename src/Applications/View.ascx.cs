@@ -288,7 +288,7 @@ namespace ZalmeTra.App.Applications
                 submission.DateFundClosed = tbDateFundClosed.Text.ToNullableDateTime();
                 if (tbFundComments.Text.IsNotNullOrEmpty())
                 {
-                    submission.FundComments = string.Format("{0}:|{1}||{2}", DateTime.Now.ToString("MM/dd/yyyy HH:mm tt"), tbFundComments.Text, submission.FundComments);
+                    submission.FundComments = string.Format("{0}:|{1}||{2}", DateTime.Now.ToString("MM/dd/yyyy hh:mm tt"), tbFundComments.Text, submission.FundComments);
                     tbFundComments.Text = string.Empty;
                     ltrFundComments.Text = HttpUtility.HtmlEncode(submission.FundComments).Replace("|", "<br />");
                 }
