@@ -81,6 +81,12 @@ namespace ZalmeTra.App.Applications
                     .SetFetchMode("Forms", FetchMode.Eager)
                     .UniqueResult<Grant>();
 
+                if (grant == null)
+                {
+                    Response.StatusCode = 404;
+                    Response.End();
+                }
+
                 form = DbSession.CreateCriteria<Form>()
                     .Add(Restrictions.Eq("Id", grant.ApplicationForm.Id))
                     .SetFetchMode("Grant", FetchMode.Eager)
