@@ -47,6 +47,7 @@ namespace ZalmeTra.App.Applications
                 if (submissionId.HasValue)
                 {
                     submission = DbSession.Get<Submission>(submissionId.Value);
+                    if (submission == null) Response.Redirect(GetWebRoot() + "/AccessDenied.aspx");
                     form = submission.Form;
                     grant = form.Grant;
                 }

@@ -36,6 +36,7 @@ namespace ZalmeTra.App.Applications
             using (ITransaction transaction = DbSession.BeginTransaction())
             {
                 submission = DbSession.Get<Submission>(submissionId.Value);
+                if (submission == null) Response.Redirect(GetWebRoot() + "/AccessDenied.aspx");
                 form = submission.Form;
                 grant = form.Grant;
 
