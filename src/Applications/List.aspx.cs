@@ -197,6 +197,9 @@ namespace ZalmeTra.App.Applications
 
         protected void SaveStatusHandler(object sender, EventArgs e)
         {
+            // The blank first item chooses no status: nothing to save.
+            if (ddlStatus.SelectedValue.IsNullOrEmpty()) Response.Redirect(SamePageUrl);
+
             string[] selection = hfSelectedSubmissions.Value.Split(',');
 
             List<int> selectedIds = selection.Select(x => x.ToInt()).ToList();
@@ -363,7 +366,7 @@ namespace ZalmeTra.App.Applications
                     {
                         writer.WriteStartElement("div");
                         writer.WriteAttributeString("class", "comment-heading");
-                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy HH:mm tt"));
+                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy hh:mm tt"));
                         writer.WriteEndElement();
                         writer.WriteRaw(comment.Text);
                     }
@@ -664,7 +667,7 @@ namespace ZalmeTra.App.Applications
 
         private string ShowDeletedUrl()
         {
-            string viewState = "sortColumn=" + sortColumn + "&sortDirection=" + sortDirection;
+            string viewState = "sortColumn=" + sortColumn + "&sortDirection=" + (sortDirection == SortDirection.Ascending ? "asc" : "desc");
             if (showDeleted)
             {
                 return string.Format("~/Applications/List.aspx?formId={0}&{1}", formId, viewState );
@@ -707,7 +710,7 @@ namespace ZalmeTra.App.Applications
 
             if (sortColumn == "submitted")
             {
-                sortParam = x => x.CreatedAt;
+                sortParam = x => x.SubmittedAt;
             }
             else if (sortColumn == "name")
             {

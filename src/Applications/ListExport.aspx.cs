@@ -81,6 +81,12 @@ namespace ZalmeTra.App.Applications
                     .SetFetchMode("Forms", FetchMode.Eager)
                     .UniqueResult<Grant>();
 
+                if (grant == null)
+                {
+                    Response.StatusCode = 404;
+                    Response.End();
+                }
+
                 form = DbSession.CreateCriteria<Form>()
                     .Add(Restrictions.Eq("Id", grant.ApplicationForm.Id))
                     .SetFetchMode("Grant", FetchMode.Eager)
@@ -202,7 +208,7 @@ namespace ZalmeTra.App.Applications
                     foreach (var comment in comments
                             .Where(x => x.Submission.Id == submission.Id))
                     {
-                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy HH:mm tt"));
+                        writer.WriteString(comment.CreatedAt.ToString("MM/dd/yyyy hh:mm tt"));
                         writer.WriteString(comment.Text);
                     }
                     writer.WriteEndElement();

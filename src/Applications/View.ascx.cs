@@ -36,6 +36,7 @@ namespace ZalmeTra.App.Applications
             using (ITransaction transaction = DbSession.BeginTransaction())
             {
                 submission = DbSession.Get<Submission>(submissionId.Value);
+                if (submission == null) Response.Redirect(GetWebRoot() + "/AccessDenied.aspx");
                 form = submission.Form;
                 grant = form.Grant;
 
@@ -220,6 +221,9 @@ namespace ZalmeTra.App.Applications
 
         protected void SaveStatusHandler(object sender, EventArgs e)
         {
+            // The blank first item chooses no status: nothing to save.
+            if (ddlStatus.SelectedValue.IsNullOrEmpty()) Response.Redirect(Request.RawUrl);
+
             using (ITransaction transaction = DbSession.BeginTransaction())
             {
                 ReviewStatus status = (ReviewStatus)Enum.Parse(typeof(ReviewStatus), ddlStatus.SelectedValue);
@@ -285,7 +289,7 @@ namespace ZalmeTra.App.Applications
                 submission.DateFundClosed = tbDateFundClosed.Text.ToNullableDateTime();
                 if (tbFundComments.Text.IsNotNullOrEmpty())
                 {
-                    submission.FundComments = string.Format("{0}:|{1}||{2}", DateTime.Now.ToString("MM/dd/yyyy HH:mm tt"), tbFundComments.Text, submission.FundComments);
+                    submission.FundComments = string.Format("{0}:|{1}||{2}", DateTime.Now.ToString("MM/dd/yyyy hh:mm tt"), tbFundComments.Text, submission.FundComments);
                     tbFundComments.Text = string.Empty;
                     ltrFundComments.Text = HttpUtility.HtmlEncode(submission.FundComments).Replace("|", "<br />");
                 }
@@ -335,7 +339,7 @@ namespace ZalmeTra.App.Applications
             if (instanceDecimal != null)
             {
                 decimal objectDec = Convert.ToDecimal(instanceDecimal);
-                return objectDec.ToString("N0");
+                return objectDec.ToString("N2");
             }
             else
                 return string.Empty;

@@ -39,8 +39,11 @@ namespace ZalmeTra.App.Tests
             var submissionId = SubmissionOf(form, "apps_apply");
             Assert.Equal("/Applications/Edit.aspx?submissionId=" + submissionId, saved.Url);
 
+            // A choice taken off the list later stays this applicant's answer.
+            Db.Scalar("update Gm_Choices set Active = false where ChoiceId = @p0", form.Fields["clinical"]);
             var again = browser.Get(saved.Url);
             Assert.Contains("value=\"Heart study\"", again.Html);
+            Assert.Contains("<option selected=\"selected\" value=\"" + form.Fields["clinical"] + "\">Clinical</option>", again.Html);
             Assert.Contains("value=\"02/01/2027\"", again.Html);
             Assert.Contains(">cv.txt</a>", again.Html);
 
@@ -162,16 +165,21 @@ namespace ZalmeTra.App.Tests
             var form = AddGrantWithForm("Apps Review Grant");
             var submissionId = AddSubmission(form, AddApplicant("apps_review"), 2, 6);
             Db.Scalar("insert into Gm_SubmissionValues (SubmissionId, FieldId, ObjectId, FormId, StringValue) select @p0, FieldId, ObjectId, @p1, 'Reviewed study' from Gm_Fields where FieldId = @p2", submissionId, form.FormId, form.Fields["title"]);
+            Db.Scalar("insert into Gm_SubmissionValues (SubmissionId, FieldId, ObjectId, FormId, StringValue) select @p0, FieldId, ObjectId, @p1, '<p>Aims <b>first</b></p><small>draft</small>' from Gm_Fields where FieldId = @p2", submissionId, form.FormId, form.Fields["abstract"]);
             var owner = new Browser();
             owner.SignIn("apps_review", Password);
             var own = owner.Get("/Applications/View.aspx?submissionId=" + submissionId);
             Assert.Contains("Reviewed study", own.Html);
+            // The abstract keeps the editor's bold; other markup shows as text.
+            Assert.Contains("<p>Aims <b>first</b></p>&lt;small&gt;draft&lt;/small&gt;", own.Html);
             Assert.DoesNotContain("ddlStatus", own.Html);
 
             var admin = new Browser();
             admin.SignIn("admin", "Admin#2026");
             var view = admin.Get("/Applications/View.aspx?submissionId=" + submissionId);
             Assert.Contains("ChangeStatus?submissionId=" + submissionId, view.Html);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.Post(view, new Dictionary<string, string> { { "ddlStatus", "" } }, "btnSaveStatus").Status);
+            Assert.Equal("2|6", Status(submissionId));
             var dialog = admin.Get("/mvc/Submissions/ChangeStatus?submissionId=" + submissionId + "&status=Accepted");
             Assert.Contains("Your application for Apps Review Grant has been accepted for review.", System.Net.WebUtility.HtmlDecode(dialog.Html));
             admin.Ajax(HttpMethod.Post, FormAction(dialog), dialog.FormFields());
@@ -193,10 +201,12 @@ namespace ZalmeTra.App.Tests
 
             var awarded = admin.Post(view, new Dictionary<string, string> { { "ddlStatus", "Awarded" } }, "btnSaveStatus");
             Assert.Contains("Post-Award Information", awarded.Html);
-            var saved = admin.Post(awarded, new Dictionary<string, string> { { "tbFiscalYear", "2027" }, { "tbBaseAwardAmount", "50,000" }, { "tbDateNceRequested", "2027-03-04" }, { "tbDateNceDecided", "04/05/2027" }, { "ddlNceGranted", "Yes" }, { "tbFundComments", "Fund opened" } }, "btnSaveAward");
+            var saved = admin.Post(awarded, new Dictionary<string, string> { { "tbFiscalYear", "2027" }, { "tbBaseAwardAmount", "50,000.25" }, { "tbDateNceRequested", "2027-03-04" }, { "tbDateNceDecided", "04/05/2027" }, { "ddlNceGranted", "Yes" }, { "tbFundComments", "Fund opened" } }, "btnSaveAward");
             Assert.Contains("Fund opened", saved.Html);
-            Assert.Equal("2027|50000.00000|2027-03-04|2027-04-05|true", Db.Scalar("select FiscalYear || '|' || BaseAwardAmount || '|' || to_char(DateNceRequested, 'YYYY-MM-DD') || '|' || to_char(DateNceDecided, 'YYYY-MM-DD') || '|' || NceGranted from Gm_Submissions where SubmissionId = @p0", submissionId));
-            Assert.Contains("value=\"03/04/2027\"", admin.Get("/Applications/View.aspx?submissionId=" + submissionId).Html);
+            Assert.Equal("2027|50000.25000|2027-03-04|2027-04-05|true", Db.Scalar("select FiscalYear || '|' || BaseAwardAmount || '|' || to_char(DateNceRequested, 'YYYY-MM-DD') || '|' || to_char(DateNceDecided, 'YYYY-MM-DD') || '|' || NceGranted from Gm_Submissions where SubmissionId = @p0", submissionId));
+            var reopened = admin.Get("/Applications/View.aspx?submissionId=" + submissionId).Html;
+            Assert.Contains("value=\"03/04/2027\"", reopened);
+            Assert.Contains("value=\"50,000.25\"", reopened);
         }
 
         [Fact]
@@ -243,6 +253,8 @@ namespace ZalmeTra.App.Tests
             admin.SignIn("admin", "Admin#2026");
 
             var list = admin.Get("/Applications/List.aspx?formId=" + form.FormId);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", won.ToString() }, { "ddlStatus", "" } }, "btnSaveStatus").Status);
+            Assert.Equal("2|6", Status(won));
             list = admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", won.ToString() }, { "ddlStatus", "Awarded" } }, "btnSaveStatus");
             list = admin.Post(list, new Dictionary<string, string> { { "hfSelectedSubmissions", lost.ToString() }, { "ddlStatus", "NotFunded" } }, "btnSaveStatus");
             Assert.Equal("2|8", Status(won));
@@ -270,6 +282,10 @@ namespace ZalmeTra.App.Tests
             var browser = new Browser();
             browser.SignIn("apps_remove", Password);
             var edit = browser.Get("/Applications/Edit.aspx?formId=" + form.FormId);
+            // A secured PDF is refused even where the file is optional, and nothing is saved.
+            Db.Scalar("update Gm_Objects set Properties = replace(Properties, '\"required\":true', '\"required\":false') where ObjectId = (select ObjectId from Gm_Fields where FieldId = @p0)", form.Fields["cv"]);
+            Assert.Contains("It appears to be marked as a secure file.", browser.Post(edit, form.Answers("Study"), "btnSave", form.Files(Tuple.Create("cv.pdf", LockedPdf()))).Html);
+            Assert.Equal(0L, Db.Scalar("select count(*) from Gm_Submissions where FormId = @p0", form.FormId));
             browser.Post(edit, form.Answers("Study"), "btnSave", form.Files(Cv));
             var submissionId = SubmissionOf(form, "apps_remove");
             var url = "/mvc/Submissions/DeleteAttachment?submissionId=" + submissionId + "&fieldId=" + form.Fields["cv"];
@@ -313,6 +329,7 @@ namespace ZalmeTra.App.Tests
             other.SignIn("apps_other", Password);
             Assert.Equal("/AccessDenied.aspx", other.Get(edit).Url);
             Assert.Equal("/AccessDenied.aspx", other.Get(view).Url);
+            Assert.Equal("/AccessDenied.aspx", other.Get("/Applications/NotifyReferences.aspx?submissionId=" + submissionId).Url);
             Assert.Equal("/AccessDenied.aspx", other.Get("/Applications/List.aspx?formId=" + form.FormId).Url);
         }
 
@@ -400,6 +417,21 @@ namespace ZalmeTra.App.Tests
         private static string Encoded(string html)
         {
             return Uri.EscapeDataString(html);
+        }
+
+        /// <summary>A PDF that opens without a password but is encrypted against changes.</summary>
+        private static byte[] LockedPdf()
+        {
+            using (var stream = new MemoryStream())
+            {
+                var document = new iTextSharp.text.Document();
+                var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                writer.SetEncryption(null, Encoding.ASCII.GetBytes("owner"), iTextSharp.text.pdf.PdfWriter.ALLOW_PRINTING, iTextSharp.text.pdf.PdfWriter.STANDARD_ENCRYPTION_128);
+                document.Open();
+                document.Add(new iTextSharp.text.Paragraph("Locked"));
+                document.Close();
+                return stream.ToArray();
+            }
         }
 
         private static string FormAction(Page dialog)
