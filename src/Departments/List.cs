@@ -49,7 +49,7 @@ namespace ZalmeTra.App.Departments
             // Runs on every load but a row button's postback, whose rows (and the department ids
             // their buttons carry) must stay as they were shown; the activate and deactivate
             // handlers bind the list afterwards with the filter.
-            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptDepartments.UniqueID))
+            if (!IsPostBackFrom(rptDepartments))
                 PopulateDepartmentList();
         }
 

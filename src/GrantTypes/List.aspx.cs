@@ -42,7 +42,7 @@ namespace ZalmeTra.App.GrantTypes
             // Runs on every load but a row button's postback, whose rows (and the grant type ids
             // their buttons carry) must stay as they were shown; the activate and deactivate
             // handlers bind the list afterwards with the filter.
-            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptGrantTypes.UniqueID))
+            if (!IsPostBackFrom(rptGrantTypes))
                 PopulateGrantTypeList();
         }
 

@@ -23,6 +23,15 @@ namespace ZalmeTra.App.Helpers
         public bool HideTopNavigation { get; set; }
 
         /// <summary>
+        /// True on a postback raised by a control inside the given one (e.g. a row's link button
+        /// in a repeater), whose rows must stay as they were shown until its handler runs.
+        /// </summary>
+        protected bool IsPostBackFrom(Control control)
+        {
+            return IsPostBack && (Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(control.UniqueID);
+        }
+
+        /// <summary>
         /// Runs at the start of the page life cycle, before the Init event.
         /// </summary>
         /// <param name="e">Event data</param>

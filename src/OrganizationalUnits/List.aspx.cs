@@ -41,7 +41,7 @@ namespace ZalmeTra.App.OrganizationalUnits
             // Runs on every load but a row button's postback, whose rows (and the unit ids their
             // buttons carry) must stay as they were shown; the activate and deactivate handlers
             // then repopulate with the filter.
-            if (!this.IsPostBack || !(this.Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(this.rptOrganizationalUnits.UniqueID))
+            if (!this.IsPostBackFrom(this.rptOrganizationalUnits))
                 this.PopulateOrganizationalUnitList();
         }
 

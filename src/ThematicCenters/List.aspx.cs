@@ -33,7 +33,7 @@ namespace ZalmeTra.App.ThematicCenters {
             // Populate the list of Thematic Centers, but not before a row button's event, whose
             // rows (and the center ids their buttons carry) must stay as they were shown; the
             // handlers populate it afterwards.
-            if (!IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptThematicCenters.UniqueID))
+            if (!IsPostBackFrom(rptThematicCenters))
                 PopulateThematicCenterList();
         }
 

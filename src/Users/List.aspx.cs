@@ -83,7 +83,7 @@ namespace ZalmeTra.App.Users
 			hlExport.NavigateUrl = ExportUrl();
 
 			// fill the list, but not before a row button's event: its rows (and the user ids they carry) stay as shown until its handler reloads the list
-			if (!Page.IsPostBack || !(Request.Form["__EVENTTARGET"] ?? string.Empty).StartsWith(rptUsers.UniqueID))
+			if (!IsPostBackFrom(rptUsers))
 				PopulateUserList();
 		}
 
