@@ -141,7 +141,7 @@ namespace ZalmeTra.App
             var qSubmission = new Disjunction()
                 .Add(Restrictions.Eq("CreatedBy.Id", CurrentUser.Id))
                 .Add(Restrictions.Eq("CreatedFor.Id", CurrentUser.Id));
-            int submissionCount = (int) DbSession.CreateCriteria<Submission>().Add(qSubmission).SetProjection(Projections.Count("Id")).UniqueResult<int>();
+            int submissionCount = DbSession.CreateCriteria<Submission>().Add(qSubmission).SetProjection(Projections.Count("Id")).UniqueResult<int>();
             
             if (redirectUrl.IsNotNullOrEmpty())
                 Response.Redirect(redirectUrl);
