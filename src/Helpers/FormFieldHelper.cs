@@ -17,9 +17,7 @@ namespace ZalmeTra.App.Helpers {
         /// that is safe in an attribute.
         /// </summary>
         public static string TextBoxMarkup(string id, string value, int width) {
-            string markup = string.Empty;
-            markup += string.Format("<input id=\"{0}\" type=\"text\" value=\"{1}\" style=\"width: {2}px;\" />", id, value.HtmlEncode(), width);
-            return markup;
+            return string.Format("<input id=\"{0}\" type=\"text\" value=\"{1}\" style=\"width: {2}px;\" />", id, value.HtmlEncode(), width);
         }
 
         /// <summary>
