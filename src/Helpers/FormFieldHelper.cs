@@ -101,9 +101,7 @@ namespace ZalmeTra.App.Helpers {
 
             JsonSerializerSettings settings = new JsonSerializerSettings();
             settings.ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver();
-            IFormField obj = (IFormField)JsonConvert.DeserializeObject(value, formObjectType, settings);
-
-            return obj;
+            return (IFormField)JsonConvert.DeserializeObject(value, formObjectType, settings);
         }
 
         public static Type GetFormObjectTypeFromString(string value) {

@@ -194,13 +194,11 @@ namespace ZalmeTra.App.Helpers
 
             JsonSerializerSettings settings = new JsonSerializerSettings();
             settings.ContractResolver = new CamelCasePropertyNamesContractResolver();
-            IFormObject formObject = (IFormObject) JsonConvert.DeserializeObject(
+            return (IFormObject) JsonConvert.DeserializeObject(
                 value,
                 type,
                 settings
             );
-
-            return formObject;
         }
 
         public static Type GetFormObjectTypeFromString(string value)
