@@ -13,7 +13,7 @@ namespace ZalmeTra.App.Helpers
         {
             var listBox = Control as ListBox;
             string currentGroupName;
-            var result = new List<string>();
+            var renderedGroupNames = new List<string>();
 
             foreach (ListItem item in listBox.Items)
             {
@@ -24,21 +24,21 @@ namespace ZalmeTra.App.Helpers
                 }
 
                 currentGroupName = item.Attributes["OptionGroup"];
-                if (result.Contains(currentGroupName))
+                if (renderedGroupNames.Contains(currentGroupName))
                 {
                     RenderListItem(item, writer);
                     continue;
                 }
 
-                if (result.Count > 0)
+                if (renderedGroupNames.Count > 0)
                     RenderOptionGroupEndTag(writer);
 
                 RenderOptionGroupBeginTag(currentGroupName, writer);
-                result.Add(currentGroupName);
+                renderedGroupNames.Add(currentGroupName);
                 RenderListItem(item, writer);
             }
 
-            if (result.Count > 0) RenderOptionGroupEndTag(writer);
+            if (renderedGroupNames.Count > 0) RenderOptionGroupEndTag(writer);
         }
 
         private void RenderOptionGroupBeginTag(string name, System.Web.UI.HtmlTextWriter writer)
