@@ -1,4 +1,4 @@
-<%@ Page Title="Dynamic Report" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="Edit.cs" Inherits="ZalmeTra.App.Reports.Dynamic.Edit" %>
+<%@ Page Title="Dynamic Report" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="Edit.aspx.cs" Inherits="ZalmeTra.App.Reports.Dynamic.Edit" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="HeadContent" runat="server">
     <script src="<%= GetWebRoot() %>/Public/Js/dynamic-report-builder.js"></script>
 </asp:Content>
