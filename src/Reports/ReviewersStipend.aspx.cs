@@ -218,7 +218,7 @@ namespace ZalmeTra.App.Reports
             for (Int32 i = 0; i < colCounter; i++)
             {
                 var cell = xlsWorkSheet.GetRow(0).GetCell(i);
-                cell.CellStyle = (HSSFCellStyle)style;
+                cell.CellStyle = style;
             }
 
             rowCounter++;
