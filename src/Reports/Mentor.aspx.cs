@@ -215,12 +215,10 @@ namespace ZalmeTra.App.Reports
             // no grant is selected.
             string sql = "select * from MentorRows_Search(:GrantId) ";
            
-            var rows = this.DbSession.CreateSQLQuery(sql)
+            return this.DbSession.CreateSQLQuery(sql)
                                .AddEntity(typeof(MentorRow))
                                .SetParameter("GrantId", this.ParseGrantId())
                                .List<MentorRow>().ToList<MentorRow>();
-
-            return rows;
         }
 
         private int? ParseGrantId()

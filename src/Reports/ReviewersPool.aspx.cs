@@ -419,7 +419,7 @@ namespace ZalmeTra.App.Reports {
 				+ " :ReviewPew, :ReviewSmith, :ReviewDeliberative, :ReviewSacAbstracts, :ReviewPathways, :ReviewHood, :ReviewLandenberger, :ReviewMallinckrodt, :ReviewNih, :AcademicRanks, :Departments, :ReviewerIds,"
 				+ " :DueDate, :GrantIds) ";
 
-			var rows = DbSession.CreateSQLQuery(sql).AddEntity(typeof(ReviewersPoolRow))
+			return DbSession.CreateSQLQuery(sql).AddEntity(typeof(ReviewersPoolRow))
 								.SetParameter("ReviewClaflin", ParseEligibility("Claflin"))
 								.SetParameter("ReviewGoodman", ParseEligibility("Goodman"))
 								.SetParameter("ReviewMartin", ParseEligibility("Martin"))
@@ -444,7 +444,6 @@ namespace ZalmeTra.App.Reports {
 								.SetParameter("ReviewerIds", ParseReviewerIds())
 								.SetParameter("DueDate", ParseDueDate())
 								.SetParameter("GrantIds", ParseGrantIds()).List<ReviewersPoolRow>().ToList<ReviewersPoolRow>();
-			return rows;
 		}
 
 		private string ParseAcademicRanks() {

@@ -360,7 +360,7 @@ namespace ZalmeTra.App.Reports
             // signature.
             string sql = "select * from calberel.ReviewersStipendRows_Search(:GrantIds, :PrincipleInvestigatorIds, :StipendRequestMinDate, :StipendRequestMaxDate, :FundNumber) ";
 
-            List<ReviewersStipendRow> rows = DbSession
+            return DbSession
                 .CreateSQLQuery(sql)
                     .AddEntity(typeof(ReviewersStipendRow))
                     .SetParameter("GrantIds", ParseGrantIds())
@@ -369,8 +369,6 @@ namespace ZalmeTra.App.Reports
                     .SetParameter("StipendRequestMaxDate", ParseMaxDate())
                     .SetParameter("FundNumber", ParseFundNumber())
                 .List<ReviewersStipendRow>().ToList();
-
-            return rows;
         }
 
         private string ParseGrantIds()
