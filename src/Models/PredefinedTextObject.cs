@@ -5,17 +5,6 @@ using Newtonsoft.Json;
 namespace ZalmeTra.App.Models
 {
     /// <summary>
-    /// Layout settings for a text box field. Width is used as a pixel value.
-    /// </summary>
-    public class TextBoxFieldProperties : IFormFieldProperties
-    {
-        public int Width { get; set; }
-        public string PlaceHolder { get; set; }
-    }
-
-    
-
-    /// <summary>
     /// Static text block on a form. It collects no input, and its settings persist as a single JSON
     /// string.
     /// </summary>
@@ -61,21 +50,5 @@ namespace ZalmeTra.App.Models
 
             return clone;
         }
-    }
-
-    /// <summary>
-    /// Display and visibility flags for a paragraph-text form object, covering the PDF and
-    /// rank-sheet outputs.
-    /// </summary>
-    public class ParagraphTextObjectProperties : IFormObjectProperties
-    {
-        public string LabelText { get; set; }
-        public FormObjectLabelFormatting LabelFormatting { get; set; }
-        public string InfoText { get; set; }
-        public bool Required { get; set; }
-        public bool AdministratorOnly { get; set; }
-        public bool ForPartners { get; set; }
-        public bool ForRankSheet { get; set; }
-        public bool HideLabelOnPdf { get; set; }
     }
 }
