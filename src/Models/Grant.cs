@@ -296,20 +296,20 @@ public class Grant : IHaveAuditInformation
         get
         {
             // Local server time, compared with the stored dates as they are.
-            DateTime utcDate = DateTime.Now;
+            DateTime now = DateTime.Now;
             var startDate = this.ApplicationStartDate;
             var endDate = this.ApplicationEndDate;
 
             // The comparisons use lifted nullable operators. The null checks pick which bounds
             // apply, because any comparison involving null returns false.
             if(startDate != null && endDate != null)
-                return startDate <= utcDate && endDate >= utcDate;
+                return startDate <= now && endDate >= now;
             
             if (startDate != null && endDate == null)
-                return startDate <= utcDate;
+                return startDate <= now;
 
             if (startDate == null && endDate != null)
-                return endDate >= utcDate;
+                return endDate >= now;
 
             return false;
         }
