@@ -4,8 +4,8 @@ namespace ZalmeTra.App.Models
 {
     public class UploadRequest
     {
-        private int intentId;
-        public virtual int Id { get { return this.intentId; } set { this.intentId = value; } }
+        private int id;
+        public virtual int Id { get { return this.id; } set { this.id = value; } }
         private Submission submission;
         public virtual Submission Submission { get { return this.submission; } set { this.submission = value; } }
         private FormFieldBase field;
