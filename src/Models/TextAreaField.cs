@@ -35,9 +35,9 @@ namespace ZalmeTra.App.Models
         /// </summary>
         public virtual string FormBuilderMarkup()
         {
-            var stringWriter = new StringBuilder();
+            var builder = new StringBuilder();
             var xmlWriterSettings = new XmlWriterSettings { OmitXmlDeclaration = true };
-            var writer = XmlWriter.Create(stringWriter, xmlWriterSettings);
+            var writer = XmlWriter.Create(builder, xmlWriterSettings);
             writer.WriteStartElement("textarea");
             writer.WriteAttributeString("id", "Field" + Id.ToString());
             writer.WriteAttributeString("disabled", "true");
@@ -49,7 +49,7 @@ namespace ZalmeTra.App.Models
             // can be empty.
             writer.Flush();
 
-            return stringWriter.ToString();
+            return builder.ToString();
         }
 
         public TextAreaField()
