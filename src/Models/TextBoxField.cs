@@ -56,9 +56,9 @@ namespace ZalmeTra.App.Models
         }
 
         public virtual IFormField Clone() {
-            TextBoxField TextBoxField = new TextBoxField();
-            AutoMapper.Mapper.Map<TextBoxField, TextBoxField>(this, TextBoxField);
-            return TextBoxField;
+            TextBoxField clone = new TextBoxField();
+            AutoMapper.Mapper.Map<TextBoxField, TextBoxField>(this, clone);
+            return clone;
         }
     }
 }
