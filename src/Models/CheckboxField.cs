@@ -64,16 +64,12 @@ namespace ZalmeTra.App.Models
 
 		public virtual string ViewMarkup()
 		{
-			var result = string.Empty;
-
-			return result;
+			return string.Empty;
 		}
 
 		public virtual string EditMarkup()
 		{
-			var result = string.Empty;
-
-			return result;
+			return string.Empty;
 		}
 
 		public CheckboxField()
