@@ -46,14 +46,14 @@ namespace ZalmeTra.App.Models
 				// The expression index is used to name parameters, which keeps them unique:
 				// expression 2 gets @stringValue2, and a decimal filter there gets
 				// @decimalMinValue2 and @decimalMaxValue2.
-				var column = columns.ToList()[i];
+				var column = columns[i];
 				var fieldConfig = fieldConfigs.First(fc => fc.Scope == column.Scope && fc.FieldName == column.FieldName);
 				this.selectColumns.Add(this.ColumnReference(fieldConfig));
             }
 
             for (int i = 0; i < expressions.Count; i++)
             {
-                var expression = expressions.ToList()[i];
+                var expression = expressions[i];
 
                 // NOT is written before the opening bracket, so it negates only the first term
                 // unless that term is bracketed.
@@ -125,7 +125,7 @@ namespace ZalmeTra.App.Models
                 // treated as AND.
                 if (i < expressions.Count - 1)
                 {
-					var booleanOperator = string.Equals(Convert.ToString(expression.BooleanOperator), "OR", StringComparison.OrdinalIgnoreCase) ? "OR" : "AND";
+					var booleanOperator = string.Equals(expression.BooleanOperator, "OR", StringComparison.OrdinalIgnoreCase) ? "OR" : "AND";
 					whereText.Append(" " + booleanOperator + " ");
                 }
                 else
