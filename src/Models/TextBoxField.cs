@@ -1,81 +1,64 @@
-using AutoMapper;
 using ZalmeTra.App.Helpers;
 using Newtonsoft.Json;
+using System.Text;
+using System.Xml;
 
 namespace ZalmeTra.App.Models
 {
-    /// <summary>
-    /// Layout settings for a text box field. Width is used as a pixel value.
-    /// </summary>
-    public class TextBoxFieldProperties : IFormFieldProperties
+    public class TextBoxField : FormFieldBase, IFormField
     {
-        public int Width { get; set; }
-        public string PlaceHolder { get; set; }
-    }
+        private TextBoxFieldProperties _properties;
 
-    
-
-    /// <summary>
-    /// Static text block on a form. It collects no input, and its settings persist as a single JSON
-    /// string.
-    /// </summary>
-    public class PredefinedTextObject : FormObjectBase, IStaticFormObject<PredefinedTextObjectProperties>
-    {
-        private PredefinedTextObjectProperties _Properties;
-
-        /// <summary>
-        /// Excluded from Json.NET output so the properties are not written twice.
-        /// </summary>
         [JsonIgnore]
         public virtual string PropertiesJson
         {
             get
             {
-                return JsonHelper.Serialize(this.Properties);
+                return JsonHelper.Serialize(Properties);
             }
             set
             {
-                // Assigning this replaces the whole Properties object.
-                Properties = JsonHelper.Deserialize<PredefinedTextObjectProperties>(value);
+                Properties = JsonHelper.Deserialize<TextBoxFieldProperties>(value);
             }
         }
-        public virtual PredefinedTextObjectProperties Properties
+
+        public virtual TextBoxFieldProperties Properties
         {
-            get { return _Properties; }
-            set { _Properties = value; }
+            get { return _properties; }
+            set { _properties = value; }
         }
 
-        public PredefinedTextObject()
+        public virtual string FormBuilderMarkup()
         {
-            this.ObjectType = "PredefinedTextObject";
+            StringBuilder builder = new StringBuilder();
+            XmlWriterSettings settings = new XmlWriterSettings() { OmitXmlDeclaration = true };
+
+            XmlWriter writer = XmlWriter.Create(builder, settings);
+
+            writer.WriteStartElement("input");
+
+            writer.WriteAttributeString("type", "text");
+            writer.WriteAttributeString("id", "Field" + Id);
+            writer.WriteAttributeString("disabled", "true");
+            writer.WriteAttributeString("placeholder", Properties.PlaceHolder);
+            writer.WriteAttributeString("style", string.Format("width: {0}px;", Properties.Width));
+
+            writer.WriteEndElement();
+
+            writer.Flush();
+
+            return builder.ToString();
         }
 
-        /// <summary>
-        /// The copy comes from the AutoMapper mapping configured for this type, so unmapped members
-        /// are left at their defaults.
-        /// </summary>
-        public virtual IFormObject Clone()
+        public TextBoxField()
         {
-            var clone = new PredefinedTextObject();
-            Mapper.Map<PredefinedTextObject, PredefinedTextObject>(this, clone);
+            FieldType = "TextBoxField";
+        }
 
+        public virtual IFormField Clone() {
+            TextBoxField clone = new TextBoxField();
+            AutoMapper.Mapper.Map<TextBoxField, TextBoxField>(this, clone);
             return clone;
         }
-    }
-
-    /// <summary>
-    /// Display and visibility flags for a paragraph-text form object, covering the PDF and
-    /// rank-sheet outputs.
-    /// </summary>
-    public class ParagraphTextObjectProperties : IFormObjectProperties
-    {
-        public string LabelText { get; set; }
-        public FormObjectLabelFormatting LabelFormatting { get; set; }
-        public string InfoText { get; set; }
-        public bool Required { get; set; }
-        public bool AdministratorOnly { get; set; }
-        public bool ForPartners { get; set; }
-        public bool ForRankSheet { get; set; }
-        public bool HideLabelOnPdf { get; set; }
     }
 }
