@@ -1,4 +1,4 @@
-<%@ Page Title="Departments" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="List.cs" Inherits="ZalmeTra.App.Departments.List" %>
+<%@ Page Title="Departments" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="List.aspx.cs" Inherits="ZalmeTra.App.Departments.List" %>
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <%= Flash() %>
     <h2>Departments</h2>

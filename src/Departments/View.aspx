@@ -1,4 +1,4 @@
-<%@ Page Title="Department" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="View.cs" Inherits="ZalmeTra.App.Departments.View" %>
+<%@ Page Title="Department" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="View.aspx.cs" Inherits="ZalmeTra.App.Departments.View" %>
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <%= Flash() %>
     <h2>Department</h2>
