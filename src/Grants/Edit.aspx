@@ -253,7 +253,7 @@
                 <asp:TextBox ID="tbConfidentialUploadEmailSubject" runat="server" Columns="80" />
             </div>
             <div class="form-row">
-                <asp:Label ID="Label2" runat="server" AssociatedControlID="tbConfidentialUploadEmailTemplate" Text="Body (HTML)" />
+                <asp:Label ID="lblConfidentialUploadEmailTemplate" runat="server" AssociatedControlID="tbConfidentialUploadEmailTemplate" Text="Body (HTML)" />
                 <asp:TextBox ID="tbConfidentialUploadEmailTemplate" runat="server" TextMode="MultiLine" Rows="10" Columns="80" />
                 <asp:HyperLink ID="hlPreviewConfidentialUploadTemplate" runat="server" CssClass="template-preview" NavigateUrl="~/mvc/EmailTemplates/New" Text="Preview on a sample applicant" />
             </div>

@@ -128,7 +128,7 @@ namespace ZalmeTra.App.Grants
     protected Panel pnlConfidentialUpload;
     protected Label lblConfidentialUploadEmailSubject;
     protected TextBox tbConfidentialUploadEmailSubject;
-    protected Label Label2;
+    protected Label lblConfidentialUploadEmailTemplate;
     protected HyperLink hlPreviewConfidentialUploadTemplate;
     protected TextBox tbConfidentialUploadEmailTemplate;
     protected Button btnSavePreview;
