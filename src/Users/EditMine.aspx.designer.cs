@@ -12,9 +12,9 @@ namespace ZalmeTra.App.Users
         protected global::System.Web.UI.WebControls.TextBox tbEmail;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvEmail;
         protected global::System.Web.UI.WebControls.TextBox tbDegrees;
-        protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator4;
+        protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvDegrees;
         protected global::System.Web.UI.WebControls.DropDownList ddlAcademicRank;
-        protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator1;
+        protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvAcademicRank;
         protected global::System.Web.UI.WebControls.TextBox tbAcademicRank;
         protected global::System.Web.UI.WebControls.DropDownList ddlGender;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvGender;

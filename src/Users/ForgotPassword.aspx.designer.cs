@@ -16,12 +16,12 @@ namespace ZalmeTra.App.Users
 		protected TextBox tbPhone;
 		protected RequiredFieldValidator rfvPhone;
 		protected TextBox tbDegrees;
-		protected RequiredFieldValidator RequiredFieldValidator4;
+		protected RequiredFieldValidator rfvDegrees;
 		protected DropDownList ddlAcademicRank;
-		protected RequiredFieldValidator RequiredFieldValidator1;
+		protected RequiredFieldValidator rfvAcademicRank;
 		protected TextBox tbAcademicRank;
 		protected DropDownList ddlDepartmentChief;
-		protected RequiredFieldValidator RequiredFieldValidator2;
+		protected RequiredFieldValidator rfvDepartmentChief;
 		protected TextBox tbDepartment;
 		protected TextBox tbDepartmentCode;
 		protected TextBox tbGrantAdmin;
