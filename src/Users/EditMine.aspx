@@ -221,7 +221,7 @@
             <label for="<%= fuNihStudyExperienceList.ClientID %>">NIH study sections (if Yes)</label>
             <asp:HyperLink ID="hlNihStudyExperienceList" runat="server" Visible="false" />
             <asp:FileUpload ID="fuNihStudyExperienceList" runat="server" />
-            <asp:CustomValidator ID="CustomValidator1" runat="server" OnServerValidate="ValidateNihStudyExperienceListRequired" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Please upload the list of your NIH study sections." />
+            <asp:CustomValidator ID="cvNihStudyExperienceList" runat="server" OnServerValidate="ValidateNihStudyExperienceListRequired" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Please upload the list of your NIH study sections." />
         </div>
         <div class="form-row">
             <label for="<%= tbReviewerReasons.ClientID %>">Why would you like to review?</label>

@@ -67,7 +67,7 @@ namespace ZalmeTra.App.Users
         protected global::System.Web.UI.WebControls.CustomValidator cvNihStudyExperience;
         protected global::System.Web.UI.WebControls.HyperLink hlNihStudyExperienceList;
         protected global::System.Web.UI.WebControls.FileUpload fuNihStudyExperienceList;
-        protected global::System.Web.UI.WebControls.CustomValidator CustomValidator1;
+        protected global::System.Web.UI.WebControls.CustomValidator cvNihStudyExperienceList;
         protected global::System.Web.UI.WebControls.TextBox tbReviewerReasons;
         protected global::System.Web.UI.WebControls.TextBox tbSundryFundNumber;
         protected global::System.Web.UI.WebControls.Panel pnlNotElibleToReview;
