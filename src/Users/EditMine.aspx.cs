@@ -552,9 +552,9 @@ namespace ZalmeTra.App.Users
                 // below. Otherwise every entry would already be present and no assignment email
                 // would go out. Users who were already listed are not emailed again.
                 List<User> notifyUsersPrincipalsAdded = dpDelegateFor.Users.Where(d => ! user.Principals.Contains(d)).ToList<User>();
-                foreach (User delegateRemoved in notifyUsersPrincipalsAdded)
+                foreach (User principalAdded in notifyUsersPrincipalsAdded)
                 {
-                    EmailHelper.SendDelegateAssignedEmail(delegateRemoved, user);
+                    EmailHelper.SendDelegateAssignedEmail(principalAdded, user);
                 }
 
                 user.Principals.Clear();
@@ -567,9 +567,9 @@ namespace ZalmeTra.App.Users
                     // As with principals, newly added delegates are computed before the list is
                     // replaced, so only the additions are notified.
                     List<User> notifyUsersDelegatesAdded = dpMyDelegates.Users.Where(d => !user.Delegates.Contains(d)).ToList<User>();
-                    foreach (User principalRemoved in notifyUsersDelegatesAdded)
+                    foreach (User delegateAdded in notifyUsersDelegatesAdded)
                     {
-                        EmailHelper.SendPrincipalAssignedEmail(principalRemoved, user);
+                        EmailHelper.SendPrincipalAssignedEmail(delegateAdded, user);
                     }
 
                     user.Delegates.Clear();
