@@ -17,7 +17,7 @@ namespace ZalmeTra.App.Departments
         protected LinkButton lbAddDepartment;
 
         protected DropDownList ddlStatus;
-        protected TextBox tbGrantName;
+        protected TextBox tbChiefName;
         protected Button btnFilterDepartments;
 
         protected Repeater rptDepartments;
@@ -43,8 +43,8 @@ namespace ZalmeTra.App.Departments
             }
 
             // Display department name filter
-            if (!string.IsNullOrEmpty(tbGrantName.Text))
-                departmentNameFilter = tbGrantName.Text;
+            if (!string.IsNullOrEmpty(tbChiefName.Text))
+                departmentNameFilter = tbChiefName.Text;
 
             // Runs on every load but a row button's postback, whose rows (and the department ids
             // their buttons carry) must stay as they were shown; the activate and deactivate

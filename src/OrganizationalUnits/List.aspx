@@ -16,8 +16,8 @@
         </asp:DropDownList>
     </div>
     <div class="form-row">
-        <label for="<%= tbGrantName.ClientID %>">Chief's name</label>
-        <asp:TextBox ID="tbGrantName" runat="server" />
+        <label for="<%= tbChiefName.ClientID %>">Chief's name</label>
+        <asp:TextBox ID="tbChiefName" runat="server" />
         <asp:Button ID="btnFilterOrganizationalUnits" runat="server" Text="Filter" />
     </div>
     <table class="grid">

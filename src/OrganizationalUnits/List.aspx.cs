@@ -36,7 +36,7 @@ namespace ZalmeTra.App.OrganizationalUnits
 
             // A blank box leaves the previous value, which on a fresh page is empty, so no name
             // filter applies.
-            if (!string.IsNullOrEmpty(this.tbGrantName.Text)) this.organizationalUnitNameFilter = this.tbGrantName.Text;
+            if (!string.IsNullOrEmpty(this.tbChiefName.Text)) this.organizationalUnitNameFilter = this.tbChiefName.Text;
 
             // Runs on every load but a row button's postback, whose rows (and the unit ids their
             // buttons carry) must stay as they were shown; the activate and deactivate handlers
@@ -64,7 +64,7 @@ namespace ZalmeTra.App.OrganizationalUnits
                     criteria = this.DbSession.CreateCriteria<OrganizationalUnit>().Add(Restrictions.Eq("Active", true));
                 }
 
-                // Despite the textbox name, this matches the chief's first or last name as a
+                // Despite the filter field's name, this matches the chief's first or last name as a
                 // substring.
                 if (!string.IsNullOrEmpty(this.organizationalUnitNameFilter)) criteria.Add(Restrictions.Or(Restrictions.InsensitiveLike("ChiefFirstName", "%" + this.organizationalUnitNameFilter + "%"), Restrictions.InsensitiveLike("ChiefLastName", "%" + this.organizationalUnitNameFilter + "%")));
 

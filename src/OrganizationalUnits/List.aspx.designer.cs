@@ -10,7 +10,7 @@ namespace ZalmeTra.App.OrganizationalUnits
 
         protected global::System.Web.UI.WebControls.DropDownList ddlStatus;
 
-        protected global::System.Web.UI.WebControls.TextBox tbGrantName;
+        protected global::System.Web.UI.WebControls.TextBox tbChiefName;
 
         protected global::System.Web.UI.WebControls.Button btnFilterOrganizationalUnits;
 

@@ -219,7 +219,7 @@ namespace ZalmeTra.App.Tests
             list = browser.Get("/OrganizationalUnits/List.aspx");
             list = browser.Post(list, Target(RowControl(list, "OrgUnits Lung Center", "lbDeactivate")));
             Assert.DoesNotContain("OrgUnits Lung Center", list.Html);
-            var inactive = browser.Post(list, new Dictionary<string, string> { { "ddlStatus", "Inactive" }, { "tbGrantName", "Berg" } }, "btnFilterOrganizationalUnits");
+            var inactive = browser.Post(list, new Dictionary<string, string> { { "ddlStatus", "Inactive" }, { "tbChiefName", "Berg" } }, "btnFilterOrganizationalUnits");
             Assert.Contains("OrgUnits Lung Center", inactive.Html);
             browser.Post(inactive, Target(RowControl(inactive, "OrgUnits Lung Center", "lbActivate")));
             Assert.Equal(true, Db.Scalar("select Active from Gm_OrganizationalUnits where Name = 'OrgUnits Lung Center'"));
@@ -244,12 +244,12 @@ namespace ZalmeTra.App.Tests
             Assert.Contains("fin.ped@localhost", view.Html);
 
             var all = browser.Get("/Departments/List.aspx");
-            list = browser.Post(all, new Dictionary<string, string> { { "tbGrantName", "Lee" } }, "btnFilterDepartments");
+            list = browser.Post(all, new Dictionary<string, string> { { "tbChiefName", "Lee" } }, "btnFilterDepartments");
             Assert.Contains("Departments Child Health", list.Html);
             Assert.DoesNotContain("Department of Surgery", list.Html);
             // A name typed in the filter before a row's button is clicked changes that row's department.
             var typed = Target(RowControl(all, "Departments Child Health", "lbDeactivateDepartment"));
-            typed["tbGrantName"] = "Lee";
+            typed["tbChiefName"] = "Lee";
             list = browser.Post(all, typed);
             Assert.Equal(false, Db.Scalar("select Active from Gm_Departments where DepartmentId = @p0", id));
             Assert.DoesNotContain("Departments Child Health", list.Html);
