@@ -35,6 +35,6 @@
         <asp:RequiredFieldValidator ID="rfvChiefEmail" runat="server" ControlToValidate="tbChiefEmail" Display="Dynamic" CssClass="error" ErrorMessage="Chief's e-mail is required." EnableClientScript="false" />
         <asp:RegularExpressionValidator ID="revChiefEmail" runat="server" ControlToValidate="tbChiefEmail" Display="Dynamic" CssClass="error" ErrorMessage="Chief's e-mail is not a valid address." ValidationExpression="\w+([-+.']\w+)*@\w+([-.]\w+)*" EnableClientScript="false" />
     </div>
-    <asp:Button ID="btnSave" runat="server" OnClick="SaveDepartmentHandler" />
+    <asp:Button ID="btnSave" runat="server" OnClick="SaveOrganizationalUnitHandler" />
     <a href="<%= GetWebRoot() %>/OrganizationalUnits/List.aspx">Cancel</a>
 </asp:Content>

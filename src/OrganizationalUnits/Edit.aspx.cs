@@ -72,7 +72,7 @@ namespace ZalmeTra.App.OrganizationalUnits
 
         #region Events
 
-        protected void SaveDepartmentHandler(object sender, EventArgs e)
+        protected void SaveOrganizationalUnitHandler(object sender, EventArgs e)
         {
             if (Page.IsValid)
             {
