@@ -1,4 +1,4 @@
-<%@ Page Title="Departments" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="List.cs" Inherits="ZalmeTra.App.Departments.List" %>
+<%@ Page Title="Departments" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="List.aspx.cs" Inherits="ZalmeTra.App.Departments.List" %>
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <%= Flash() %>
     <h2>Departments</h2>
@@ -12,8 +12,8 @@
         </asp:DropDownList>
     </div>
     <div class="form-row">
-        <label for="<%= tbGrantName.ClientID %>">Chief's name</label>
-        <asp:TextBox ID="tbGrantName" runat="server" />
+        <label for="<%= tbChiefName.ClientID %>">Chief's name</label>
+        <asp:TextBox ID="tbChiefName" runat="server" />
         <asp:Button ID="btnFilterDepartments" runat="server" Text="Filter" />
     </div>
     <table class="grid">

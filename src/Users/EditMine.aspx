@@ -30,12 +30,12 @@
             <div class="form-row">
                 <label for="<%= tbDegrees.ClientID %>">Degrees</label>
                 <asp:TextBox ID="tbDegrees" runat="server" />
-                <asp:RequiredFieldValidator ID="RequiredFieldValidator4" runat="server" ControlToValidate="tbDegrees" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Degrees are required." EnableClientScript="false" />
+                <asp:RequiredFieldValidator ID="rfvDegrees" runat="server" ControlToValidate="tbDegrees" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Degrees are required." EnableClientScript="false" />
             </div>
             <div class="form-row">
                 <label for="<%= ddlAcademicRank.ClientID %>">Academic rank</label>
                 <asp:DropDownList ID="ddlAcademicRank" runat="server" />
-                <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="ddlAcademicRank" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Academic rank is required." EnableClientScript="false" />
+                <asp:RequiredFieldValidator ID="rfvAcademicRank" runat="server" ControlToValidate="ddlAcademicRank" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Academic rank is required." EnableClientScript="false" />
                 <label for="<%= tbAcademicRank.ClientID %>" class="inline">if Other:</label>
                 <asp:TextBox ID="tbAcademicRank" runat="server" />
             </div>
@@ -221,7 +221,7 @@
             <label for="<%= fuNihStudyExperienceList.ClientID %>">NIH study sections (if Yes)</label>
             <asp:HyperLink ID="hlNihStudyExperienceList" runat="server" Visible="false" />
             <asp:FileUpload ID="fuNihStudyExperienceList" runat="server" />
-            <asp:CustomValidator ID="CustomValidator1" runat="server" OnServerValidate="ValidateNihStudyExperienceListRequired" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Please upload the list of your NIH study sections." />
+            <asp:CustomValidator ID="cvNihStudyExperienceList" runat="server" OnServerValidate="ValidateNihStudyExperienceListRequired" Display="Dynamic" CssClass="error" Text="*" ErrorMessage="Please upload the list of your NIH study sections." />
         </div>
         <div class="form-row">
             <label for="<%= tbReviewerReasons.ClientID %>">Why would you like to review?</label>

@@ -12,9 +12,9 @@ namespace ZalmeTra.App.Users
         protected global::System.Web.UI.WebControls.TextBox tbEmail;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvEmail;
         protected global::System.Web.UI.WebControls.TextBox tbDegrees;
-        protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator4;
+        protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvDegrees;
         protected global::System.Web.UI.WebControls.DropDownList ddlAcademicRank;
-        protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator1;
+        protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvAcademicRank;
         protected global::System.Web.UI.WebControls.TextBox tbAcademicRank;
         protected global::System.Web.UI.WebControls.DropDownList ddlGender;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvGender;
@@ -67,7 +67,7 @@ namespace ZalmeTra.App.Users
         protected global::System.Web.UI.WebControls.CustomValidator cvNihStudyExperience;
         protected global::System.Web.UI.WebControls.HyperLink hlNihStudyExperienceList;
         protected global::System.Web.UI.WebControls.FileUpload fuNihStudyExperienceList;
-        protected global::System.Web.UI.WebControls.CustomValidator CustomValidator1;
+        protected global::System.Web.UI.WebControls.CustomValidator cvNihStudyExperienceList;
         protected global::System.Web.UI.WebControls.TextBox tbReviewerReasons;
         protected global::System.Web.UI.WebControls.TextBox tbSundryFundNumber;
         protected global::System.Web.UI.WebControls.Panel pnlNotElibleToReview;
