@@ -1,2 +1,2 @@
-<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="EnvironmentBar.cs" Inherits="ZalmeTra.App.Controls.EnvironmentBar" %>
+<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="EnvironmentBar.ascx.cs" Inherits="ZalmeTra.App.Controls.EnvironmentBar" %>
 <asp:Panel ID="pnlEnvironmentBar" runat="server" CssClass="environment-bar"><asp:Literal ID="ltrMessage" runat="server" /></asp:Panel>
