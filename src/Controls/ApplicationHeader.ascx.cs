@@ -18,8 +18,8 @@ namespace ZalmeTra.App.Controls
 		protected Label lblGrantAdminEmail;
 		protected Label lblGrantAdminPhone;
 
-		private User mp;                
-        public User User { get { return mp; } set { mp = value; } }
+		private User user;                
+        public User User { get { return user; } set { user = value; } }
 
         /// <summary>
         /// Labels are filled in OnInit, so User must be assigned before the control is initialized,
