@@ -13,12 +13,12 @@ namespace ZalmeTra.App.Controls
         protected Repeater rptGroupMembers;
         protected Repeater rptSubmissions;
 
-        private List<FormObjectBase> fields;
+        private List<FormObjectBase> objects;
 
         public List<FormObjectBase> Objects
         {
-            get { return fields; }
-            set { fields = value; }
+            get { return objects; }
+            set { objects = value; }
         }
 
         private Round round;
