@@ -43,7 +43,7 @@ namespace ZalmeTra.App.Controllers
 
         public ActionResult Delegate(string login, int subjectUserId)
         {
-            var subjectVm = new UserVm();
+            var delegateVm = new UserVm();
 
             var delegateUser = DbSession.CreateCriteria<User>()
                 .Add(Restrictions.Eq("Login", login))
@@ -58,16 +58,16 @@ namespace ZalmeTra.App.Controllers
             if (delegateUser == subjectUser)
                 return JsonResponse("error", "You cannot delegate to yourself.");
 
-            subjectVm.Id = delegateUser.Id.ToString();
-            subjectVm.Login = delegateUser.Login;
-            subjectVm.FirstName = delegateUser.FirstName;
-            subjectVm.LastName = delegateUser.LastName;
-            subjectVm.Degrees = delegateUser.Degrees;
-            subjectVm.Phone = delegateUser.Phone;
-            subjectVm.Email = delegateUser.Email;
-            subjectVm.AcademicRank = delegateUser.AcademicRank;
+            delegateVm.Id = delegateUser.Id.ToString();
+            delegateVm.Login = delegateUser.Login;
+            delegateVm.FirstName = delegateUser.FirstName;
+            delegateVm.LastName = delegateUser.LastName;
+            delegateVm.Degrees = delegateUser.Degrees;
+            delegateVm.Phone = delegateUser.Phone;
+            delegateVm.Email = delegateUser.Email;
+            delegateVm.AcademicRank = delegateUser.AcademicRank;
 
-            return JsonResponse("ok", null, null, subjectVm);
+            return JsonResponse("ok", null, null, delegateVm);
         }
     }
 }
