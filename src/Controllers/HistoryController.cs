@@ -34,8 +34,7 @@ namespace ZalmeTra.App.Controllers {
 
             }
 
-            ActionResult view = PartialView(viewModel);
-            return view;
+            return PartialView(viewModel);
         }
     }
 }
