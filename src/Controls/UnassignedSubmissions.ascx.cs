@@ -284,8 +284,7 @@ namespace ZalmeTra.App.Controls
 			if (orderByFunc == null)
 				return submissions;
 
-			var sortedList = (SortDirection == SortDirection.Ascending) ? submissions.OrderBy(orderByFunc).ThenBy((RoundSubmission x) => x.Submission.CreatedFor.FullNameAndDegrees) : submissions.OrderByDescending(orderByFunc).ThenBy((RoundSubmission x) => x.Submission.CreatedFor.FullNameAndDegrees);
-			return sortedList;
+			return (SortDirection == SortDirection.Ascending) ? submissions.OrderBy(orderByFunc).ThenBy((RoundSubmission x) => x.Submission.CreatedFor.FullNameAndDegrees) : submissions.OrderByDescending(orderByFunc).ThenBy((RoundSubmission x) => x.Submission.CreatedFor.FullNameAndDegrees);
 		}
 	}
 }
