@@ -358,8 +358,6 @@ namespace ZalmeTra.App.Controls
 
         private int RankOrWeight(int rank)
         {
-            var weight = rank;
-
             if (Group.WeightedRanking)
             {
                 // A rank with no matching weight entry falls back to the rank number itself.
@@ -369,7 +367,7 @@ namespace ZalmeTra.App.Controls
                     return rankWeight.Weight;
             }
 
-            return weight;
+            return rank;
         }
 
         private IEnumerable<RoundSubmission> SortSubmissions(System.Collections.Generic.ISet<RoundSubmission> submissions)
