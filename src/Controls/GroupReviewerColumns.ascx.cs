@@ -136,8 +136,6 @@ namespace ZalmeTra.App.Controls
 
         protected void SubmissionsItemDataBound(object sender, RepeaterItemEventArgs e)
         {
-            Submission submission = e.Item.DataItem as Submission;
-
             Repeater repMembers = (Repeater)e.Item.FindControl("rptGroupMembers");
             repMembers.DataSource = this.Group.Members;
             repMembers.DataBind();
