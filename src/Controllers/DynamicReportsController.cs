@@ -210,9 +210,9 @@ namespace ZalmeTra.App.Controllers
             var headerStyle = (HSSFCellStyle)workbook.CreateCellStyle();
             var headerFont = workbook.CreateFont();
             headerFont.Boldweight = (short)FontBoldWeight.Bold;
-            headerFont.Color = (short)HSSFColor.White.Index;
+            headerFont.Color = HSSFColor.White.Index;
             headerStyle.SetFont(headerFont);
-            headerStyle.FillForegroundColor = (short)HSSFColor.RoyalBlue.Index;
+            headerStyle.FillForegroundColor = HSSFColor.RoyalBlue.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             // Setting the row style alone does not colour the cells created afterwards, so the
             // loop below sets each cell's style too.
