@@ -1,4 +1,4 @@
-<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="FormObjectView.Table.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.TableView" %>
+<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="TableView.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.TableView" %>
 <div class="<%= FormattedCssClasses %>" style="<%= ObjectBoxStyles() %>" data-object-id="<%= ViewModel.Id %>" data-required="<%= RequiredAttributeValue() %>">
     <% if (ShowLabel()) { %><label class="<%= FormObjectHelper.LabelCssClass(ViewModel.Properties.LabelFormatting) %>"><%: ViewModel.Properties.LabelText %><%= RequiredIndicatorMarkup() %></label><% } %><%= InfoTextMarkup() %>
     <table class="table-object">
