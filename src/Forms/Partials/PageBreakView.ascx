@@ -1,2 +1,2 @@
-<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="PageBreakView.cs" Inherits="ZalmeTra.App.Forms.Partials.PageBreakView" %>
+<%@ Control Language="C#" AutoEventWireup="false" CodeBehind="PageBreakView.ascx.cs" Inherits="ZalmeTra.App.Forms.Partials.PageBreakView" %>
 <div class="<%= FormattedCssClasses %>" style="<%= ObjectBoxStyles() %><%= OutputType == FormObjectOutputType.Pdf ? "page-break-after: always;" : "" %>" data-object-id="<%= ViewModel.Id %>"><% if (Mode == FormObjectMode.Build) { %>Page Break<% } %></div>
