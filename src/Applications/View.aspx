@@ -1,4 +1,4 @@
-<%@ Page Title="Application" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="View.ascx.cs" Inherits="ZalmeTra.App.Applications.View" %>
+<%@ Page Title="Application" Language="C#" MasterPageFile="~/MasterPages/Site.Master" AutoEventWireup="false" CodeBehind="View.aspx.cs" Inherits="ZalmeTra.App.Applications.View" %>
 <asp:Content ID="Content1" ContentPlaceHolderID="HeadContent" runat="server">
     <script src="<%= GetWebRoot() %>/Public/Js/applications.js"></script>
 </asp:Content>
