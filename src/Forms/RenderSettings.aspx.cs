@@ -12,7 +12,7 @@ namespace ZalmeTra.App.Forms
         protected override void OnLoad(EventArgs e)
         {
             // The posted JSON field type decides which settings partial is loaded.
-            IFormObject formObject = FormObjectHelper.DeserializeFromJson(Request.Form["formObject"] as string);
+            IFormObject formObject = FormObjectHelper.DeserializeFromJson(Request.Form["formObject"]);
 
             // The partial's file name is derived from the type, e.g. "DateObject" becomes
             // "DateSettings.ascx".
