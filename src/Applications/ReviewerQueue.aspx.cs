@@ -788,7 +788,7 @@ namespace ZalmeTra.App.Applications
             
             // Values are only fetched for objects that are shown: rank-sheet fields plus title,
             // grant type and grant percent.
-            int[] objectIds = Objects.Where(o => FormObjectHelper.IsForRankSheet(o as IFormObject) || (o.Name == "project-title" || o.Name == "type-of-grant" || o.Name == "grant-percent")).Select(o => o.Id).ToArray();
+            int[] objectIds = Objects.Where(o => FormObjectHelper.IsForRankSheet(o) || (o.Name == "project-title" || o.Name == "type-of-grant" || o.Name == "grant-percent")).Select(o => o.Id).ToArray();
             
             // Get values
             Values = DbSession.CreateCriteria<SubmissionValue>()
@@ -971,10 +971,10 @@ namespace ZalmeTra.App.Applications
                     {
                         // Dates are shown as month/day/year. Other values are shown as encoded
                         // text.
-                        if (formObject is DateObject && (formValue as SubmissionValue).DateTimeValue != null)
-                            control += (formValue as SubmissionValue).DateTimeValue.Value.ToString("MM/dd/yyyy");
+                        if (formObject is DateObject && formValue.DateTimeValue != null)
+                            control += formValue.DateTimeValue.Value.ToString("MM/dd/yyyy");
                         else
-                            control += HttpUtility.HtmlEncode((formValue as SubmissionValue).StringValue);
+                            control += HttpUtility.HtmlEncode(formValue.StringValue);
                     }
                         
                     control += "</td>";
