@@ -724,7 +724,7 @@ namespace ZalmeTra.App.Applications
                 // the last year are considered.
                 var startDate = DateTime.Now.AddYears(-1);
                 
-                List<Form> xfs = DbSession.CreateCriteria<Form>()
+                List<Form> recentForms = DbSession.CreateCriteria<Form>()
                     .CreateAlias("Grant", "g")
                     .Add(Restrictions.Ge("g.ApplicationEndDate", startDate))
                     .List<Form>()
@@ -738,7 +738,7 @@ namespace ZalmeTra.App.Applications
                     .SetResultTransformer(Transformers.DistinctRootEntity)
                     .SetFetchMode("Submission.CreatedFor", FetchMode.Eager)
                     .SetFetchMode("Submission.CreatedFor.Department", FetchMode.Eager)
-                    .Add(Restrictions.In("s.Form.Id", xfs.Select(f => f.Id).ToArray()))
+                    .Add(Restrictions.In("s.Form.Id", recentForms.Select(f => f.Id).ToArray()))
                     .Add(Restrictions.Eq("m.Id", ActsAsUser.Id))
                     .List<RoundSubmission>()
                     .ToList();
@@ -747,7 +747,7 @@ namespace ZalmeTra.App.Applications
                 
                 // Reuses the forms already fetched, kept to those that have a submission in this
                 // queue.
-                Forms = xfs.Where(f => formIds.Exists(id => id == f.Id)).ToList();
+                Forms = recentForms.Where(f => formIds.Exists(id => id == f.Id)).ToList();
             }
  
             // Sort the grants by most recent due date
