@@ -1026,32 +1026,27 @@ namespace ZalmeTra.App.Applications
         
         protected string ApplicantFirstName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FirstName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FirstName) + "</td>";
         }
 
         protected string ApplicantLastName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.LastName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.LastName) + "</td>";
         }
 
         protected string ApplicantFullName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FullName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FullName) + "</td>";
         }
 
         protected string Degrees(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.Degrees) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.Degrees) + "</td>";
         }
 
         protected string AcademicRank(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.AcademicRank) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.AcademicRank) + "</td>";
         }
 
         protected string Department(RoundSubmission roundSubmission)
