@@ -544,8 +544,8 @@ namespace ZalmeTra.App.Applications
 
         private bool RedundantAfterUpload(IFormObject formObject, bool uploadIsCurrentLastPage)
         {
-            var nplb = (formObject is LineBreakObject || formObject is SeparatorObject);
-            if (nplb)
+            var isLineBreakOrSeparator = (formObject is LineBreakObject || formObject is SeparatorObject);
+            if (isLineBreakOrSeparator)
                 return uploadIsCurrentLastPage;
             return false;
         }
