@@ -452,7 +452,7 @@ namespace ZalmeTra.App.Applications
                             isPageFormObjAnchor = true;
                             if (i < submissionPages) // Don't make for last page of the document.
                             {
-                                var secondSubmission = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
+                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
                             }
                         }
                         else if (str.EndsWith(anchorString))
@@ -468,7 +468,7 @@ namespace ZalmeTra.App.Applications
 
                             if (anchorsRemovedFromLeftOverStr.Length > 0 || i < submissionPages) // Don't make for last page of the document, unless there's no text on it.
                             {
-                                var thirdSubmission = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
+                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
                             }
                         }
                     }
