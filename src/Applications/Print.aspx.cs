@@ -440,9 +440,9 @@ namespace ZalmeTra.App.Applications
                 bool isPageFormObjAnchor = false;
 
                 // Check if this page has a PDF anchor on it.
-                foreach (PdfAnchorObject formObjAnchors in form.Objects.Where(o => o is PdfAnchorObject).OrderBy(o => o.Position).ToList())
+                foreach (PdfAnchorObject formObjAnchor in form.Objects.Where(o => o is PdfAnchorObject).OrderBy(o => o.Position).ToList())
                 {
-                    string anchorString = "{{" + formObjAnchors.Id + "}}";
+                    string anchorString = "{{" + formObjAnchor.Id + "}}";
 
                     // If it does have an anchor in it, and its at the top of the page, don't bother adding a page.
                     if (str.Contains(anchorString))
@@ -452,12 +452,12 @@ namespace ZalmeTra.App.Applications
                             isPageFormObjAnchor = true;
                             if (i < submissionPages) // Don't make for last page of the document.
                             {
-                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
+                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchor.Properties.LabelText, true);
                             }
                         }
                         else if (str.EndsWith(anchorString))
                         {
-                            lastChunkAnchor = formObjAnchors;
+                            lastChunkAnchor = formObjAnchor;
                         }
                         else
                         {
@@ -468,7 +468,7 @@ namespace ZalmeTra.App.Applications
 
                             if (anchorsRemovedFromLeftOverStr.Length > 0 || i < submissionPages) // Don't make for last page of the document, unless there's no text on it.
                             {
-                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchors.Properties.LabelText, true);
+                                var anchorOutline = new PdfOutline(pdfOutlineSubmission, new PdfDestination(PdfDestination.XYZ, -1, pdfWriter.GetVerticalPosition(true), 0), formObjAnchor.Properties.LabelText, true);
                             }
                         }
                     }
