@@ -49,9 +49,9 @@ namespace ZalmeTra.App.Forms.Partials
             if (this.Mode == FormObjectMode.Build)
             {
                 var markup = this.ViewModel.Field.FormBuilderMarkup();
-                var phMarkup = new Literal();
-                phMarkup.Text = markup;
-                phField.Controls.Add(phMarkup);
+                var ltrMarkup = new Literal();
+                ltrMarkup.Text = markup;
+                phField.Controls.Add(ltrMarkup);
             }
             else if (this.Mode == FormObjectMode.View)
             {
