@@ -98,8 +98,8 @@ namespace ZalmeTra.App.Forms.Partials
                             // Matches the saved answer by field id. A field with no saved value
                             // shows as unchecked.
                             var existingCheckedValue = SubmittedValues.Find(x => x.Field.Id == ViewModel.Fields[fieldIndex].Id);
-                            var checkboxStyleValue = existingCheckedValue != null && existingCheckedValue.BoolValue.HasValue && existingCheckedValue.BoolValue.Value == true;
-                            if (checkboxStyleValue)
+                            var isChecked = existingCheckedValue != null && existingCheckedValue.BoolValue.HasValue && existingCheckedValue.BoolValue.Value == true;
+                            if (isChecked)
                             {
                                 // build markup string that does have checkmark
                                 var labelText = string.Format("<span class=\"\">{0}</span>", Server.HtmlEncode(ViewModel.Fields[fieldIndex].Properties.LabelText));
