@@ -724,7 +724,7 @@ namespace ZalmeTra.App.Applications
                 // the last year are considered.
                 var startDate = DateTime.Now.AddYears(-1);
                 
-                List<Form> xfs = DbSession.CreateCriteria<Form>()
+                List<Form> recentForms = DbSession.CreateCriteria<Form>()
                     .CreateAlias("Grant", "g")
                     .Add(Restrictions.Ge("g.ApplicationEndDate", startDate))
                     .List<Form>()
@@ -738,7 +738,7 @@ namespace ZalmeTra.App.Applications
                     .SetResultTransformer(Transformers.DistinctRootEntity)
                     .SetFetchMode("Submission.CreatedFor", FetchMode.Eager)
                     .SetFetchMode("Submission.CreatedFor.Department", FetchMode.Eager)
-                    .Add(Restrictions.In("s.Form.Id", xfs.Select(f => f.Id).ToArray()))
+                    .Add(Restrictions.In("s.Form.Id", recentForms.Select(f => f.Id).ToArray()))
                     .Add(Restrictions.Eq("m.Id", ActsAsUser.Id))
                     .List<RoundSubmission>()
                     .ToList();
@@ -747,7 +747,7 @@ namespace ZalmeTra.App.Applications
                 
                 // Reuses the forms already fetched, kept to those that have a submission in this
                 // queue.
-                Forms = xfs.Where(f => formIds.Exists(id => id == f.Id)).ToList();
+                Forms = recentForms.Where(f => formIds.Exists(id => id == f.Id)).ToList();
             }
  
             // Sort the grants by most recent due date
@@ -788,7 +788,7 @@ namespace ZalmeTra.App.Applications
             
             // Values are only fetched for objects that are shown: rank-sheet fields plus title,
             // grant type and grant percent.
-            int[] objectIds = Objects.Where(o => FormObjectHelper.IsForRankSheet(o as IFormObject) || (o.Name == "project-title" || o.Name == "type-of-grant" || o.Name == "grant-percent")).Select(o => o.Id).ToArray();
+            int[] objectIds = Objects.Where(o => FormObjectHelper.IsForRankSheet(o) || (o.Name == "project-title" || o.Name == "type-of-grant" || o.Name == "grant-percent")).Select(o => o.Id).ToArray();
             
             // Get values
             Values = DbSession.CreateCriteria<SubmissionValue>()
@@ -971,10 +971,10 @@ namespace ZalmeTra.App.Applications
                     {
                         // Dates are shown as month/day/year. Other values are shown as encoded
                         // text.
-                        if (formObject is DateObject && (formValue as SubmissionValue).DateTimeValue != null)
-                            control += (formValue as SubmissionValue).DateTimeValue.Value.ToString("MM/dd/yyyy");
+                        if (formObject is DateObject && formValue.DateTimeValue != null)
+                            control += formValue.DateTimeValue.Value.ToString("MM/dd/yyyy");
                         else
-                            control += HttpUtility.HtmlEncode((formValue as SubmissionValue).StringValue);
+                            control += HttpUtility.HtmlEncode(formValue.StringValue);
                     }
                         
                     control += "</td>";
@@ -1026,32 +1026,27 @@ namespace ZalmeTra.App.Applications
         
         protected string ApplicantFirstName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FirstName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FirstName) + "</td>";
         }
 
         protected string ApplicantLastName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.LastName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.LastName) + "</td>";
         }
 
         protected string ApplicantFullName(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FullName) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.FullName) + "</td>";
         }
 
         protected string Degrees(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.Degrees) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.Degrees) + "</td>";
         }
 
         protected string AcademicRank(RoundSubmission roundSubmission)
         {
-            var control = "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.AcademicRank) + "</td>";
-            return control;
+            return "<td>" + HttpUtility.HtmlEncode(roundSubmission.Submission.CreatedFor.AcademicRank) + "</td>";
         }
 
         protected string Department(RoundSubmission roundSubmission)
